@@ -1,0 +1,181 @@
+using System;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+
+namespace Relativity
+{
+    public class OptionsPopup : SelectionPopup
+    {
+        public const int NUM_PARAMS = 5;
+
+        public const int OPTION_MUSIC_VOLUME = 0;
+        public const int OPTION_SFX_VOLUME = 1;
+        public const int OPTION_SPEECH_VOLUME = 2;
+        public const int OPTION_TEXT_ONLY = 3;
+        public const int OPTION_LEVELS_COMPLETED = 4;
+
+        TextPopup infoPop = new TextPopup();
+
+        int[] parameterMax = new int[NUM_PARAMS];
+
+
+        public OptionsPopup()
+        {
+            title = "Options";
+            numSelections = NUM_PARAMS;
+            SetNumberOfLines(numSelections);
+            infoPop.SetNumberOfLines(numSelections);
+            lines[0] = "Music Volume";
+            parameterMax[0] = 11;
+            lines[1] = "Sfx Volume";
+            parameterMax[1] = 11;
+            lines[2] = "Speech Volume";
+            parameterMax[2] = 11;
+            lines[3] = "Text Only Introduction";
+            parameterMax[3] = 2;
+            lines[4] = "Done";
+            RelativityGame.MainScreen.AddPopup(infoPop);
+            infoPop.LineFlags[0] |= TextPopup.TextLineFlag_Title;
+            lineFlags[4] |= TextPopup.TextLineFlag_Title;
+            infoPop.TextPopupFlags |= TextPopup.TextPopupFlags_SelectionSpacing;
+            SetCentreAndMargin(380, 210);
+
+            if (RelativityGame.RESET_OPTIONS)
+                RelativityGame.TheGame.SaveOptions();
+
+            RelativityGame.TheGame.LoadOptions();
+            FillInfo();
+
+
+            Button b = new Button(this);
+            b.Type = Button.TYPE_CUSTOM;
+            b.Image = RelativityGame.AMore;
+            AddButton(b);
+            b.Position = new Vector2(570, 220);
+            b = new Button(this);
+            b.Type = Button.TYPE_CUSTOM;
+            b.Image = RelativityGame.YLess;
+            AddButton(b);
+            b.Position = new Vector2(600, 245);
+            
+        }
+
+        public override bool PassButtonPress(int button, GameTime gameTime)
+        {
+            if (button == GamePad.Button_Back)
+            {
+                RelativityGame.TheGame.SaveOptions();  
+
+                RelativityGame.TheGame.GotoFrontEnd();
+                return false;
+            }
+
+            if (numSelections > 0)
+            {
+                if (button == GamePad.Button_A)
+                {
+                    if (currentSelected < 4)
+                    {
+                        RelativityGame.Options[currentSelected]++;
+                        if (RelativityGame.Options[currentSelected] > parameterMax[currentSelected])
+                            RelativityGame.Options[currentSelected] = 1;
+                        FillInfo();
+                        RelativityGame.SoundManager.ChangeVolume(RelativityGame.STARTING_LOUD_VOLUME);
+                    }
+                    else if (currentSelected == 4)
+                    {
+                        RelativityGame.TheGame.SaveOptions();
+                        RelativityGame.TheGame.GotoFrontEnd();
+
+                    }
+                }
+                if (button == GamePad.Button_Y)
+                {
+                    if (currentSelected < 4)
+                    {
+                        RelativityGame.Options[currentSelected]--;
+                        if (RelativityGame.Options[currentSelected] < 1)
+                            RelativityGame.Options[currentSelected] = parameterMax[currentSelected];
+                        FillInfo();
+                        RelativityGame.SoundManager.ChangeVolume(RelativityGame.STARTING_LOUD_VOLUME);
+                    }
+                }
+            }
+            return base.PassButtonPress(button, gameTime);
+        }
+        public void FillInfo()
+        {
+            int info;
+
+            infoPop.Lines[OPTION_MUSIC_VOLUME] = "";
+            info = RelativityGame.Options[OPTION_MUSIC_VOLUME] - 1;
+            infoPop.Lines[OPTION_SFX_VOLUME] = info.ToString();
+            info = RelativityGame.Options[OPTION_SFX_VOLUME] - 1;
+            infoPop.Lines[OPTION_SPEECH_VOLUME] = info.ToString();
+            info = RelativityGame.Options[OPTION_SPEECH_VOLUME] - 1;
+            infoPop.Lines[OPTION_TEXT_ONLY] = info.ToString();
+            if (RelativityGame.Options[OPTION_TEXT_ONLY] == 1)
+                infoPop.Lines[OPTION_LEVELS_COMPLETED] = "Off";
+            else
+                infoPop.Lines[OPTION_LEVELS_COMPLETED] = "On";
+        }
+
+        public override bool PassThumbStick(float X, float Y, bool bRight, GameTime gameTime)
+        {
+            if (!bRight)
+            {
+                if (numSelections > 0)
+                {
+                    float elapsedSeconds, diff;
+
+                    if (moveTimer > 0)
+                    {
+                        elapsedSeconds = (float)gameTime.ElapsedGameTime.TotalSeconds;
+                        moveTimer -= elapsedSeconds;
+                    }
+                    else
+                    {
+                        diff = (float)Math.Abs(Y);
+                        if (diff > 0.5f)
+                        {
+                            if (Y > 0)
+                            {
+                                currentSelected--;
+                                moveTimer = 0.2f;
+                                if (currentSelected < 0)
+                                    currentSelected = numSelections - 1;
+                            }
+                            else
+                            {
+                                currentSelected++;
+                                moveTimer = 0.2f;
+                                if (currentSelected >= numSelections)
+                                    currentSelected = 0;
+                            }
+                            FillInfo();
+                        }
+                    }
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        public override void Update()
+        {
+            base.Update();
+        }
+
+        public override void SetCentreAndMargin(int xmargin, int ymargin)
+        {
+            int w = RelativityGame.SCREEN_X - 2 * xmargin;
+            int h1 = (int)(0.7f * w);
+            rectangle = new Rectangle(xmargin, ymargin, h1, RelativityGame.SCREEN_Y - 2 * ymargin);
+            infoPop.SetX(xmargin + h1);
+            infoPop.SetY(ymargin);
+            infoPop.SetWidth(w - h1);
+            infoPop.SetHeight(RelativityGame.SCREEN_Y - 2 * ymargin);
+        }
+    }
+}

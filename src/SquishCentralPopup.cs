@@ -1,0 +1,50 @@
+using System;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace Relativity
+{
+    public class SquishCentralPopup : Popup
+    {
+        public SquishCentralPopup()
+        {
+            this.rectangle = new Microsoft.Xna.Framework.Rectangle(540, 260, 380, 220);
+        }
+
+        ~SquishCentralPopup() { }
+
+        public override bool PassButtonPress(int button, GameTime gameTime)
+        {
+            if (button == 3)
+            {
+                if (this.nextPopup == null)
+                {
+                    if (RelativityGame.CurrentFlowController.ActionAllowed(2, 1))
+                    {
+                        RelativityGame.SoundManager.PlaySFX(12, 0.2f);
+                        RelativityGame.MainScreen.CentralWheelMenu = null;
+                        return false;
+                    }
+                }
+            }
+            return base.PassButtonPress(button, gameTime);
+        }
+
+        public override bool PassThumbStick(float X, float Y, bool bRight, GameTime gameTime)
+        {
+            return true;
+        }
+
+        public override void Render(SpriteBatch spriteBatch, GameTime gameTime)
+        {
+            Microsoft.Xna.Framework.Vector3 vector = new Microsoft.Xna.Framework.Vector3(RelativityGame.MainScreen.LookAtObject.Object.Position.X, RelativityGame.MainScreen.LookAtObject.Object.Height, RelativityGame.MainScreen.LookAtObject.Object.Position.Y);
+            Microsoft.Xna.Framework.Vector3 viewPos = Microsoft.Xna.Framework.Vector3.Transform(vector, RelativityGame.Camera.CameraViewMatrix);
+            Microsoft.Xna.Framework.Vector3.Transform(viewPos, RelativityGame.Camera.CameraProjectionMatrix);
+            Microsoft.Xna.Framework.Vector3 vec = RelativityGame.Device.Viewport.Project(vector, RelativityGame.Camera.CameraProjectionMatrix, RelativityGame.Camera.CameraViewMatrix, Microsoft.Xna.Framework.Matrix.Identity);
+            this.rectangle.X = (int)(vec.X - 190f);
+            this.rectangle.Y = (int)(vec.Y - 110f);
+            spriteBatch.Draw(RelativityGame.SquishCentral, this.rectangle, Color.White);
+            base.Render(spriteBatch, gameTime);
+        }
+    }
+}
