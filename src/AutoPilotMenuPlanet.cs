@@ -183,7 +183,7 @@ namespace Relativity
                     }
                     else
                     {
-                        RelativityGame.SoundManager.RequestVoice(SoundManager.eVoices.Max_drones);
+                        RelativityGame.SoundManager.RequestVoice(SoundManager.VOICE_UNAVAIL);
                     }
                 }
 

@@ -11,6 +11,7 @@ namespace Relativity
         public const int Type_Building = 0;
         public const int Type_Ship = 1;
         public const int Type_Weapon = 2;
+        public const int NumBuilds = 11;
 
         protected int id;
         protected int[] preRequisiteInventionIds;

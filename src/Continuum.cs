@@ -30,8 +30,6 @@ namespace Relativity
 
         private BasicEffect basicEffect;
 
-        private VertexDeclaration vertexDeclaration;
-
         private VertexPositionColor[] vertices = new VertexPositionColor[NUM_POINTS];
 
         protected float[] heights = new float[NUM_POINTS];
@@ -68,13 +66,12 @@ namespace Relativity
         public void LoadRelativityContent()
         {
             base.LoadContent();
-            this.basicEffect = new BasicEffect(base.GraphicsDevice, null);
+            this.basicEffect = new BasicEffect(base.GraphicsDevice);
             this.basicEffect.VertexColorEnabled = true;
-            this.vertexDeclaration = new VertexDeclaration(base.GraphicsDevice, VertexPositionColor.VertexElements);
             for (int i = 0; i < NUM_POINTS; i++)
             {
                 this.vertices[i].Position = new Microsoft.Xna.Framework.Vector3(0f, 0f, 0f);
-                this.vertices[i].Color = new Microsoft.Xna.Framework.Graphics.Color(100, 58, 250, 255);
+                this.vertices[i].Color = new Microsoft.Xna.Framework.Color(100, 58, 250, 255);
             }
             for (int i = 0; i < zsize; i++)
             {
@@ -115,7 +112,7 @@ namespace Relativity
                     }
                 }
             }
-            base.GraphicsDevice.RenderState.CullMode = CullMode.None;
+            base.GraphicsDevice.RasterizerState = RasterizerState.CullNone;
         }
 
         public void Update()
@@ -124,7 +121,7 @@ namespace Relativity
 
         public void Render(GameTime gameTime, Object objectListHead)
         {
-            this.lineMove += (float)gameTime.ElapsedRealTime.TotalSeconds * 2f;
+            this.lineMove += (float)gameTime.ElapsedGameTime.TotalSeconds * 2f;
             if (this.lineMove > 10000f)
             {
                 this.lineMove -= 10000f;
@@ -132,9 +129,7 @@ namespace Relativity
             this.basicEffect.Projection = RelativityGame.Camera.CameraProjectionMatrix;
             this.basicEffect.View = RelativityGame.Camera.CameraViewMatrix;
             base.Draw(gameTime);
-            base.GraphicsDevice.VertexDeclaration = this.vertexDeclaration;
-            this.basicEffect.Begin();
-            this.basicEffect.CurrentTechnique.Passes[0].Begin();
+            this.basicEffect.CurrentTechnique.Passes[0].Apply();
             Microsoft.Xna.Framework.Vector3 cameraLookAt = RelativityGame.Camera.CameraLookAt;
             cameraLookAt.X /= this.gridSize;
             cameraLookAt.X = (float)Math.Round((double)cameraLookAt.X, 0);
@@ -191,13 +186,11 @@ namespace Relativity
                             num12 = 2f * num7 - num12;
                         }
                         num12 /= num7;
-                        this.vertices[num8].Color = new Microsoft.Xna.Framework.Graphics.Color((byte)(num12 * 60f), (byte)(num12 * 30f), (byte)(125f * num12 + 130f));
+                        this.vertices[num8].Color = new Microsoft.Xna.Framework.Color((byte)(num12 * 60f), (byte)(num12 * 30f), (byte)(125f * num12 + 130f));
                     }
                 }
             }
             base.GraphicsDevice.DrawUserIndexedPrimitives<VertexPositionColor>(PrimitiveType.LineList, this.vertices, 0, NUM_POINTS, this.lineListIndices, 0, NUM_LINES);
-            this.basicEffect.CurrentTechnique.Passes[0].End();
-            this.basicEffect.End();
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using RelativityEngine;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
@@ -108,6 +107,7 @@ namespace Relativity
         public const int Area_BuildMenu = 5;
         public const int Area_AutoPilotMenu = 6;
         public const int Area_PlanetSelect = 7;
+        public const int Axis_AllAround = 0, Axis_LeftRight = 1, Axis_TopBottom = 2;
         
         // Member Data.
         private int type;
@@ -353,7 +353,7 @@ namespace Relativity
 
         public virtual void InventionInvented(int idx)
         {
-            RelativityGame.SoundManager.RequestVoice(SndMgr.S_INVENTED);
+            RelativityGame.SoundManager.RequestVoice(SoundManager.VOICE_INVENTED);
 
             if (!inventionInventedBefore[idx])
             {
@@ -366,7 +366,7 @@ namespace Relativity
         {
             if (RelativityGame.Builds[idx].Type == Build.Type_Building)
             {
-                RelativityGame.SoundManager.RequestVoice(SndMgr.S_BUILT);
+                RelativityGame.SoundManager.RequestVoice(SoundManager.VOICE_BUILDING);
             }
 
             if (!buildingBuiltBefore[idx])
@@ -468,11 +468,11 @@ namespace Relativity
                 bool correctHalfE = false; ;
 
                 // Verify this is the correct half of the galaxy for the user.
-                if (axis == (int)GameMode.Axis.ALL_AROUND)
+                if (axis == Axis_AllAround)
                     correctHalfE = true;
-                if ((axis == (int)GameMode.Axis.LEFT_RIGHT_50) && (pl.Position.X < 0))
+                if ((axis == Axis_LeftRight) && (pl.Position.X < 0))
                     correctHalfE = true;
-                if ((axis == (int)GameMode.Axis.TOP_BOTTOM_50) && (pl.Position.Y > 0))
+                if ((axis == Axis_TopBottom) && (pl.Position.Y > 0))
                     correctHalfE = true;
 
                 // Set to player's own planet.
@@ -502,11 +502,11 @@ namespace Relativity
                 bool correctHalfE = false; ;
 
                 // Verify this is the correct half of the galaxy for the squishians.
-                if (axis == (int)GameMode.Axis.ALL_AROUND)
+                if (axis == Axis_AllAround)
                     correctHalfE = true;
-                if ((axis == (int)GameMode.Axis.LEFT_RIGHT_50) && (pl.Position.X > 0))
+                if ((axis == Axis_LeftRight) && (pl.Position.X > 0))
                     correctHalfE = true;
-                if ((axis == (int)GameMode.Axis.TOP_BOTTOM_50) && (pl.Position.Y < 0))
+                if ((axis == Axis_TopBottom) && (pl.Position.Y < 0))
                     correctHalfE = true;
 
                 // Set to a squishian planet.
@@ -527,8 +527,8 @@ namespace Relativity
                 }
             }
 
-            RelativityGame.MainScreen.Flags |= global::Relativity.GameMode.Flag.HIGHLIGHT_PLANETS;
-            RelativityGame.MainScreen.Flags |= global::Relativity.GameMode.Flag.PLOT_COURSE;
+            RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_RenderMap;
+            RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
 
             return created;
         }
@@ -732,7 +732,7 @@ namespace Relativity
             {
                 elapsed = 0.05f;
             }
-            if ((RelativityGame.MainScreen.Flags & global::Relativity.GameMode.Flag.PAUSE) != 0)
+            if ((RelativityGame.MainScreen.Flags & RelativityScreen.Flag_Paused) != 0)
                 return;
 
             timePlayed += elapsed;
@@ -801,8 +801,8 @@ namespace Relativity
                                 bool foundB = false;
                                 for (k = 0; k < RelativityGame.Gods[0].NumPlanets; k++)
                                 {
-                                    if (((RelativityGame.Gods[0].Planets[k].PlayerPlanet.BuildFlags[preReq] & Build.BuildFlags_Built) != 0) ||
-                                        ((RelativityGame.Gods[0].Planets[k].PlayerPlanet.BuildFlags[preReq] & Build.BuildFlags_Building) != 0))
+                                    if (((RelativityGame.Gods[0].Planets[k].PlayerPlanet.BuildFlags[preReq] & PlayerPlanet.BuildFlags_Built) != 0) ||
+                                        ((RelativityGame.Gods[0].Planets[k].PlayerPlanet.BuildFlags[preReq] & PlayerPlanet.BuildFlags_UnAvailiable) != 0))
                                     {
                                         foundB = true;
                                     }
@@ -823,7 +823,7 @@ namespace Relativity
                 {
                     if (SayInventNext())
                     {
-                        RelativityGame.SoundManager.RequestVoice(SndMgr.S_CHOOSE_INVENTION);
+                        RelativityGame.SoundManager.RequestVoice(SoundManager.VOICE_INVENTNEXT);
                     }
                 }
             }

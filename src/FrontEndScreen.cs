@@ -306,18 +306,18 @@ namespace Relativity
             {
                 alpha = (byte)(this.fadeOutLevel / 1f * 255f);
             }
-            this.batch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.SaveState);
+            this.batch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
             if (this.backgroundfadeLevel > 0f)
             {
                 byte alpha2 = (byte)(this.backgroundfadeLevel * 255f);
                 Microsoft.Xna.Framework.Rectangle bgRect = new Microsoft.Xna.Framework.Rectangle(0, 0, 1280, 720);
                 if (this.bFromStart)
                 {
-                    this.batch.Draw(RelativityGame.FrontEndBackground, bgRect, new Color(255, 255, 255, alpha2));
+                    this.batch.Draw(RelativityGame.FrontEndBackground, bgRect, new Color((byte)255, (byte)255, (byte)255, alpha2));
                 }
                 else
                 {
-                    this.batch.Draw(RelativityGame.FrontEndBlank, bgRect, new Color(255, 255, 255, alpha2));
+                    this.batch.Draw(RelativityGame.FrontEndBlank, bgRect, new Color((byte)255, (byte)255, (byte)255, alpha2));
                 }
             }
             if (this.fadeLevel > 100f)
@@ -328,7 +328,7 @@ namespace Relativity
             else
             {
                 Microsoft.Xna.Framework.Rectangle rectangle = new Microsoft.Xna.Framework.Rectangle(0, 0, 1280, 720);
-                this.batch.Draw(RelativityGame.FrontEndBackground, rectangle, new Color(255, 255, 255, alpha));
+                this.batch.Draw(RelativityGame.FrontEndBackground, rectangle, new Color((byte)255, (byte)255, (byte)255, alpha));
                 int height = 65;
                 int num = height * 7;
                 int left = 1165 - num;
@@ -341,11 +341,11 @@ namespace Relativity
                     {
                         if (this.currentSelected == i)
                         {
-                            this.batch.Draw(this.selectedTextures[i], rectangle2, new Color(255, 255, 255, alpha));
+                            this.batch.Draw(this.selectedTextures[i], rectangle2, new Color((byte)255, (byte)255, (byte)255, alpha));
                         }
                         else
                         {
-                            this.batch.Draw(this.unselectedTextures[i], rectangle2, new Color(255, 255, 255, alpha));
+                            this.batch.Draw(this.unselectedTextures[i], rectangle2, new Color((byte)255, (byte)255, (byte)255, alpha));
                         }
                         rectangle2.Y += height - 15;
                     }

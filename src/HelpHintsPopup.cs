@@ -25,15 +25,15 @@ namespace Relativity
 
         public override bool PassButtonPress(int button, GameTime gameTime)
         {
-            if (button == GamePad.Button_Back || button == GamePad.Button_Start)
+            if (button == (int)XInputHelper.ButtonID.B_Button || button == (int)XInputHelper.ButtonID.Start_Button)
             {
                 if (PreviousPopup != null)
                     PreviousPopup.NextPopup = null;
                 PreviousPopup = null;
-                if (button == GamePad.Button_Start)
+                if (button == (int)XInputHelper.ButtonID.Start_Button)
                 {
                     RelativityGame.MainScreen.PausePopup = null;
-                    RelativityGame.MainScreen.Flags &= (~MainScreen.FLAG_MENU_IN_PLAY);
+                    RelativityGame.MainScreen.Flags &= (~RelativityScreen.Flag_Paused);
                     //unpause
                 }
                 return false;

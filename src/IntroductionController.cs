@@ -743,7 +743,7 @@ namespace Relativity
   							RelativityGame.MainScreen.PausePopup = new PauseMenuPopup(false, false, 3);
   							RelativityGame.MainScreen.Flags |= 2;
   							
-  							RelativityGame.SoundManager.PlaySFX(3);
+  							RelativityGame.SoundManager.PlaySFX(3, 1.0f);
   							
   							RelativityGame.SoundManager.StopCommentry();
   						}
@@ -1880,7 +1880,7 @@ namespace Relativity
 					RelativityGame.MainScreen.Flags &= ~16;
 					bChangeStage = false;
 					
-					RelativityGame.SoundManager.PlaySFX(3);
+					RelativityGame.SoundManager.PlaySFX(3, 1.0f);
 					
 					IsLevelComplete = true;
 					RelativityGame.MainScreen.CameraPullObject = new ObjectLink(null);

@@ -11,6 +11,7 @@ namespace Relativity
     public class Invention
     {
         public const int BUILD_ID_START=1000;
+        public const int NumInventions = 20;
 
         public int Id
         {

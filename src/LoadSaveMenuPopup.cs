@@ -309,9 +309,9 @@ namespace Relativity
                 {
                     // Move the camera to a planet
 
-                    if (RelativityGame.Gods[GameScreen.GOD_GYANESE].NumPlanets > 0)
+                    if (RelativityGame.Gods[RelativityGame.GoodGod].NumPlanets > 0)
                     {
-                        Star planStar = RelativityGame.Gods[GameScreen.GOD_GYANESE].Planets[0].PlanetStar.AsStar();
+                        Star planStar = RelativityGame.Gods[RelativityGame.GoodGod].Planets[0].PlanetStar.AsStar();
 
                         if (planStar != null)
                             RelativityGame.Camera.CameraLookAt = new Vector3(planStar.Position.X, 0, planStar.Position.Y);

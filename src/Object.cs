@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
 using System.Globalization;
 
@@ -636,7 +635,7 @@ namespace Relativity
 
         public virtual void LoadRelativityContent()
         {
-            effect = new BasicEffect(RelativityGame.Device, null);
+            effect = new BasicEffect(RelativityGame.Device);
 
             effect.TextureEnabled = true;
 
@@ -690,10 +689,8 @@ namespace Relativity
             effect.View = world * RelativityGame.Camera.CameraViewMatrix;
             effect.Projection = RelativityGame.Camera.CameraProjectionMatrix;
 
-            effect.Begin();
             RelativityGame.RenderFlag(effect,ownerGod);
 
-            effect.End();
         }
 
         public void RenderSelectedDisk()
@@ -721,10 +718,8 @@ namespace Relativity
             effect.View = world * RelativityGame.Camera.CameraViewMatrix;
             effect.Projection = RelativityGame.Camera.CameraProjectionMatrix;
 
-            effect.Begin();
             RelativityGame.RenderSelectedDisk(effect);
 
-            effect.End();
         }
         public void RenderLaunchDisk()
         {
@@ -763,10 +758,8 @@ namespace Relativity
             effect.View = world * RelativityGame.Camera.CameraViewMatrix;
             effect.Projection = RelativityGame.Camera.CameraProjectionMatrix;
 
-            effect.Begin();
             RelativityGame.RenderLaunchDisk(effect);
 
-            effect.End();
         }
 
         public virtual void Render()
@@ -815,10 +808,8 @@ namespace Relativity
             effect.View = world * RelativityGame.Camera.CameraViewMatrix;
             effect.Projection = RelativityGame.Camera.CameraProjectionMatrix;
 
-            effect.Begin();
             RelativityGame.RenderDisk(effect);
 
-            effect.End();
         }
 
         public void CalculateHeightAndAccel(Object objectListHead)

@@ -63,7 +63,7 @@ namespace Relativity
 
         public override bool PassButtonPress(int button, GameTime gameTime)
         {
-            if (button == GamePad.Button_Back)
+            if (button == (int)XInputHelper.ButtonID.B_Button)
             {
                 RelativityGame.TheGame.SaveOptions();  
 
@@ -73,7 +73,7 @@ namespace Relativity
 
             if (numSelections > 0)
             {
-                if (button == GamePad.Button_A)
+                if (button == (int)XInputHelper.ButtonID.A_Button)
                 {
                     if (currentSelected < 4)
                     {
@@ -90,7 +90,7 @@ namespace Relativity
 
                     }
                 }
-                if (button == GamePad.Button_Y)
+                if (button == (int)XInputHelper.ButtonID.Y_Button)
                 {
                     if (currentSelected < 4)
                     {

@@ -43,34 +43,26 @@ namespace Relativity
         public static readonly VertexElement[] VertexElements = new VertexElement[]
         {
             new VertexElement(
-                0, // stream 0
                 0, // offset 0 bytes
                 VertexElementFormat.Vector3, // 3D position
-                VertexElementMethod.Default,
                 VertexElementUsage.Position, // position semantic
                 0),   // index 0
 
             new VertexElement(
-                0,
                 sizeof(float) * 3,
                 VertexElementFormat.Vector3,
-                VertexElementMethod.Default,
                 VertexElementUsage.Normal,   // normals semantic
                 0),  // index 0
 
             new VertexElement(
-                0,
                 sizeof(float) * 6,
                 VertexElementFormat.Color,  
-                VertexElementMethod.Default,
                 VertexElementUsage.Color,    // color semantic
                 0), // index 0
 
             new VertexElement(
-                0,
                 sizeof(float) * 7,
                 VertexElementFormat.Single, 
-                VertexElementMethod.Default,
                 VertexElementUsage.TextureCoordinate, // texture coordinate semantic
                 0) // 0 = first pair in VS
         };

@@ -244,7 +244,7 @@ namespace Relativity
                     // load
                     if (!PlayerIndexExtensions.CanSaveOrLoadGame())
                     {
-                        RelativityGame.SoundManager.RequestVoice(SoundManager.eVoices.Maraud_cant_save_or_load);
+                        RelativityGame.SoundManager.RequestVoice(SoundManager.VOICE_UNAVAIL);
                     }
                     else
                     {
@@ -260,7 +260,7 @@ namespace Relativity
                     // save
                     if (!PlayerIndexExtensions.CanSaveOrLoadGame())
                     {
-                        RelativityGame.SoundManager.RequestVoice(SoundManager.eVoices.Maraud_cant_save_or_load);
+                        RelativityGame.SoundManager.RequestVoice(SoundManager.VOICE_UNAVAIL);
                     }
                     else
                     {

@@ -14,6 +14,9 @@ namespace Relativity
         public const float MAX_TIME_BETWEEN_SHIPATTACKS = 10.0f;
         public const float MIN_TIME_BETWEEN_POPATTACKS = 10.0f;
         public const float MAX_TIME_BETWEEN_POPATTACKS = 20.0f;
+        public const int GOD_NEUTRAL = -1, GOD_PLAYER = 0, GOD_SQUISHIANS = 1;
+        public const float TEMPORARY_HAPPINESS_MIN = 0.0f;
+        public const float QUICK_WIN_RADIUS = 300.0f;
 
         protected PlayerPlanet playerPlanet;
         protected ObjectLink planetStar;
@@ -74,7 +77,7 @@ namespace Relativity
         {
             speedModifier = 1.0f;
             mass = 5.0f;
-            Type = Object.OBJECT_PLANET;
+            Type = Object.ObjectType_Planet;
             maxPopulation = 10000.0f;
             name = RelativityGame.TheGame.NameGenerator.CreatePlanetName(RelativityGame.GeneralRandom);
             extraProjectileRadius = 1.0f;
@@ -110,7 +113,7 @@ namespace Relativity
                 RelativityGame.Gods[ownerGod].RemovePlanet(this);
             }
 
-            ObjectFlags |= OBJECT_FLAGS_ACTIONING;
+            ObjectFlags |= ObjFlag_Selectable;
             playerPlanet = new PlayerPlanet();
             playerPlanet.Owner = this;
             RelativityGame.Gods[GOD_PLAYER].AddPlanet(this);
@@ -143,11 +146,11 @@ namespace Relativity
 
                 if (ownerGod == 0)
                 {
-                    RelativityGame.SoundManager.RequestVoice(Sound.VOICE_LOST_PLANET);
+                    RelativityGame.SoundManager.RequestVoice(SoundManager.VOICE_DESTROYED);
                 }
                 else
                 {
-                    RelativityGame.SoundManager.RequestVoice(Sound.VOICE_DESTROY_PLANET);
+                    RelativityGame.SoundManager.RequestVoice(SoundManager.VOICE_SQUISHDESTROYED);
                 }
             }
 
@@ -167,7 +170,7 @@ namespace Relativity
                 RelativityGame.Gods[ownerGod].RemovePlanet(this);
             }
 
-            ObjectFlags &= ~OBJECT_FLAGS_ACTIONING;
+            ObjectFlags &= ~ObjFlag_Selectable;
             playerPlanet.Owner = null;
             playerPlanet = null;
             ownerGod = GOD_NEUTRAL;
@@ -180,7 +183,7 @@ namespace Relativity
                 RelativityGame.Gods[ownerGod].RemovePlanet(this);
             }
 
-            ObjectFlags |= OBJECT_FLAGS_ACTIONING;
+            ObjectFlags |= ObjFlag_Selectable;
             playerPlanet = new PlayerPlanet();
             playerPlanet.Owner = this;
             RelativityGame.Gods[GOD_SQUISHIANS].AddPlanet(this);
@@ -334,7 +337,7 @@ namespace Relativity
             Ship cursor = dockedListHead;
             while (cursor != null)
             {
-                if ((cursor.FadeOutTime <= 0.0f) && (cursor.ShipType == Ship.SHIP_TYPE_STANDARD))
+                if ((cursor.FadeOutTime <= 0.0f) && (cursor.ShipType == Ship.ShipType_PlayerShip))
                 {
                     result++;
                 }
@@ -398,7 +401,7 @@ namespace Relativity
                 if (playerPlanet.TemporaryHappiness > TEMPORARY_HAPPINESS_MIN + 80.0f)
                     playerPlanet.TemporaryHappiness -= 80;
 
-                RelativityGame.SoundManager.RequestVoice(Sound.VOICE_SHIP_ATTACKED_PLANET);
+                RelativityGame.SoundManager.RequestVoice(SoundManager.VOICE_UNDERATTACK);
             }
         }
         public void RemoveAttackShip(Ship Ship)
@@ -438,11 +441,11 @@ namespace Relativity
             {
                 if (ownerGod == GOD_PLAYER)
                 {
-                    RelativityGame.SoundManager.RequestVoice(Sound.VOICE_LOST_PLANET);
+                    RelativityGame.SoundManager.RequestVoice(SoundManager.VOICE_DESTROYED);
                 }
                 else if (ownerGod == GOD_SQUISHIANS)
                 {
-                    RelativityGame.SoundManager.RequestVoice(Sound.VOICE_DESTROY_PLANET);
+                    RelativityGame.SoundManager.RequestVoice(SoundManager.VOICE_SQUISHDESTROYED);
                 }
             }
 
@@ -473,7 +476,7 @@ namespace Relativity
 
                     RelativityGame.Gods[GOD_PLAYER].AddTempHappinessAllPlanets(200.0f, 300.0f);
                     RelativityGame.Gods[GOD_SQUISHIANS].AddTempHappinessAllPlanets(-200.0f, 300.0f);
-                    RelativityGame.SoundManager.RequestVoice(Sound.VOICE_NEW_PLANET);
+                    RelativityGame.SoundManager.RequestVoice(SoundManager.VOICE_SQUISHIANSTAKEN);
                     return;
                 }
                 else if (attackListHead.OwnerGod == GOD_SQUISHIANS)
@@ -489,7 +492,7 @@ namespace Relativity
 
                     RelativityGame.Gods[GOD_PLAYER].AddTempHappinessAllPlanets(-200.0f, 300.0f);
                     RelativityGame.Gods[GOD_SQUISHIANS].AddTempHappinessAllPlanets(200.0f, 300.0f);
-                    RelativityGame.SoundManager.RequestVoice(Sound.VOICE_PLANET_TAKEN_OVER);
+                    RelativityGame.SoundManager.RequestVoice(SoundManager.VOICE_TAKENOVER);
                     
                     return;
                 }
@@ -522,9 +525,9 @@ namespace Relativity
                     Ship defender = dockedListHead;
                     
                     while (defender != null &&
-                        (defender.ShipType == Ship.SHIP_TYPE_NEST ||
-                        defender.ShipType == Ship.SHIP_TYPE_OUTPOST ||
-                        defender.ShipType == Ship.SHIP_TYPE_WORLDHIVE))
+                        (defender.ShipType == Ship.ShipType_Wave ||
+                        defender.ShipType == Ship.ShipType_Bomb ||
+                        defender.ShipType == Ship.ShipType_Wormhole))
                     {
                         defender = defender.NextDocked;
                     }
@@ -554,9 +557,9 @@ namespace Relativity
                 Ship nondefender = dockedListHead;
 
                 while (nondefender != null &&
-                    (nondefender.ShipType == Ship.SHIP_TYPE_NEST ||
-                    nondefender.ShipType == Ship.SHIP_TYPE_OUTPOST ||
-                    nondefender.ShipType == Ship.SHIP_TYPE_WORLDHIVE))
+                    (nondefender.ShipType == Ship.ShipType_Wave ||
+                    nondefender.ShipType == Ship.ShipType_Bomb ||
+                    nondefender.ShipType == Ship.ShipType_Wormhole))
                 {
                     nondefender = nondefender.NextDocked;
                 }
@@ -595,7 +598,7 @@ namespace Relativity
                     popToTakeOut *= variance;
 
                     // Buildings
-                    if ((playerPlanet.BuildFlags[BUILD_CATEGORY_DEFENCE] & PlayerPlanet.BA_SHIELD_WALL)!=0)
+                    if ((playerPlanet.BuildFlags[2] & PlayerPlanet.BuildFlags_Built)!=0)
                     {
                         popToTakeOut *= 0.6f;
                     }
@@ -614,9 +617,9 @@ namespace Relativity
                 Ship nondefender = dockedListHead;
 
                 while (nondefender != null &&
-                    (nondefender.ShipType == Ship.SHIP_TYPE_NEST ||
-                    nondefender.ShipType == Ship.SHIP_TYPE_OUTPOST ||
-                    nondefender.ShipType == Ship.SHIP_TYPE_WORLDHIVE))
+                    (nondefender.ShipType == Ship.ShipType_Wave ||
+                    nondefender.ShipType == Ship.ShipType_Bomb ||
+                    nondefender.ShipType == Ship.ShipType_Wormhole))
                 {
                     nondefender = nondefender.NextDocked;
                 }
@@ -686,7 +689,7 @@ namespace Relativity
                 dist = distVec1.Length();
             }
 
-            if (waveHeight > 0.5f || dist > ShipEvent.QUICK_WIN_RADIUS || 
+            if (waveHeight > 0.5f || dist > QUICK_WIN_RADIUS || 
                 (RelativityGame.QUICK_WIN && ownerGod==1) ||
                 (RelativityGame.QUICK_DEATH && ownerGod==0))
             {
@@ -730,7 +733,7 @@ namespace Relativity
 						if (ownerGod ==  GOD_PLAYER && waveHeight > 5.0f)
 						{
 							// You planet was destroyed
-							RelativityGame.SoundManager.RequestVoice(Sound.VOICE_LOST_PLANET_WAVE);
+							RelativityGame.SoundManager.RequestVoice(SoundManager.VOICE_WAVE);
 						}
 					}
                 }
@@ -775,9 +778,9 @@ namespace Relativity
             Ship defender = dockedListHead;
 
             while (defender != null &&
-                (defender.ShipType == Ship.SHIP_TYPE_NEST ||
-                defender.ShipType == Ship.SHIP_TYPE_OUTPOST ||
-                defender.ShipType == Ship.SHIP_TYPE_WORLDHIVE))
+                (defender.ShipType == Ship.ShipType_Wave ||
+                defender.ShipType == Ship.ShipType_Bomb ||
+                defender.ShipType == Ship.ShipType_Wormhole))
             {
                 defender = defender.NextDocked;
             }

@@ -52,9 +52,9 @@ namespace Relativity
         {
             if(button == ButtonB)
             { 
-                if(RelativityGame.CurrentFlowController.ActionAllowed((int) FlowController.ActionType.Command, (int) FlowController.ActionCommand.Stop) == true)
+                if(RelativityGame.CurrentFlowController.ActionAllowed(FlowController.Action_CloseMenu, FlowController.Area_PlanetSelect) == true)
                 {
-	                RelativityGame.SoundManager.PlaySFX((int) SoundManager.SFXType.Beep9, 0.2f);
+	                RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_CLOSE, 0.2f);
 	                int flags = Messenger.SELECT_PLANET_OK;
 	                flags |= Messenger.SELECT_PLANET_STOP;
 	                messageTo.PlanetSelected(null, flags);
@@ -209,7 +209,7 @@ namespace Relativity
 
 			case SelectType_UnInhabited:	// this traverses all the planets, and searches for the unowned ones
 				for(Object ob=RelativityGame.Galaxies[0].HeavyObjectListHead;ob!=null;ob=ob.Next) {
-					if(ob.Type == Object.PLANET) {
+					if(ob.Type == Object.ObjectType_Planet) {
             			Planet plan = (Planet) ob;
             			if(plan.OwnerGod < 0 && plan.HabitableLevel <= RelativityGame.Gods[RelativityGame.GoodGod].TerraformLevel)	// unowned but terraformable
             				InsertSorted(plan, dists);

@@ -209,7 +209,7 @@ namespace Relativity
             launchWait = -1;
 
 
-            circleEffect = new BasicEffect(RelativityGame.Device, null);
+            circleEffect = new BasicEffect(RelativityGame.Device);
             circleEffect.TextureEnabled = true;
             circleEffect.View = Matrix.CreateLookAt(new Vector3(0f, 0f, 30f),
                     new Vector3(0f, 0f, 0f), new Vector3(0f, 1f, 0f));
@@ -609,13 +609,9 @@ namespace Relativity
             //Circle
 
             circleEffect.Texture = owner.Texture;
-            RelativityGame.Device.RenderState.DepthBufferEnable = false;
-            RelativityGame.Device.RenderState.DepthBufferWriteEnable = false;
-            circleEffect.Begin();
+            RelativityGame.Device.DepthStencilState = DepthStencilState.None;
             RelativityGame.RenderHudCircle(circleEffect);
-            circleEffect.End();
-            RelativityGame.Device.RenderState.DepthBufferEnable = true;
-            RelativityGame.Device.RenderState.DepthBufferWriteEnable = true;
+            RelativityGame.Device.DepthStencilState = DepthStencilState.Default;
 
 
 

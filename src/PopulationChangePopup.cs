@@ -38,10 +38,10 @@ namespace Relativity
 
         public override bool PassButtonPress(int button, GameTime gameTime)
         {
-            if (button == (int)RelativityButton.B && nextPopup == null)
+            if (button == (int)XInputHelper.ButtonID.B_Button && nextPopup == null)
             {
                 RelativityGame.MainScreen.CentralWheelMenu = null;
-                RelativityGame.MainScreen.Flags &= (~(int)MainScreenFlags.ColonyMenu);
+                RelativityGame.MainScreen.Flags &= (~RelativityScreen.Flag_LockLookAt);
                 return false;
             }
 

@@ -153,7 +153,7 @@ namespace Relativity
                 c = (byte)((fadeOutLevel / 1.0f) * 255.0f);
             }
 
-            batch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.SaveState); 
+            batch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied); 
 
             if(backgroundfadeLevel > 0.0f)
             {
@@ -161,7 +161,7 @@ namespace Relativity
                 // is either hidden or fully opaque behind the fading image.
                 byte level = (byte)(((float)backgroundfadeLevel) * 255.0f); 
                 Rectangle r2 = new Rectangle(0,0,1280,720); 
-                batch.Draw(RelativityGame.FrontEndBackground,r2,new Color(255,255,255,level));   
+                batch.Draw(RelativityGame.FrontEndBackground,r2,new Color((byte)255,(byte)255,(byte)255,level));   
             }
 
             if (fadeLevel > 100.0f)
@@ -172,7 +172,7 @@ namespace Relativity
             }
             
             Rectangle r = new Rectangle(0, 0, 1280, 720);
-            batch.Draw(RelativityGame.PressStart, r, new Color(255, 255, 255, c));
+            batch.Draw(RelativityGame.PressStart, r, new Color((byte)255, (byte)255, (byte)255, c));
             batch.End();
         }
     }

@@ -151,7 +151,7 @@ namespace Relativity
         {
             // The View and Projection set here are replaced on every RenderLineProjectile call;
             // the effect itself must exist before that call.
-            effect = new BasicEffect(RelativityGame.Device, null);
+            effect = new BasicEffect(RelativityGame.Device);
             effect.TextureEnabled = true;
             effect.LightingEnabled = true;
             effect.View = Matrix.CreateLookAt(new Vector3(0.0f, 0.0f, 10.0f), new Vector3(0.0f, 0.0f, 0.0f), Vector3.Up);
@@ -196,11 +196,9 @@ namespace Relativity
             effect.View = m * RelativityGame.Camera.CameraViewMatrix;
             effect.Projection = RelativityGame.Camera.CameraProjectionMatrix;
 
-            effect.Begin();
 
             RelativityGame.RenderSquare(effect);
 
-            effect.End();
 
             // put it back to how it was
             RelativityGame.TheGame.UnSetAlpha();

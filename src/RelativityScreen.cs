@@ -734,7 +734,7 @@ namespace Relativity
 				float minDist = 1e10f;
 				if ((flags & Flag_LockLookAt) == 0) {
 					for (Object obj = currentGalaxy.HeavyObjectListHead; obj != null; obj = obj.Next) {
-						if ((obj.ObjectFlags & (int)BoundObject.Flag_Rendered) != 0) {
+						if ((obj.ObjectFlags & Object.ObjFlag_Selectable) != 0) {
 							float dist = obj.FindDistance(lookFrom, lookDir);
 							if (dist < minDist) {
 								minDist = dist;
@@ -816,7 +816,7 @@ namespace Relativity
 							}
 							else
 							{
-								if ((flags & Flag_BlockSelection) == 0 && (flags & Flag_LockLookAt) == 0 && lookAtObject.Object != null && (lookAtObject.Object.ObjectFlags & (int)BoundObject.Flag_Rendered) != 0) {
+								if ((flags & Flag_BlockSelection) == 0 && (flags & Flag_LockLookAt) == 0 && lookAtObject.Object != null && (lookAtObject.Object.ObjectFlags & Object.ObjFlag_Selectable) != 0) {
 									if (lookAtObject.Object.Type == 1) {
 										if (lookAtObject.Object.OwnerGod == 0) {
 											CentralWheelPopup cwp = new CentralWheelPopup();
@@ -1034,10 +1034,10 @@ namespace Relativity
 		public override void Draw(GameTime gameTime)
 		{
 			if (backgroundfadeLevel > 0) {
-				batch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Deferred, SaveStateMode.None);
+				batch.Begin(SpriteSortMode.Deferred, BlendState.Additive);
 				byte alph = (byte)(backgroundfadeLevel * 255.0f);
 				Rectangle screenRect = new Rectangle(0, 0, 1280, 720);
-				batch.Draw(RelativityGame.FrontEndBlank, screenRect, new Color(255, 255, 255, alph));
+				batch.Draw(RelativityGame.FrontEndBlank, screenRect, new Color((byte)255, (byte)255, (byte)255, alph));
 				batch.End();
 			}
 
@@ -1058,7 +1058,7 @@ if (RelativityGame.CurrentFlowController != null
 
 			RelativityGame.BoosterParticles.Render(gameTime);
 
-			batch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Deferred, SaveStateMode.None);
+			batch.Begin(SpriteSortMode.Deferred, BlendState.Additive);
 
 			//find min and max screen bounds to check if objects are within view
 			Vector2 min = RelativityGame.MainScreen.DrawMin();

@@ -45,7 +45,7 @@ namespace Relativity
             {
                 if (moveTimer > 0)
                 {
-                    float elapsed = (float)gameTime.ElapsedRealTime.TotalSeconds;
+                    float elapsed = (float)gameTime.ElapsedGameTime.TotalSeconds;
                     moveTimer -= elapsed;
                 }
                 else

@@ -1022,7 +1022,7 @@ namespace Relativity
                 if (shipBoostLoop == null)
                 {
                     float vol = 0.2f;
-                    shipBoostLoop = RelativityGame.SoundManager.Sfxs[(int)SoundManager.SoundEvents.ShipBoostLoop].Play(vol, 0.0f, 0.0f, true);
+                    shipBoostLoop = RelativityGame.SoundManager.Sfxs[SoundManager.SFX_ENGINEFIRING].PlayInstance(vol, 0.0f, 0.0f, true);
                 }
             }
             else if(shipBoostLoop != null)
@@ -1618,7 +1618,7 @@ namespace Relativity
                 shock.OwnerGod = 0;
                 RelativityGame.Galaxies[0].AddHeavyObject(shock);
 
-                RelativityGame.SoundManager.PlaySFX((int)SoundManager.SoundEvents.BombExploded, 1.0f);
+                RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_BOMB, 1.0f);
 
                 Destroy(true);
 
@@ -1718,7 +1718,7 @@ namespace Relativity
                 {
                     if (RelativityGame.CurrentFlowController.ActionAllowed(1, 6))
                     {
-                        RelativityGame.SoundManager.PlaySFX((int)SoundManager.SoundEvents.HQButton, 0.2f);
+                        RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_OPEN, 0.2f);
                         AutoPilotMenuShip menu = new AutoPilotMenuShip(this);
                         RelativityGame.MainScreen.EmptyPopupList();
                         RelativityGame.MainScreen.AddPopup(menu);
@@ -1898,7 +1898,7 @@ namespace Relativity
                     if (projectile.Position.X > min.X && projectile.Position.X < max.X
                         && projectile.Position.Y > min.Y && projectile.Position.Y < max.Y)
                     {
-                        RelativityGame.SoundManager.PlaySFX((int)SoundManager.SoundEvents.ProjectileFired, 0.09f);
+                        RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_SHIPLASER, 0.09f);
                     }
                     shootTimer = timeBetweenShots;
                     if (onAutoPilot)
@@ -1982,7 +1982,7 @@ namespace Relativity
                             {
                                 RelativityGame.HabitableParticles.AddParticle(RandomPointOnCircle(), backwardsBoostDir);
                             }
-                            RelativityGame.SoundManager.PlaySFX((int)SoundManager.SoundEvents.Crash, 0.4f);
+                            RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_SLOWDOWN, 0.4f);
                         }
                     }
                 }

@@ -48,9 +48,9 @@ namespace Relativity
                 return infoPop.NextPopup.NextPopup.PassButtonPress(button, gameTime);
             };
 
-            if (button == GamePad.Button_Back)
+            if (button == (int)XInputHelper.ButtonID.B_Button)
             {
-                if (RelativityGame.CurrentFlowController.ActionAllowed(FlowGeneral.FLOWSPECIAL_CLOSE_MENU, FlowGeneral.FLOWMODE_SHIPS))
+                if (RelativityGame.CurrentFlowController.ActionAllowed(FlowController.Action_CloseMenu, FlowController.Area_ShipsMenu))
                 {
                     RelativityGame.SoundManager.PlaySFX(RelativityGame.SFX_MENU_CLOSE, RelativityGame.SOUND_EFFECT_VOLUME);
                     PreviousPopup.NextPopup = null;
@@ -65,18 +65,18 @@ namespace Relativity
 
             if (numSelections > 0)
             {
-                if (button == GamePad.Button_A)
+                if (button == (int)XInputHelper.ButtonID.A_Button)
                 {
-                    if (RelativityGame.CurrentFlowController.ActionAllowed(FlowGeneral.FLOWSPECIAL_LAUNCH_SHIP, FlowGeneral.FLOWMODE_SHIPS))
+                    if (RelativityGame.CurrentFlowController.ActionAllowed(FlowController.Action_LaunchShip, FlowController.Area_ShipsMenu))
                     {
                         RelativityGame.MainScreen.LaunchShip(ships[currentSelected]);
                     }
                     else
                         RelativityGame.SoundManager.RequestVoice(RelativityGame.VOICE_ACTION_NOT_ALLOWED);
                 }
-                if (button == GamePad.Button_Y)
+                if (button == (int)XInputHelper.ButtonID.Y_Button)
                 {
-                    if (RelativityGame.CurrentFlowController.ActionAllowed(FlowGeneral.FLOWSPECIAL_AUTO_LAUNCH_SHIP, FlowGeneral.FLOWMODE_SHIPS)
+                    if (RelativityGame.CurrentFlowController.ActionAllowed(FlowController.Action_AutoPilotShip, FlowController.Area_ShipsMenu)
                         && planet.PlayerPlanet.Population > RelativityGame.MIN_POP_LAUNCH)
                     {
                         AutoPilotMenuPlanet ap = new AutoPilotMenuPlanet(ships[currentSelected]);

@@ -244,7 +244,7 @@ namespace Relativity
         {
             float scaler = ((float)(RelativityGame.Options[1] - 1)) / 10.0f;
             vol *= scaler;
-            this.Sfxs[effect].Play(vol);
+            this.Sfxs[effect].Play(vol, 0.0f, 0.0f);
         }
 
         public SoundEffectInstance PlayingBackground
@@ -280,7 +280,7 @@ namespace Relativity
             else
             {
 
-                this.playingBackground = this.background[idx - 1].Play(0.5f, 0.0f, 0.0f, true);
+                this.playingBackground = this.background[idx - 1].PlayInstance(0.5f, 0.0f, 0.0f, true);
                 this.requestedBackIdx = idx;
                 this.playingBackIdx = idx;
                 this.playingVolume = vol;
@@ -327,7 +327,7 @@ namespace Relativity
             if (this.playingCommentry != null)
                 this.playingCommentry.Stop();
             float scaler = ((float)(RelativityGame.Options[2] - 1)) / 10.0f;
-            this.playingCommentry = this.introduction[idx - 1].Play(scaler);
+            this.playingCommentry = this.introduction[idx - 1].PlayInstance(scaler, 0f, 0f, false);
 
             if ((RelativityGame.MainScreen.InventedPopup != null) && ((RelativityGame.MainScreen.Flags & 2) != 0))
                 this.playingCommentry.Pause();
@@ -348,7 +348,7 @@ namespace Relativity
                 playingVoice.Stop();
             }
             float scaler = ((float)(RelativityGame.Options[2] - 1)) / 10.0f;
-            this.playingVoice = this.voices[this.voiceQueue[0]].Play(0.6f * scaler);
+            this.playingVoice = this.voices[this.voiceQueue[0]].PlayInstance(0.6f * scaler, 0f, 0f, false);
             this.voiceQueueLength--;
             this.voiceCountdown = 5.0f;
             for (int i = 0; i < this.voiceQueueLength; i++)
@@ -368,7 +368,7 @@ namespace Relativity
                 if (currFadetime < 0.0f)
                 {
                     playingBackground.Stop();
-                    playingBackground = this.background[requestedBackIdx - 1].Play(0.00001f, 0, 0, true);
+                    playingBackground = this.background[requestedBackIdx - 1].PlayInstance(0.00001f, 0, 0, true);
                     playingBackIdx = requestedBackIdx;
                     playingVolume = requestedVolume;
                     this.totalFadeTime = -1.0f;
@@ -457,7 +457,7 @@ namespace Relativity
             {
                 if (playingBattle == null)
                 {
-                    playingBattle = sfxs[SFX_BATTLE].Play(0.4f * vol, 0.0f, 0.0f, true);
+                    playingBattle = sfxs[SFX_BATTLE].PlayInstance(0.4f * vol, 0.0f, 0.0f, true);
                 }
                 else
                 {
@@ -500,5 +500,20 @@ namespace Relativity
         }
 
         #endregion
+    }
+
+    // XNA 3.1's SoundEffect.Play returned the playing instance and could loop; this does the same.
+    public static class SoundEffectExtensions
+    {
+        public static SoundEffectInstance PlayInstance(this SoundEffect e, float vol, float pitch, float pan, bool loop)
+        {
+            SoundEffectInstance instance = e.CreateInstance();
+            instance.Volume = vol;
+            instance.Pitch = pitch;
+            instance.Pan = pan;
+            instance.IsLooped = loop;
+            instance.Play();
+            return instance;
+        }
     }
 }

@@ -34,7 +34,7 @@ namespace Relativity
             stengthAtCentre = 16;
             spreadDropoffBasis = 45;
             waveLength = 8;
-            type = Object.SpaceTimeWave;
+            type = Object.ObjectType_Wave;
             waveType = WaveType_Forwards;
             spreadSpeed = 20;
 
@@ -222,7 +222,7 @@ namespace Relativity
 
         public override void InCheckRadius(Object Obj, float dist)
         {
-            if (Obj.Type == Object.Ship && dist < RelativityGame.SPACETIMEWAVE_INCHECKRADIUS_DEFAULT)
+            if (Obj.Type == Object.ObjectType_Ship && dist < RelativityGame.SPACETIMEWAVE_INCHECKRADIUS_DEFAULT)
             {
                 if (dist < RelativityGame.WAVE_DEFLECTDISTANCE)
                 {

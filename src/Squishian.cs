@@ -28,6 +28,7 @@ namespace Relativity
 
         protected const int PARAMETER_TOTALPOP = 0;
         protected const int PARAMETER_TIME = 1;
+        protected const int GOD_GYANESE = 0, GOD_SQUISHIAN = 1;
 
         // Member Variables
         protected SquishianAIInfo[] aIInfo;   

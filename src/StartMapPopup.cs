@@ -53,7 +53,7 @@ namespace Relativity
             Rectangle full = new Rectangle(0, 0, 1280, 720);
 
             spriteBatch.Draw(RelativityGame.BlackImage, full, new Color(255, 255, 255, 255));
-            spriteBatch.Draw(RelativityGame.FrontEndBlank, full, new Color(255, 255, 255, alpha));
+            spriteBatch.Draw(RelativityGame.FrontEndBlank, full, new Color((byte)255, (byte)255, (byte)255, alpha));
 
             spriteBatch.Draw(RelativityGame.GalaxiesPic, full, new Color(255, 255, 255, 255));
 

@@ -39,7 +39,7 @@ namespace Relativity
                 return base.PassButtonPress(button, gameTime);
             }
 
-            if (button ==  GamePad.Button_Back)
+            if (button ==  (int)XInputHelper.ButtonID.B_Button)
             {
                 messageTo.SureResult(false, passParam);
                 if (PreviousPopup != null)
@@ -49,7 +49,7 @@ namespace Relativity
             }
             if (numSelections > 0)
             {
-                if (button == GamePad.Button_A)
+                if (button == (int)XInputHelper.ButtonID.A_Button)
                 {
                     if (currentSelected == 0)
                     {
