@@ -89,7 +89,7 @@ GREEN, RED, BLUE, YELLOW = (40, 160, 40), (200, 40, 40), (40, 80, 200), (220, 18
 TEXTURES = {
     # RelativityGame members (RelativityGame.ContentManager, root "content")
     'UI/Background': solid(WHITE), 'UI/DotImage': solid(WHITE), 'UI/White': solid(WHITE),
-    'UI/BlackImage': solid(BLACK), 'FrontMenu/FrontEndBlank': solid(WHITE),
+    'UI/BlackImage': solid(BLACK), 'FrontMenu/FrontEndBlank': solid(DARK, 16, 9),
     'FrontMenu/FrontEndBackground': solid(DARK, 16, 9),
     'FrontMenu/PressStart': label('PRESS START', WHITE, DARK, 128, 72),
     'Campaign/GalaxiesPic': solid((8, 8, 32), 16, 9), 'Campaign/FlagImage': solid(RED, 4, 8),
