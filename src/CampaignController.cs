@@ -1,10 +1,10 @@
 /*
  * Runs the ten-level campaign. Level is set after construction, so the constructor builds
  * nothing: bChangeLevel is already raised by FlowController, and the first Update calls
- * ChangeLevel. Each level reads its settings from the first 56 lines of
- * content/Levels/level<N>.txt (28 pairs of a comment line and a value line); line 57 is the level
- * title and the rest the briefing text that StartMapPopup shows. Each Update checks the level goal
- * (hold a number of planets, or leave the Squishians none) and failure (the player holds none).
+ * ChangeLevel. Each level reads its settings from content/Levels/level<N>.txt (15 pairs of a
+ * comment line and a value line); StartMapPopup skips the first 56 lines and shows the rest, title
+ * first, as the briefing. Each Update checks the level goal (hold a number of planets, or leave the
+ * Squishians none) and failure (the player holds none).
  */
 using System;
 using Microsoft.Xna.Framework;
@@ -15,7 +15,7 @@ namespace Relativity
     public class CampaignController : FlowController
     {
         public const int NumLevels = 10;
-        public const int NumSettings = 28;
+        public const int NumSettings = 15;
 
         // Indices into settings, in the order of the level file.
         public const int Set_GalaxyNumber = 0;
@@ -37,7 +37,6 @@ namespace Relativity
         private int level = 1;
         private int[] settings;
         private string levelFile;
-        private string levelTitle;
 
         public int Level
         {
@@ -88,7 +87,7 @@ namespace Relativity
 
         public override string GetSaveInfo()
         {
-            string text = "Campaign " + levelTitle;
+            string text = "Campaign Level " + level;
             text += "   Time Played: " + RelativityGame.TimeToString(timePlayed);
             return text;
         }
@@ -224,7 +223,6 @@ namespace Relativity
                     sr.ReadLine();
                     settings[i] = Convert.ToInt32(sr.ReadLine());
                 }
-                levelTitle = sr.ReadLine();
             }
         }
 

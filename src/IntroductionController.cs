@@ -162,6 +162,14 @@ namespace Relativity
 			return 2;
 		}
 		
+		public override void RestartLevel()
+		{
+			if(stage < 10)
+				RelativityGame.TheGame.StartIntroduction();
+			else
+				RelativityGame.TheGame.StartTutorial();
+		}
+		
 		public override string GetSaveInfo()
 		{
 			if(stage < 10)

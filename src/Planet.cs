@@ -326,7 +326,8 @@ namespace Relativity
         public override void FixLinks()
         {
             planetStar.FixLink();
-            planetStar.AsStar().AddPlanet(this);
+            if (planetStar.AsStar() != null)
+                planetStar.AsStar().AddPlanet(this);
             base.FixLinks();
         }
 

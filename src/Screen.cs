@@ -47,21 +47,11 @@ namespace Relativity
         //draws a single popup using an saved spritebatch
         public void RenderOnePopup(Popup pop, GameTime time)
             {
-            // Immediate sorting draws each sprite as it is submitted, and the device states the
-            // batch changes are put back after End, so one popup can be drawn in the middle of other
-            // rendering; rendering the popup also renders every popup chained after it.
-            GraphicsDevice device = this.batch.GraphicsDevice;
-            BlendState blendState = device.BlendState;
-            DepthStencilState depthStencilState = device.DepthStencilState;
-            RasterizerState rasterizerState = device.RasterizerState;
-            SamplerState samplerState = device.SamplerStates[0];
+            // Immediate sorting draws each sprite as it is submitted, so one popup can be drawn in
+            // the middle of other rendering; rendering the popup also renders every popup chained after it.
             this.batch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
             pop.Render(batch, time);
             this.batch.End();
-            device.BlendState = blendState;
-            device.DepthStencilState = depthStencilState;
-            device.RasterizerState = rasterizerState;
-            device.SamplerStates[0] = samplerState;
             }
 
 

@@ -265,8 +265,9 @@ namespace Relativity
             {
                 if (idx == this.playingBackIdx)
                 {
-                    if (this.playingVolume != vol)
-                        this.changeVolume = vol;
+                    // calls off a switch still fading out, at full volume again
+                    this.requestedBackIdx = idx;
+                    this.changeVolume = vol;
                     this.totalFadeTime = -1.0f;
                 }
                 else
@@ -483,7 +484,7 @@ namespace Relativity
         /// <param name="idx"></param>
         public void RequestVoice(int idx)
         {
-            bool bRequestUnderAttack = RelativityGame.CurrentFlowController.ActionAllowed(5, 1);
+            bool bRequestUnderAttack = RelativityGame.CurrentFlowController != null && RelativityGame.CurrentFlowController.ActionAllowed(5, 1);
             // If we're allowed to ask for it.
             if (bRequestUnderAttack || (idx == VOICE_UNAVAIL))
             {

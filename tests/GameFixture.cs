@@ -20,6 +20,8 @@ namespace Relativity.Tests
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("relativity").FullName);
             Game = new RelativityGame();
             RelativityGame.TheGame = Game;
+            // one Update of 1/60 s per frame: a slow Draw must not make a held key count for several steps
+            Game.MaxElapsedTime = Game.TargetElapsedTime;
             Game.RunOneFrame();
         }
 
