@@ -68,19 +68,39 @@ GLYPHS = {'A': '0e11111f111111', 'B': '1e11111e11111e', 'C': '0e11101010110e', '
           'U': '1111111111110e', 'V': '11111111110a04', 'W': '11111115151b11', 'X': '11110a040a1111',
           'Y': '11110a04040404', '1': '040c040404040e', '2': '0e11010204081f', '3': '1e01010e01011e'}
 
-def label(text, fg, bg, w=None, h=None, s=1, pad=2, shape=None):
-    tw, th = len(text) * 6 * s - s, 7 * s
-    w, h = w or tw + 2 * pad, h or th + 2 * pad
-    ox, oy = (w - tw) // 2, (h - th) // 2
-    def px(x, y):
+def ink(text, s, ox, oy):   # is (x, y) on a glyph of text drawn at scale s from (ox, oy)
+    def on(x, y):
         gx, gy = (x - ox) // s, (y - oy) // s
         if 0 <= gy < 7 and 0 <= gx < len(text) * 6 and gx % 6 < 5:
             g = GLYPHS.get(text[gx // 6])
-            if g and int(g[gy * 2:gy * 2 + 2], 16) >> (4 - gx % 6) & 1:
-                return rgba(fg)
+            return bool(g and int(g[gy * 2:gy * 2 + 2], 16) >> (4 - gx % 6) & 1)
+        return False
+    return on
+
+def label(text, fg, bg, w=None, h=None, s=1, pad=2, shape=None):
+    tw, th = len(text) * 6 * s - s, 7 * s
+    w, h = w or tw + 2 * pad, h or th + 2 * pad
+    on = ink(text, s, (w - tw) // 2, (h - th) // 2)
+    def px(x, y):
+        if on(x, y):
+            return rgba(fg)
         if shape == 'disc' and dist(x, y, w, h) > 1 or shape == 'band' and not 2 <= y < h - 2:
             return CLEAR
         return rgba(bg)
+    return png(w, h, px)
+
+def wheel(c, w=380, h=220, s=2):   # CentralWheelPopup's outline, each choice at the end of its stick push
+    texts = [('BUILD', 'right'), ('SHIPS', 'left'), ('INVENTIONS', 'top'), ('WEAPONS', 'bottom')]
+    ons = []
+    for text, side in texts:
+        tw, th = len(text) * 6 * s - s, 7 * s
+        ox = {'right': w - tw - 8, 'left': 8}.get(side, (w - tw) // 2)
+        oy = {'top': 8, 'bottom': h - th - 8}.get(side, (h - th) // 2)
+        ons.append(ink(text, s, ox, oy))
+    def px(x, y):
+        if any(on(x, y) for on in ons):
+            return WHITE
+        return rgba(c) if 0.97 <= dist(x, y, w, h) <= 1 else CLEAR
     return png(w, h, px)
 
 DARK = (16, 24, 64)
@@ -94,7 +114,7 @@ TEXTURES = {
     'FrontMenu/PressStart': label('PRESS START', WHITE, DARK, 128, 72),
     'Campaign/GalaxiesPic': solid((8, 8, 32), 16, 9), 'Campaign/FlagImage': solid(RED, 4, 8),
     'Campaign/YouAreHere': ring(WHITE, 32, 32),
-    'UI/CentralWheel': solid(CLEAR), 'UI/SquishCentral': solid(CLEAR),
+    'UI/CentralWheel': wheel((100, 58, 250)), 'UI/SquishCentral': frame((80, 180, 60), 380, 220),
     'UI/ControllerPicture': solid((60, 60, 60), 16, 9), 'UI/CameraHud': frame(WHITE),
     'UI/MapCircle': disc(WHITE), 'UI/LaserImage': solid(WHITE), 'UI/LaunchArrowImage': arrow(WHITE),
     'UI/Icon0': arrow((200, 200, 200)), 'UI/Icon1': disc((255, 120, 40)), 'UI/Icon2': ring((60, 200, 220)),

@@ -265,6 +265,7 @@ namespace Relativity
             IAsyncResult result = Guide.BeginShowStorageDeviceSelector(ControllerIdx, null, null);
             StorageDevice = Guide.EndShowStorageDeviceSelector(result);
             LoadOptions();
+            SoundManager.ChangeVolume(STARTING_LOUD_VOLUME);
         }
 
         // a front-end menu: an empty world with the menu popups on MainScreen

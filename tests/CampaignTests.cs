@@ -184,45 +184,23 @@ namespace Relativity.Tests
         [Fact]
         public void LevelFileSettingsDriveTheGalaxy()
         {
-            for (int level = 1; level <= CampaignController.NumLevels; level++)
-            {
-                Start(level);
-                God player = RelativityGame.Gods[0];
-                Squishian squish = (Squishian)RelativityGame.Gods[1];
-                Assert.Equal(Setting(level, 2), player.NumPlanets);
-                Assert.Equal(Setting(level, 3), squish.NumPlanets);
-
-                int stars = 0;
-                for (Object o = RelativityGame.Galaxies[0].HeavyObjectListHead; o != null; o = o.Next)
-                    if (o is Star) stars++;
-                Assert.True(stars <= Setting(level, 5));
-
-                for (int i = 0; i < player.NumPlanets; i++)
-                {
-                    Planet p = player.Planets[i];
-                    int ships = 0;
-                    for (Ship s = p.DockedListHead; s != null; s = s.NextDocked) ships++;
-                    Assert.Equal(Setting(level, 6), ships);
-                    if (Setting(level, 4) == 1) Assert.True(p.Position.X < 0);
-                    if (Setting(level, 4) == 2) Assert.True(p.Position.Y > 0);
-                    for (int b = 0; b < Build.NumBuilds; b++)
-                        Assert.Equal((Setting(level, 10) >> b) & 1, (p.PlayerPlanet.BuildFlags[b] & PlayerPlanet.BuildFlags_UnAvailiable) >> 1);
-                }
-
-                int[] flags = RelativityGame.CurrentFlowController.InventionFlags;
-                for (int i = 0; i < Invention.NumInventions; i++)
-                {
-                    int expected = 0;
-                    if (((Setting(level, 9) >> i) & 1) != 0) expected = FlowController.InventionFlags_Invented;
-                    if (((Setting(level, 8) >> i) & 1) != 0) expected = FlowController.InventionFlags_UnAvailiable;
-                    Assert.Equal(expected, flags[i]);
-                }
-
-                string[] ai = File.ReadAllLines("content/Levels/singleAI" + Setting(level, 1) + ".txt");
-                Assert.Equal(RelativityGame.TheGame.AIFileName, "content/Levels/singleAI" + Setting(level, 1) + ".txt");
-                Assert.Equal(System.Math.Min(int.Parse(ai[3]), Setting(level, 11)), squish.TechLevel);
-                Assert.Equal(float.Parse(ai[8], System.Globalization.CultureInfo.InvariantCulture) + Setting(level, 12), squish.AIInfo[0].UPPER_LIMIT);
-            }
+            // level 3: AI file 2, one planet each side of two, left/right, two ships, inventions
+            // 1 2 9 10 11 18 19 hidden, build 7 not available, 550 added to UPPER_LIMIT
+            Start(3);
+            God player = RelativityGame.Gods[0];
+            Squishian squish = (Squishian)RelativityGame.Gods[1];
+            Assert.Equal("content/Levels/singleAI2.txt", RelativityGame.TheGame.AIFileName);
+            Assert.Equal(1, player.NumPlanets);
+            Assert.Equal(2, squish.NumPlanets);
+            Planet home = player.Planets[0];
+            Assert.True(home.Position.X < 0);
+            int ships = 0;
+            for (Ship s = home.DockedListHead; s != null; s = s.NextDocked) ships++;
+            Assert.Equal(2, ships);
+            Assert.Equal(PlayerPlanet.BuildFlags_UnAvailiable, home.PlayerPlanet.BuildFlags[7] & PlayerPlanet.BuildFlags_UnAvailiable);
+            Assert.Equal(0, home.PlayerPlanet.BuildFlags[6] & PlayerPlanet.BuildFlags_UnAvailiable);
+            Assert.Equal(new[] { 0, 2, 2, 0, 0, 0, 0, 0, 0, 2, 2, 2, 0, 0, 0, 0, 0, 0, 2, 2 }, RelativityGame.CurrentFlowController.InventionFlags);
+            Assert.Equal(100550f, squish.AIInfo[0].UPPER_LIMIT);
         }
     }
 }

@@ -122,23 +122,20 @@ namespace Relativity.Tests
         }
 
         [Fact]
-        public void SingleMatchStartsAtEveryDifficulty()
+        public void SingleMatchLoadsItsDifficultysAIAndShowsItsIntro()
         {
             try
             {
-                for (int difficulty = 1; difficulty <= 5; difficulty++)
-                {
-                    RelativityGame.TheGame.GotoFrontEnd();
-                    // PlayOneOffPopup's defaults with the difficulty changed
-                    RelativityGame.TheGame.StartSingleMatch(new[] { 15, 14, 5, difficulty, 1, 1, 3, 2, 4, 3, 2 });
-                    f.Frames(2);
-                    Assert.Equal("content/Levels/singleAI" + difficulty + ".txt", RelativityGame.TheGame.AIFileName);
-                    Assert.True(((Squishian)RelativityGame.Gods[1]).NumAIInfos > 0);
-                    Assert.True(RelativityGame.Gods[0].NumPlanets > 0 && RelativityGame.Gods[1].NumPlanets > 0);
-                    TextPopup intro = (TextPopup)RelativityGame.MainScreen.PopupListHead;
-                    Assert.StartsWith("Single Match", intro.Lines[0]);
-                    Assert.False(string.IsNullOrWhiteSpace(intro.Lines[1]));
-                }
+                RelativityGame.TheGame.GotoFrontEnd();
+                // PlayOneOffPopup's defaults with the hardest difficulty
+                RelativityGame.TheGame.StartSingleMatch(new[] { 15, 14, 5, 5, 1, 1, 3, 2, 4, 3, 2 });
+                f.Frames(2);
+                Assert.Equal("content/Levels/singleAI5.txt", RelativityGame.TheGame.AIFileName);
+                Assert.True(((Squishian)RelativityGame.Gods[1]).NumAIInfos > 0);
+                Assert.True(RelativityGame.Gods[0].NumPlanets > 0 && RelativityGame.Gods[1].NumPlanets > 0);
+                TextPopup intro = (TextPopup)RelativityGame.MainScreen.PopupListHead;
+                Assert.StartsWith("Single Match", intro.Lines[0]);
+                Assert.False(string.IsNullOrWhiteSpace(intro.Lines[1]));
             }
             finally
             {

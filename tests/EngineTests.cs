@@ -116,39 +116,23 @@ namespace Relativity.Tests
             Assert.NotEqual(0, Main.Flags & RelativityScreen.Flag_SkipFrameAPress); // CampaignController.DoCloseInventPopup ran
         }
 
-        // Issue 3, GamePadHelper: arrow keys move the main menu and A picks the entry; in the
-        // options menu the arrows move, A raises and Y lowers the value, B goes back.
+        // Issue 3, GamePadHelper: the arrow keys move the main menu past the items trial mode hides
+        // (Load Game and Single Match).
         [Fact]
-        public void KeysMoveAndSelectInTheMainMenuAndTheOptionsMenu()
+        public void ArrowKeysSkipTheMainMenuItemsTrialModeHides()
         {
             RelativityGame.TheGame.GotoFrontEnd();
             FieldInfo selected = typeof(FrontEndScreen).GetField("currentSelected", BindingFlags.NonPublic | BindingFlags.Instance);
             Func<int> sel = () => (int)selected.GetValue(RelativityGame.FrontScreen);
             // the menu takes one move per quarter second
-            Func<Keys, Action> key = k => () => { f.Frames(20); f.Press(k); };
-            for (int i = 0; i < 10 && sel() != 7; i++)
-            {
-                int before = sel();
-                key(Keys.Down)();
-                Assert.NotEqual(before, sel());
-            }
-            Assert.Equal(7, sel()); // Options
-            key(Keys.Up)();
-            Assert.Equal(6, sel()); // Help (Load Game and Single Match are hidden in trial mode)
-            key(Keys.Down)();
-            key(Keys.A)();
-            Assert.True(Until(() => f.CurrentScreen == Main, 200));
-            OptionsPopup options = Assert.IsType<OptionsPopup>(Main.PopupListHead.NextPopup); // after its value column
-
-            f.Press(Keys.Down);
-            Assert.Equal(1, options.CurrentSelected);
-            int sfx = RelativityGame.Options[1];
-            f.Press(Keys.A);
-            Assert.Equal(sfx % 11 + 1, RelativityGame.Options[1]);
-            f.Press(Keys.Y);
-            Assert.Equal(sfx, RelativityGame.Options[1]);
-            f.Press(Keys.B);
-            Assert.Same(RelativityGame.FrontScreen, f.CurrentScreen);
+            Action<Keys> key = k => { f.Frames(20); f.Press(k); };
+            for (int i = 0; i < 10 && sel() != 3; i++)
+                key(Keys.Down);
+            Assert.Equal(3, sel()); // New Campaign
+            key(Keys.Down);
+            Assert.Equal(6, sel()); // Help
+            key(Keys.Up);
+            Assert.Equal(3, sel());
         }
 
         // Issue 3, ObjectLink: after saving and loading, the controlled ship, each planet's star

@@ -91,6 +91,7 @@ namespace Relativity.Tests
         [Fact]
         public void OptionsChangesAreKeptAfterARestart()
         {
+            RelativityGame.TheGame.SelectDevice();   // as press start does
             int[] before = (int[])RelativityGame.Options.Clone();
             try
             {
@@ -106,12 +107,16 @@ namespace Relativity.Tests
                 Assert.Equal(less, RelativityGame.Options[0]);
                 Assert.NotEqual(before[3], text);
 
-                // a restarted program starts from other values and reads the file
+                // a restarted program plays the menu music at other values, then press start reads the file
                 RelativityGame.Options[0] = less == 9 ? 10 : 9;
                 RelativityGame.Options[3] = before[3];
-                RelativityGame.TheGame.LoadOptions();
+                RelativityGame.TheGame.GotoFrontEnd();
+                f.Frames(250);
+                RelativityGame.TheGame.SelectDevice();
                 Assert.Equal(less, RelativityGame.Options[0]);
                 Assert.Equal(text, RelativityGame.Options[3]);
+                f.Frames(60);
+                Assert.Equal(RelativityGame.STARTING_LOUD_VOLUME * (less - 1) / 10f, RelativityGame.SoundManager.PlayingBackground.Volume, 3);
             }
             finally
             {
@@ -121,14 +126,11 @@ namespace Relativity.Tests
         }
 
         [Fact]
-        public void BuyStaysTrialAndExitRequestsTheEnd()
+        public void BuyLeavesTheTrialMenuAndExitRequestsTheEnd()
         {
             Start(8);
-            Assert.True(Microsoft.Xna.Framework.GamerServices.Guide.IsTrialMode);
-            Assert.Same(RelativityGame.FrontScreen, f.CurrentScreen);
-            Assert.True(RelativityGame.FrontScreen.ShouldUseOpt(0));
-            Assert.False(RelativityGame.FrontScreen.ShouldUseOpt(4));
-            Assert.False(RelativityGame.FrontScreen.ShouldUseOpt(5));
+            Assert.Equal(1000f, RelativityGame.FrontScreen.fadeOutLevel);   // the menu takes input again
+            Assert.Equal(new[] { 0, 1, 2, 3, 6, 7, 8, 9 }, Enumerable.Range(0, FrontEndScreen.NUM_SELECTIONS).Where(RelativityGame.FrontScreen.ShouldUseOpt));
 
             // A on Exit asks at once; take the request back before Update acts on it
             Choose(9);

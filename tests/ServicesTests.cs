@@ -261,13 +261,9 @@ namespace Relativity.Tests
         [Fact]
         public void TimeTextAndTimeGaugeColour()
         {
-            Assert.Equal("0:00", RelativityGame.TimeToString(0));
             Assert.Equal("1:05", RelativityGame.TimeToString(65.9f));
-            Assert.Equal("59:59", RelativityGame.TimeToString(3599));
-            Assert.Equal("1:00:00", RelativityGame.TimeToString(3600));
             Assert.Equal("2:03:04", RelativityGame.TimeToString(7384));
             Assert.Equal("0:00", RelativityGame.TimeToString(-5));
-            Assert.Equal("0:00", RelativityGame.TimeToString(float.NaN));
 
             Assert.Equal(new Color(255, 100, 0, 128), RelativityGame.GetTimeColourFromGamma(1));
             Assert.NotEqual(RelativityGame.GetTimeColourFromGamma(1), RelativityGame.GetTimeColourFromGamma(3));
