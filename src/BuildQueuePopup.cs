@@ -189,11 +189,11 @@ namespace Relativity
             for (i = 0; i < timeList.NumLines - 1; i++)
             {
                 string str = "";
-                if (i < planet.NumBuildQueue)
+                if (i < numSelections)
                 {
-                    float bvalue = RelativityGame.Builds[planet.BuildQueue[i]].TimeToBuild;
-                    float wvalue = planet.BuildWorkDone[planet.BuildQueue[i]];
-                    if (i > 0 && RelativityGame.Builds[planet.BuildQueue[i]].IsRepeatable)
+                    float bvalue = RelativityGame.Builds[buildIds[i]].TimeToBuild;
+                    float wvalue = planet.BuildWorkDone[buildIds[i]];
+                    if (i > 0 && RelativityGame.Builds[buildIds[i]].IsRepeatable)
                     {
                         // repeatable buildings: the 0 entry does work on all others, all other entries don't get work done!
                         wvalue = 0.0f;

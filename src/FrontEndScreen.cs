@@ -304,7 +304,7 @@ namespace Relativity
             }
             if (this.fadeOutLevel < 10f)
             {
-                alpha = (byte)(this.fadeOutLevel / 1f * 255f);
+                alpha = (byte)(MathHelper.Max(this.fadeOutLevel, 0f) / 1f * 255f);
             }
             this.batch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
             if (this.backgroundfadeLevel > 0f)

@@ -250,19 +250,15 @@ namespace Relativity
 			for(int i = 0; i < timeList.NumLines - 1; i++)
 			{
 				string str = "";
-				// Row i+1 takes queue slot i; rows past the queue length are left as empty
+				// Row i+1 takes listed entry i; rows past the list are left as empty
 				// strings.
-				if (i < RelativityGame.CurrentFlowController.NumInventionQueue) 
+				if (i < numSelections) 
 				{
 					float totalInvention = RelativityGame.
-						Inventions[RelativityGame.
-						           CurrentFlowController.
-						           InventionQueue[i]].TimeToInvent;
+						Inventions[inventionIds[i]].TimeToInvent;
 					float soFar = 
 						RelativityGame.CurrentFlowController.
-						InventionWorkDone[RelativityGame.
-						          CurrentFlowController.
-						          InventionQueue[i]];
+						InventionWorkDone[inventionIds[i]];
 					// Uses the largest population among Gods[0]'s player planets, not the sum.
 					float population = 0;
 					for(int j = 0; j < RelativityGame.Gods[0].NumPlanets;

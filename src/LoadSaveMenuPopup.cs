@@ -76,7 +76,7 @@ namespace Relativity
             try
             {
                 // Open a storage container.
-                StorageContainer container = device.OpenContainer("SaveGames");
+                using StorageContainer container = device.OpenContainer("SaveGames");
 
                 for (int i = 0; i < numSelections; i++)
                 {
@@ -99,8 +99,6 @@ namespace Relativity
                         
                     }
                 }
-
-                container.Dispose();
             }
             catch
             {

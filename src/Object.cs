@@ -1056,7 +1056,7 @@ namespace Relativity
                 Vector2 newVelocity = velocity + (time*12.0f) * (gravityModifier * gravityAccel + externalAccel) / (gamma * gamma);
 
                 float d = newVelocity.Length() / 40.0f;
-                if (d > 1.0f)
+                if (d >= 1.0f)
                 {
                     if (newVelocity.Length() < velocity.Length())
                     {   //slowing down but still going too fast

@@ -134,7 +134,7 @@ namespace Relativity
                 RemoveDockedShip(dockedListHead);
             }
 
-            if (attackListHead != null)
+            while (attackListHead != null)
             {
                 attackListHead.Destroy(false);
                 RemoveAttackShip(attackListHead);

@@ -218,6 +218,8 @@ namespace Relativity
 			break;
 			}
 
+            if (currentSelected >= numSelections && numSelections > 0)
+                currentSelected = numSelections - 1;
 
             if (planets[currentSelected] != currentPlanet)
             {

@@ -150,7 +150,7 @@ namespace Relativity
             // counts down toward the front end.
             if (fadeOutLevel < 10.0f)
             {
-                c = (byte)((fadeOutLevel / 1.0f) * 255.0f);
+                c = (byte)((MathHelper.Max(fadeOutLevel, 0.0f) / 1.0f) * 255.0f);
             }
 
             batch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied); 

@@ -346,6 +346,8 @@ namespace Relativity
             RelativityGame.Write(sw, autoPilotAccelDist);
             RelativityGame.Write(sw, wormholeStart.Index);
             RelativityGame.Write(sw, targetPos);
+            RelativityGame.Write(sw, timeBetweenShots);
+            RelativityGame.Write(sw, voyages);
         }
 
         public override void LoadObjectData(StreamReader sr)
@@ -430,6 +432,10 @@ namespace Relativity
             wormholeStart.Index = Convert.ToInt32(line);
 
             targetPos = RelativityGame.ReadVector2(sr);
+            line = sr.ReadLine();
+            timeBetweenShots = (float)Convert.ToDouble(line, CultureInfo.InvariantCulture);
+            line = sr.ReadLine();
+            voyages = Convert.ToInt32(line);
 
             if( onAutoPilot && targetPlanet.Index == 0)
             {

@@ -205,7 +205,8 @@ namespace Relativity
                 }
             }
 
-
+            if (currentSelected >= numSelections && numSelections > 0)
+                currentSelected = numSelections - 1;
         }
         public override void Render(SpriteBatch spriteBatch, GameTime gameTime)
         {

@@ -281,7 +281,7 @@ namespace Relativity
             else
             {
 
-                this.playingBackground = this.background[idx - 1].PlayInstance(0.5f, 0.0f, 0.0f, true);
+                this.playingBackground = this.background[idx - 1].PlayInstance(vol, 0.0f, 0.0f, true);
                 this.requestedBackIdx = idx;
                 this.playingBackIdx = idx;
                 this.playingVolume = vol;
@@ -453,6 +453,7 @@ namespace Relativity
             // If the main screen is not updating it, it gets no volume
             if ((RelativityGame.MainScreen.Flags & 2) != 0)
                 vol = 0.0f;
+            vol *= ((float)(RelativityGame.Options[1] - 1)) / 10.0f;
             
             if (vol > 0.01f) 
             {

@@ -684,6 +684,7 @@ namespace Relativity
                 pos = new Vector2(xMove, yMove);
                 float dist = 20.0f + (float)(RelativityGame.GeneralRandom.NextDouble() * 20.0);
                 pos *= dist;
+                pos += fleetDestination.Position;
 
                 Wormhole end2 = new Wormhole();
                 end2.OwnerGod = GOD_GYANESE;

@@ -220,7 +220,7 @@ namespace Relativity
                               // The icon starts at the current end of the text. It uses an X inset
                               // of 13 rather than Render's 20, and yPos is the top of the current
                               // slot.
-                              float startX = rectangle.X + 13 + font.MeasureString(lines[found]).Length();
+                              float startX = rectangle.X + 13 + font.MeasureString(lines[found]).X;
                               Button b = new Button(this);
                               b.Type = 6;
                               if(word=="(A)")

@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -201,6 +203,26 @@ namespace Relativity.Tests
             Assert.Equal(0, home.PlayerPlanet.BuildFlags[6] & PlayerPlanet.BuildFlags_UnAvailiable);
             Assert.Equal(new[] { 0, 2, 2, 0, 0, 0, 0, 0, 0, 2, 2, 2, 0, 0, 0, 0, 0, 0, 2, 2 }, RelativityGame.CurrentFlowController.InventionFlags);
             Assert.Equal(100550f, squish.AIInfo[0].UPPER_LIMIT);
+
+            // at tech level 2 a full planet in an attack wave may open a wormhole, whose far end
+            // lies by the planet it targets
+            squish.TechLevel = 2;
+            squish.InAttackWave = true;
+            foreach (SquishianAIInfo ai in squish.AIInfo)
+            {
+                ai.PERC_WORMHOLE = 1;
+                ai.PERC_WAVE = 0;
+                ai.MAX_DEFENCE_WORMHOLES = 10;
+            }
+            Planet from = squish.Planets[0];
+            from.PlayerPlanet.LaunchWait = 0;
+            from.PlayerPlanet.Population = from.MaxPopulation;
+            squish.UpdatePlanet(from, new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(0.01)));
+            Wormhole end = null;
+            for (Object ob = RelativityGame.Galaxies[0].HeavyObjectListHead; ob != null; ob = ob.Next)
+                if (ob is Wormhole w && w.IsEnd)
+                    end = w;
+            Assert.True(Vector2.Distance(end.Position, home.Position) < 50);
         }
     }
 }

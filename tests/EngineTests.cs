@@ -298,16 +298,33 @@ namespace Relativity.Tests
             Assert.Null(Main.PopupListHead);
             Assert.Equal(0, Main.Flags & (RelativityScreen.Flag_LockLookAt | RelativityScreen.Flag_BlockSelection));
 
+            // a second planet of ours, highlighted last in the list, is lost: A takes the one left
+            Planet home = RelativityGame.Gods[0].Planets[0];
+            for (Object ob = Main.CurrentGalaxy.HeavyObjectListHead; ob != null; ob = ob.Next)
+                if (ob is Planet p && p.OwnerGod < 0) { p.SetPlayerPlanet(); break; }
             f.Press(Keys.X);
+            f.Press(Keys.Down);
+            PlanetSelectionPopup navigator = Assert.IsType<PlanetSelectionPopup>(Main.PopupListHead);
+            Assert.Equal(1, navigator.CurrentSelected);
+            RelativityGame.Gods[0].Planets[1].SetUninhabitedPlanet();
+            f.Frames(1);
             f.Press(Keys.A);
             Assert.Null(Main.PopupListHead);
             Popup wheel = Assert.IsType<CentralWheelPopup>(Main.CentralWheelMenu);
-            Assert.Same(RelativityGame.Gods[0].Planets[0], Main.LookAtObject.Object);
+            Assert.Same(home, Main.LookAtObject.Object);
 
             f.Press(Keys.Left);
             ShipSelectionPopup ships = Assert.IsType<ShipSelectionPopup>(wheel.NextPopup);
             f.Press(Keys.Down);
             Assert.Equal(1, ships.CurrentSelected);
+            // the last ship sent off to defend leaves the list, and the highlight stays on it
+            f.Press(Keys.Y);
+            f.Press(Keys.Down);
+            f.Frames(13);
+            f.Press(Keys.Down);
+            f.Press(Keys.A);
+            Assert.True(Until(() => ships.NumSelections == 1, 60));
+            Assert.Equal(0, ships.CurrentSelected);
             f.Press(Keys.B);
             Assert.Null(wheel.NextPopup);
             Assert.Same(wheel, Main.CentralWheelMenu);

@@ -1,8 +1,11 @@
 // The game's flow as a player drives it: front-end items, the pause menu, paid-mode Load Game and
 // Single Match, and a save made from the pause menu loaded back.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -95,6 +98,19 @@ namespace Relativity.Tests
             int[] before = (int[])RelativityGame.Options.Clone();
             try
             {
+                // the first track plays at the volume asked for; asking again for the playing track
+                // calls off a switch still fading out
+                SoundManager fresh = new SoundManager();
+                fresh.LoadContent();
+                fresh.PlayBackground(1, 1.0f, 0.6f);
+                SoundEffectInstance first = fresh.PlayingBackground;
+                Assert.Equal(0.6f * (RelativityGame.Options[0] - 1) / 10f, first.Volume, 3);
+                fresh.PlayBackground(2, 1.0f, 0.6f);
+                fresh.PlayBackground(1, 1.0f, 0.6f);
+                fresh.CheckBackgroundFade(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(2)));
+                Assert.Same(first, fresh.PlayingBackground);
+                first.Stop();
+
                 Start(7);
                 int music = RelativityGame.Options[0];
                 f.Press(Keys.Y);                 // music one less

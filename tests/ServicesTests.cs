@@ -113,6 +113,12 @@ namespace Relativity.Tests
             f.Press(Keys.L);
             f.Frames(20);
             Assert.True(junk.FadeOutTime > 0);
+
+            // exactly the top speed, with nothing pulling, keeps gamma finite
+            s.Position = new Vector2(-3000, -3000);
+            s.Velocity = new Vector2(40, 0);
+            f.Frames(2);
+            Assert.True(float.IsFinite(s.Gamma));
         }
 
         // ENGINE §2.5 Collision, ship cases: a ship settles a free planet it can live on, joins the
@@ -132,6 +138,27 @@ namespace Relativity.Tests
             Ship attacker = LaunchShip();
             Touch(attacker, enemy);
             Assert.Same(attacker, enemy.AttackListHead);
+            // the battle is heard only at a sound effect volume above zero
+            int sfx = RelativityGame.Options[1];
+            FieldInfo battle = typeof(SoundManager).GetField("playingBattle", BindingFlags.NonPublic | BindingFlags.Instance);
+            try
+            {
+                RelativityGame.Camera.CameraLookAt = new Vector3(enemy.Position.X, 0, enemy.Position.Y + 15);
+                RelativityGame.Options[1] = 1;
+                f.Frames(2);
+                Assert.Null(battle.GetValue(RelativityGame.SoundManager));
+            }
+            finally
+            {
+                RelativityGame.Options[1] = sfx;
+            }
+            // every attacker goes down with the planet
+            Ship second = LaunchShip();
+            Touch(second, enemy);
+            Assert.Same(second, attacker.NextDocked);
+            enemy.Destroy(false);
+            Assert.Null(enemy.AttackListHead);
+            Assert.True(attacker.FadeOutTime > 0 && second.FadeOutTime > 0);
 
             BlackHole hole = new BlackHole();
             hole.Position = new Vector2(-400, -150);
