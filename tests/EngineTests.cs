@@ -317,7 +317,7 @@ namespace Relativity.Tests
             ShipSelectionPopup ships = Assert.IsType<ShipSelectionPopup>(wheel.NextPopup);
             f.Press(Keys.Down);
             Assert.Equal(1, ships.CurrentSelected);
-            // the last ship sent off to defend leaves the list, and the highlight stays on it
+            // the last ship sent off to defend leaves the list, and the highlight moves to the ship left
             f.Press(Keys.Y);
             f.Press(Keys.Down);
             f.Frames(13);
