@@ -116,14 +116,14 @@ namespace Relativity
 
         public int CountResearch()
         {
-            // Which building does research is not fixed by the code; build 3 is a guess.
+            // Build 3 is the Research Lab.
             return CountBuilt(3);
         }
 
 
         public int CountSpeedster()
         {
-            // Which building speeds up ships is not fixed by the code; build 4 is a guess.
+            // Build 4 is the Engine Works.
             return CountBuilt(4);
         }
 

@@ -33,7 +33,7 @@ namespace Relativity
 
         public override bool PassButtonPress(int button, GameTime gameTime)
         {
-            if (button == (int)GamePadKeys.X || button == (int)GamePadKeys.B)
+            if (button == (int)XInputHelper.ButtonID.Start_Button || button == (int)XInputHelper.ButtonID.B_Button)
             {
                 if (PreviousPopup != null)
                 {
@@ -41,7 +41,7 @@ namespace Relativity
                 }
                 PreviousPopup = null;
 
-                if (button == (int)GamePadKeys.X)
+                if (button == (int)XInputHelper.ButtonID.Start_Button)
                 {
                     // Unpause the game
                     RelativityGame.MainScreen.PausePopup = null;
@@ -68,8 +68,8 @@ namespace Relativity
                 }
                 else
                 {
-                    float tval = Math.Abs(Y);
-                    if (tval > 0.5f)
+                    float absY = Math.Abs(Y);
+                    if (absY > 0.5f)
                     {
                         if (Y > 0)
                         {
@@ -109,14 +109,14 @@ namespace Relativity
 
         public override void SetCentreAndMargin(int xmargin, int ymargin)
         {
-            int totalx = 1280 - 2 * xmargin;
-            int elistx = (int)(0.3f * totalx);
+            int totalWidth = 1280 - 2 * xmargin;
+            int listWidth = (int)(0.3f * totalWidth);
 
-            rectangle = new Rectangle(xmargin, ymargin, elistx, 720 - 2 * ymargin);
+            rectangle = new Rectangle(xmargin, ymargin, listWidth, 720 - 2 * ymargin);
 
-            infoPop.SetX(xmargin + elistx);
+            infoPop.SetX(xmargin + listWidth);
             infoPop.SetY(ymargin);
-            infoPop.SetWidth(totalx - elistx);
+            infoPop.SetWidth(totalWidth - listWidth);
             infoPop.SetHeight(720 - 2 * ymargin);
         }
 
@@ -137,9 +137,9 @@ namespace Relativity
                 return;
             }
 
-            for (int i1 = 0; i1 < infoPop.NumLines; ++i1)
+            for (int i = 0; i < infoPop.NumLines; ++i)
             {
-                infoPop.Lines[i1] = null;
+                infoPop.Lines[i] = null;
             }
             infoPop.RemoveAllButtons();
 
@@ -165,14 +165,14 @@ namespace Relativity
             Title = "Builds";
 
             numSelections = 0;
-            for (int i1 = 0; i1 < numLines; ++i1)
+            for (int i = 0; i < numLines; ++i)
             {
-                lines[i1] = null;
+                lines[i] = null;
             }
 
-            for (int i1 = 0; i1 < 11; i1++)
+            for (int i = 0; i < 11; i++)
             {
-                lines[numSelections] = RelativityGame.Builds[i1].ShortName;
+                lines[numSelections] = RelativityGame.Builds[i].ShortName;
                 numSelections++;
             }
         }

@@ -119,8 +119,8 @@ namespace Relativity
 		
 		public void SetTutorial()
 		{
-			int y = 100000;
-			CreatePlanetarySystem(new Vector2(-400f, 300), 5, 0, ref y);
+			int restrictHabitable = 100000;
+			CreatePlanetarySystem(new Vector2(-400f, 300), 5, 0, ref restrictHabitable);
 			
 			Object currObject = RelativityGame.Galaxies[0].HeavyObjectListHead;
 			for(int i = 0; i < 3; i++)
@@ -149,7 +149,7 @@ namespace Relativity
 			homePlanet.AsPlanet().PlayerPlanet.BuildFlags[5] |= 1;
 			homePlanet.AsPlanet().PlayerPlanet.BuildFlags[6] |= 1;
 			
-			stage = NUM_SPACE_JUNK;
+			stage = 35;
 		}
 		
 		public override void DoCloseInventPopup()
@@ -329,8 +329,7 @@ namespace Relativity
 						pop.SetHeight(130);
 						pop.SetY(525);
 				
-						string temp = "Use your ships lasers to destroy " + junkToDestroy + " pieces of space junk. Press the right stick in the direction you want to fire.";
-						pop.AddText(temp, 0);
+						pop.AddText("Use your ships lasers to destroy " + junkToDestroy + " pieces of space junk. Press the right stick in the direction you want to fire.", 0);
 					}
 					break;
 				case (52):
@@ -1063,8 +1062,8 @@ namespace Relativity
 						
 						RelativityGame.TheGame.ResetGods();
 						
-						int templen = 100000;
-						CreatePlanetarySystem(new Vector2(-400f, 300), 5, 0, ref templen);
+						int restrictHabitable = 100000;
+						CreatePlanetarySystem(new Vector2(-400f, 300), 5, 0, ref restrictHabitable);
 						
 						Object currObject = RelativityGame.Galaxies[0].HeavyObjectListHead;
 						for(int i = 0; i < 3; i++)
@@ -1268,11 +1267,11 @@ namespace Relativity
 					pop = new TextPopup();
 					if(!bLoadedStage)
 					{
-						int templen = 100000;
-						Object htemp = CreatePlanetarySystem(new Vector2(400, 200), 3, 0, ref templen);
+						int restrictHabitable = 100000;
+						Object currObject = CreatePlanetarySystem(new Vector2(400, 200), 3, 0, ref restrictHabitable);
 						for(int i = 0; i < 4; i++)
-							htemp = htemp.Next;
-						habitablePlanet2 = new ObjectLink(htemp);
+							currObject = currObject.Next;
+						habitablePlanet2 = new ObjectLink(currObject);
 						habitablePlanet2.AsPlanet().HabitableLevel = 0;
 					}
 					
@@ -1499,7 +1498,7 @@ namespace Relativity
 					RelativityGame.MainScreen.Flags |= 16;
 					bChangeStage = false;
 					
-					RelativityGame.SoundManager.PlayIntro(NUM_SPACE_JUNK);
+					RelativityGame.SoundManager.PlayIntro(35);
 					break;
 					
 				case 36:
@@ -1612,14 +1611,14 @@ namespace Relativity
 					
 					if(!bLoadedStage)
 					{
-						int temp2 = 100000;
-						Object htemp = CreatePlanetarySystem(new Vector2(200, -400), 19, 0, ref temp2);
+						int restrictHabitable = 100000;
+						Object currObject = CreatePlanetarySystem(new Vector2(200, -400), 19, 0, ref restrictHabitable);
 						for(int i = 0; i < 4; i++)
 						{
-							htemp = htemp.Next;
-							((Planet) htemp).HabitableLevel = 4;
+							currObject = currObject.Next;
+							((Planet) currObject).HabitableLevel = 4;
 						}
-						squishianPlanet = new ObjectLink(htemp);
+						squishianPlanet = new ObjectLink(currObject);
 						squishianPlanet.AsPlanet().SetSquishianPlanet();
 					}
 					

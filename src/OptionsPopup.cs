@@ -108,17 +108,17 @@ namespace Relativity
         {
             int info;
 
-            infoPop.Lines[OPTION_MUSIC_VOLUME] = "";
+            infoPop.Lines[0] = "";
             info = RelativityGame.Options[OPTION_MUSIC_VOLUME] - 1;
-            infoPop.Lines[OPTION_SFX_VOLUME] = info.ToString();
+            infoPop.Lines[1] = info.ToString();
             info = RelativityGame.Options[OPTION_SFX_VOLUME] - 1;
-            infoPop.Lines[OPTION_SPEECH_VOLUME] = info.ToString();
+            infoPop.Lines[2] = info.ToString();
             info = RelativityGame.Options[OPTION_SPEECH_VOLUME] - 1;
-            infoPop.Lines[OPTION_TEXT_ONLY] = info.ToString();
+            infoPop.Lines[3] = info.ToString();
             if (RelativityGame.Options[OPTION_TEXT_ONLY] == 1)
-                infoPop.Lines[OPTION_LEVELS_COMPLETED] = "Off";
+                infoPop.Lines[4] = "Off";
             else
-                infoPop.Lines[OPTION_LEVELS_COMPLETED] = "On";
+                infoPop.Lines[4] = "On";
         }
 
         public override bool PassThumbStick(float X, float Y, bool bRight, GameTime gameTime)
@@ -127,7 +127,7 @@ namespace Relativity
             {
                 if (numSelections > 0)
                 {
-                    float elapsedSeconds, diff;
+                    float elapsedSeconds, absY;
 
                     if (moveTimer > 0)
                     {
@@ -136,8 +136,8 @@ namespace Relativity
                     }
                     else
                     {
-                        diff = (float)Math.Abs(Y);
-                        if (diff > 0.5f)
+                        absY = Math.Abs(Y);
+                        if (absY > 0.5f)
                         {
                             if (Y > 0)
                             {
@@ -170,11 +170,11 @@ namespace Relativity
         public override void SetCentreAndMargin(int xmargin, int ymargin)
         {
             int w = RelativityGame.SCREEN_X - 2 * xmargin;
-            int h1 = (int)(0.7f * w);
-            rectangle = new Rectangle(xmargin, ymargin, h1, RelativityGame.SCREEN_Y - 2 * ymargin);
-            infoPop.SetX(xmargin + h1);
+            int listWidth = (int)(0.7f * w);
+            rectangle = new Rectangle(xmargin, ymargin, listWidth, RelativityGame.SCREEN_Y - 2 * ymargin);
+            infoPop.SetX(xmargin + listWidth);
             infoPop.SetY(ymargin);
-            infoPop.SetWidth(w - h1);
+            infoPop.SetWidth(w - listWidth);
             infoPop.SetHeight(RelativityGame.SCREEN_Y - 2 * ymargin);
         }
     }

@@ -194,14 +194,14 @@ namespace Relativity
             this.voiceDelays[VOICE_BUILDING] = 10.0f;
             this.voiceDelays[VOICE_INVENTNEXT] = 120.0f;
             this.voiceDelays[VOICE_SQUISHIANSTAKEN] = 10.0f;
-            this.voiceDelays[VOICE_UNDERATTACK] = SoundManager.BATTLE_OUTER_RANGE;
-            this.voiceDelays[VOICE_WAVE] = SoundManager.BATTLE_OUTER_RANGE;
+            this.voiceDelays[VOICE_UNDERATTACK] = 100.0f;
+            this.voiceDelays[VOICE_WAVE] = 100.0f;
             this.voiceDelays[VOICE_TAKENOVER] = 10.0f;
             this.voiceDelays[VOICE_DESTROYED] = 10.0f;
             this.voiceDelays[VOICE_SETTLED] = 8.0f;
             this.voiceDelays[VOICE_SQUISHDESTROYED] = 6.0f;
             this.voiceDelays[VOICE_NOTENOUGH] = 3.0f;
-            this.voiceDelays[VOICE_SHIPLAUNCHED] = SoundManager.BATTLE_FULL_RANGE;
+            this.voiceDelays[VOICE_SHIPLAUNCHED] = 20.0f;
             for (int i = 0; i < NUM_VOICES; i++)
                 this.voiceTimers[i] = -1.0f;
 
@@ -485,9 +485,9 @@ namespace Relativity
         /// <param name="idx"></param>
         public void RequestVoice(int idx)
         {
-            bool bRequestUnderAttack = RelativityGame.CurrentFlowController != null && RelativityGame.CurrentFlowController.ActionAllowed(5, 1);
+            bool bVoiceAllowed = RelativityGame.CurrentFlowController != null && RelativityGame.CurrentFlowController.ActionAllowed(5, 1);
             // If we're allowed to ask for it.
-            if (bRequestUnderAttack || (idx == VOICE_UNAVAIL))
+            if (bVoiceAllowed || (idx == VOICE_UNAVAIL))
             {
                 if ((voiceTimers[idx] < 0.0f) && (voiceQueueLength < VOICE_QUEUE_LENGTH))
                 {
