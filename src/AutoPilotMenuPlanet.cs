@@ -247,7 +247,7 @@ namespace Relativity
                 else
                 {
                     // move up and down the selection list
-                    float absY = (float)(Math.Abs(Y));
+                    float absY = Math.Abs(Y);
                     if (absY > 0.5f)
                     {
                         if (Y > 0.0f)

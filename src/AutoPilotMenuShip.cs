@@ -105,11 +105,11 @@ namespace Relativity
                 {
                     RelativityGame.SoundManager.PlaySFX(11, 0.2f);
                     // attack select
-                    PlanetSelectionPopup nextPopup = new PlanetSelectionPopup(10, this);
-                    RelativityGame.MainScreen.AddPopup(nextPopup);
-                    nextPopup.SetCentreAndMargin(200, 130);
-                    nextPopup.Title = "Auto Attack";
-                    nextPopup.SelectType = 1; //attack
+                    PlanetSelectionPopup popup = new PlanetSelectionPopup(10, this);
+                    RelativityGame.MainScreen.AddPopup(popup);
+                    popup.SetCentreAndMargin(200, 130);
+                    popup.Title = "Auto Attack";
+                    popup.SelectType = 1; //attack
                     RelativityGame.MainScreen.Flags &= ~0x20; // don't remove HUD
                     this.selectionMenuOpen = true;
                 }
@@ -117,11 +117,11 @@ namespace Relativity
                 {
                     RelativityGame.SoundManager.PlaySFX(11, 0.2f); // auto colonise
                     // auto colonise
-                    PlanetSelectionPopup nextPopup = new PlanetSelectionPopup(10, this);
-                    RelativityGame.MainScreen.AddPopup(nextPopup);
-                    nextPopup.SetCentreAndMargin(200, 130);
-                    nextPopup.Title = "Auto Colonise";
-                    nextPopup.SelectType = 2; //colonise
+                    PlanetSelectionPopup popup = new PlanetSelectionPopup(10, this);
+                    RelativityGame.MainScreen.AddPopup(popup);
+                    popup.SetCentreAndMargin(200, 130);
+                    popup.Title = "Auto Colonise";
+                    popup.SelectType = 2; //colonise
                     RelativityGame.MainScreen.Flags &= ~0x20; // don't remove HUD
                     this.selectionMenuOpen = true;
                 }
@@ -146,10 +146,10 @@ namespace Relativity
                 {
                     RelativityGame.SoundManager.PlaySFX(11, 0.2f);
                     // autoland select
-                    PlanetSelectionPopup nextPopup = new PlanetSelectionPopup(10, this);
-                    RelativityGame.MainScreen.AddPopup(nextPopup);
-                    nextPopup.SetCentreAndMargin(200, 130);
-                    nextPopup.Title = "Auto Land";
+                    PlanetSelectionPopup popup = new PlanetSelectionPopup(10, this);
+                    RelativityGame.MainScreen.AddPopup(popup);
+                    popup.SetCentreAndMargin(200, 130);
+                    popup.Title = "Auto Land";
                     RelativityGame.MainScreen.Flags &= ~0x20; // don't remove HUD
                     this.selectionMenuOpen = true;
                 }
@@ -182,7 +182,7 @@ namespace Relativity
                 }
                 else
                 {
-                    float absY = (float)Math.Abs(Y);
+                    float absY = Math.Abs(Y);
                     if (absY > 0.5f)
                     {
                         if (Y > 0)

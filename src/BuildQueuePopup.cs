@@ -130,7 +130,7 @@ namespace Relativity
         public override void SetCentreAndMargin(int xmargin, int ymargin)
         {
             int width = 1280 - 2 * xmargin;
-            int twidth = (int)((float)width * 0.5f);
+            int twidth = (int)(width * 0.5f);
             rectangle = new Rectangle(xmargin, ymargin, twidth, 720 - 2 * ymargin);
         }
 

@@ -62,7 +62,7 @@ namespace Relativity
                     // Menus open only for objects of type 1, which are cast to Planet.
                     if (RelativityGame.MainScreen.LookAtObject.Object.Type == 1)
                     {
-                        Planet obj = (Planet)(RelativityGame.MainScreen.LookAtObject.Object);
+                        Planet planet = (Planet)(RelativityGame.MainScreen.LookAtObject.Object);
                         // The dominant axis picks the direction: right opens build, left opens
                         // ships, up opens inventions, and down opens weapons. On an exact tie
                         // between |X| and |Y|, the vertical branch is taken, and Y of 0 counts as
@@ -77,7 +77,7 @@ namespace Relativity
                                     // through PreviousPopup, and reported to the flow controller
                                     // with MenuOpened. The ship popup is the only one built with
                                     // 10 rather than 15.
-                                    BuildSelectionPopup b = new BuildSelectionPopup(obj, 15);
+                                    BuildSelectionPopup b = new BuildSelectionPopup(planet, 15);
                                     b.SetCentreAndMargin(200, 130);
                                     b.FillList();
                                     nextPopup = b;
@@ -91,7 +91,7 @@ namespace Relativity
                                 if (RelativityGame.CurrentFlowController.ActionAllowed(1, 2)==true)
                                 {
                                     RelativityGame.SoundManager.PlaySFX(11,0.2f);
-                                    ShipSelectionPopup s = new ShipSelectionPopup(obj, 10);
+                                    ShipSelectionPopup s = new ShipSelectionPopup(planet, 10);
                                     s.SetCentreAndMargin(200, 130);
                                     s.FillList();
                                     nextPopup = s;
@@ -107,7 +107,7 @@ namespace Relativity
                                 if (RelativityGame.CurrentFlowController.ActionAllowed(1, 4)==true)
                                 {
                                     RelativityGame.SoundManager.PlaySFX(11,0.2f);
-                                    InventionSelectionPopup i = new InventionSelectionPopup(obj, 15);
+                                    InventionSelectionPopup i = new InventionSelectionPopup(planet, 15);
                                     i.SetCentreAndMargin(200, 130);
                                     i.FillList();
                                     nextPopup = i;
@@ -120,7 +120,7 @@ namespace Relativity
                                 if (RelativityGame.CurrentFlowController.ActionAllowed(1, 3)==true)
                                 {
                                     RelativityGame.SoundManager.PlaySFX(11,0.2f);
-                                    WeaponSelectionPopup w = new WeaponSelectionPopup(obj, 15);
+                                    WeaponSelectionPopup w = new WeaponSelectionPopup(planet, 15);
                                     w.SetCentreAndMargin(200, 130);
                                     w.FillList();
                                     nextPopup = w;
@@ -148,8 +148,6 @@ namespace Relativity
         public override void Render(SpriteBatch spriteBatch, GameTime gameTime)
         {
             Vector3 pos = new Vector3(RelativityGame.MainScreen.LookAtObject.Object.Position.X, RelativityGame.MainScreen.LookAtObject.Object.Height, RelativityGame.MainScreen.LookAtObject.Object.Position.Y);
-            Vector3 pos2 = Vector3.Transform(pos, RelativityGame.Camera.CameraViewMatrix);
-            Vector3 pos3 = Vector3.Transform(pos2, RelativityGame.Camera.CameraProjectionMatrix);
             // Viewport.Project maps the object's world point to screen pixels. The object's 2D
             // position lies on the X/Z plane, with Height as the world Y.
             Vector3 pos4 = RelativityGame.Device.Viewport.Project(pos, RelativityGame.Camera.CameraProjectionMatrix, RelativityGame.Camera.CameraViewMatrix, Matrix.Identity);

@@ -77,38 +77,38 @@ namespace Relativity
             {
                 for (int j = 0; j < xsize - 1; j++)
                 {
-                    int num = i * (xsize - 1) + j;
-                    this.lineListIndices[2 * num] = (short)(i * xsize + j);
-                    this.lineListIndices[2 * num + 1] = (short)(i * xsize + j + 1);
+                    int line = i * (xsize - 1) + j;
+                    this.lineListIndices[2 * line] = (short)(i * xsize + j);
+                    this.lineListIndices[2 * line + 1] = (short)(i * xsize + j + 1);
                 }
             }
-            int num2 = 1064;
+            int firstVerticalLine = 1064;
             for (int j = 0; j < xsize; j++)
             {
                 for (int i = 0; i < zsize - 1; i++)
                 {
-                    int num = j * (zsize - 1) + i + num2;
-                    this.lineListIndices[2 * num] = (short)(j + i * xsize);
-                    this.lineListIndices[2 * num + 1] = (short)(j + i * xsize + xsize);
+                    int line = j * (zsize - 1) + i + firstVerticalLine;
+                    this.lineListIndices[2 * line] = (short)(j + i * xsize);
+                    this.lineListIndices[2 * line + 1] = (short)(j + i * xsize + xsize);
                 }
             }
-            int num3 = 0;
+            int stripIndex = 0;
             for (int i = 0; i < zsize - 1; i++)
             {
-                this.triStripIndices[num3++] = (short)(xsize * i);
+                this.triStripIndices[stripIndex++] = (short)(xsize * i);
                 for (int j = 0; j < xsize - 1; j++)
                 {
-                    this.triStripIndices[num3++] = (short)(xsize * (i + 1) + j);
-                    this.triStripIndices[num3++] = (short)(xsize * i + j + 1);
+                    this.triStripIndices[stripIndex++] = (short)(xsize * (i + 1) + j);
+                    this.triStripIndices[stripIndex++] = (short)(xsize * i + j + 1);
                 }
                 i++;
                 if (i < zsize - 1)
                 {
-                    this.triStripIndices[num3++] = (short)(xsize * i + xsize - 1);
+                    this.triStripIndices[stripIndex++] = (short)(xsize * i + xsize - 1);
                     for (int j = xsize - 1; j > 0; j--)
                     {
-                        this.triStripIndices[num3++] = (short)(xsize * (i + 1) + j);
-                        this.triStripIndices[num3++] = (short)(xsize * i + j - 1);
+                        this.triStripIndices[stripIndex++] = (short)(xsize * (i + 1) + j);
+                        this.triStripIndices[stripIndex++] = (short)(xsize * i + j - 1);
                     }
                 }
             }
@@ -132,61 +132,57 @@ namespace Relativity
             this.basicEffect.CurrentTechnique.Passes[0].Apply();
             Microsoft.Xna.Framework.Vector3 cameraLookAt = RelativityGame.Camera.CameraLookAt;
             cameraLookAt.X /= this.gridSize;
-            cameraLookAt.X = (float)Math.Round((double)cameraLookAt.X, 0);
+            cameraLookAt.X = (float)Math.Round(cameraLookAt.X, 0);
             cameraLookAt.X *= this.gridSize;
             cameraLookAt.Z /= this.gridSize;
-            cameraLookAt.Z = (float)Math.Round((double)cameraLookAt.Z, 0);
+            cameraLookAt.Z = (float)Math.Round(cameraLookAt.Z, 0);
             cameraLookAt.Z *= this.gridSize;
-            int num = 0;
-            int num2 = 0;
             for (int i = 0; i < NUM_POINTS; i++)
             {
                 this.heights[i] = 0f;
             }
             for (int i = -UP_GRIDSQUARES; i <= DOWN_GRIDSQUARES; i++)
             {
-                float num3 = (float)i * this.gridSize + cameraLookAt.Z;
-                float num4 = num3;
-                if (num4 < 0.5f && num4 > -0.5f)
+                float z = i * this.gridSize + cameraLookAt.Z;
+                float zDivisor = z;
+                if (zDivisor < 0.5f && zDivisor > -0.5f)
                 {
-                    num4 = 2001f;
+                    zDivisor = 2001f;
                 }
-                float num5 = 3319f / num4;
-                float num6 = (float)Math.Round((double)num5, 1);
-                float num7 = Math.Abs(20f * (num5 - num6)) + 2.5f;
-                num5 = 3571f / num4;
-                num6 = (float)Math.Round((double)num5, 1);
-                num6 = Math.Abs(1000f * (num5 - num6)) + 1000f;
+                float ratio = 3319f / zDivisor;
+                float rowPhase = (float)Math.Round(ratio, 1);
+                float halfPeriod = Math.Abs(20f * (ratio - rowPhase)) + 2.5f;
+                ratio = 3571f / zDivisor;
+                rowPhase = (float)Math.Round(ratio, 1);
+                rowPhase = Math.Abs(1000f * (ratio - rowPhase)) + 1000f;
                 for (int j = -LEFT_GRIDSQUARES; j <= RIGHT_GRIDSQUARES; j++)
                 {
-                    Microsoft.Xna.Framework.Vector2 vec = new Microsoft.Xna.Framework.Vector2((float)j * this.gridSize + cameraLookAt.X, num3);
-                    int num8 = j + RIGHT_GRIDSQUARES + (i + UP_GRIDSQUARES) * xsize;
+                    Microsoft.Xna.Framework.Vector2 vec = new Microsoft.Xna.Framework.Vector2(j * this.gridSize + cameraLookAt.X, z);
+                    int idx = j + RIGHT_GRIDSQUARES + (i + UP_GRIDSQUARES) * xsize;
                     if (Math.Abs(j) + i > 12)
                     {
-                        this.heights[num8] = 0f;
-                        this.vertices[num8].Position = new Microsoft.Xna.Framework.Vector3(vec.X, this.heights[num8], num3);
-                        num2++;
+                        this.heights[idx] = 0f;
+                        this.vertices[idx].Position = new Microsoft.Xna.Framework.Vector3(vec.X, this.heights[idx], z);
                     }
                     else
                     {
-                        num++;
-                        float num9 = 0f;
-                        for (Object currAddr = objectListHead; currAddr != null; currAddr = currAddr.Next)
+                        float height = 0f;
+                        for (Object obj = objectListHead; obj != null; obj = obj.Next)
                         {
-                            if (vec.X > currAddr.EffectMin.X && vec.X < currAddr.EffectMax.X && vec.Y > currAddr.EffectMin.Y && vec.Y < currAddr.EffectMax.Y)
+                            if (vec.X > obj.EffectMin.X && vec.X < obj.EffectMax.X && vec.Y > obj.EffectMin.Y && vec.Y < obj.EffectMax.Y)
                             {
-                                num9 += currAddr.GetHeightModifier(vec);
+                                height += obj.GetHeightModifier(vec);
                             }
                         }
-                        this.heights[num8] = num9;
-                        this.vertices[num8].Position = new Microsoft.Xna.Framework.Vector3(vec.X, this.heights[num8], num3);
-                        float num12 = ((float)vec.X + num6 + this.lineMove) % (2f * num7);
-                        if (num12 > num7)
+                        this.heights[idx] = height;
+                        this.vertices[idx].Position = new Microsoft.Xna.Framework.Vector3(vec.X, this.heights[idx], z);
+                        float shade = (vec.X + rowPhase + this.lineMove) % (2f * halfPeriod);
+                        if (shade > halfPeriod)
                         {
-                            num12 = 2f * num7 - num12;
+                            shade = 2f * halfPeriod - shade;
                         }
-                        num12 /= num7;
-                        this.vertices[num8].Color = new Microsoft.Xna.Framework.Color((byte)(num12 * 60f), (byte)(num12 * 30f), (byte)(125f * num12 + 130f));
+                        shade /= halfPeriod;
+                        this.vertices[idx].Color = new Microsoft.Xna.Framework.Color((byte)(shade * 60f), (byte)(shade * 30f), (byte)(125f * shade + 130f));
                     }
                 }
             }

@@ -208,7 +208,7 @@ namespace Relativity
 
         public virtual void SaveData(System.IO.StreamWriter sw)
         {
-            int i, j = 0;
+            int i;
 
             for (i = 0; i < Invention.NumInventions; i++)
             {
@@ -418,7 +418,7 @@ namespace Relativity
             if (numStars > limitStars)
                 numStars = limitStars;
 
-            int ii = 0;
+            int attempts = 0;
 
             Vector2 sPosition = new Vector2(0.0f);
             for (i = 0; i < numStars; i++)
@@ -445,7 +445,7 @@ namespace Relativity
                             foundSpot = false;
                     }
 
-                    if (ii++ > 1000)
+                    if (attempts++ > 1000)
                     {
                         created = false;
                         break;
@@ -459,31 +459,31 @@ namespace Relativity
                 return false;
 
             // Assign random planets to the user.
-            ii = 0;
+            attempts = 0;
             while (userPlanets > 0)
             {
                 int starToUse = galaxyRandom.Next(0, numStars);
                 int planetToUse = galaxyRandom.Next(galaxyStars[starToUse].FirstHabitable, (galaxyStars[starToUse].FirstHabitable + galaxyStars[starToUse].NumHabitable));
                 Planet pl = galaxyStars[starToUse].StarPlanets[planetToUse];
-                bool correctHalfE = false; ;
+                bool correctHalf = false; ;
 
                 // Verify this is the correct half of the galaxy for the user.
                 if (axis == Axis_AllAround)
-                    correctHalfE = true;
+                    correctHalf = true;
                 if ((axis == Axis_LeftRight) && (pl.Position.X < 0))
-                    correctHalfE = true;
+                    correctHalf = true;
                 if ((axis == Axis_TopBottom) && (pl.Position.Y > 0))
-                    correctHalfE = true;
+                    correctHalf = true;
 
                 // Set to player's own planet.
-                if (correctHalfE && (pl.OwnerGod < 0))
+                if (correctHalf && (pl.OwnerGod < 0))
                 {
                     pl.SetPlayerPlanet();
                     userPlanets--;
                 }
 
                 // Catch any errors.
-                if (ii++ > 1000)
+                if (attempts++ > 1000)
                 {
                     created = false;
                     break;
@@ -493,26 +493,26 @@ namespace Relativity
                 return false;
 
             // Assign random planets to the squishians.
-            ii = 0;
+            attempts = 0;
             while (squishyPlanets > 0)
             {
                 int starToUse = galaxyRandom.Next(0, numStars);
                 int planetToUse = galaxyRandom.Next(0, galaxyStars[starToUse].NumStarPlanets);
                 Planet pl = galaxyStars[starToUse].StarPlanets[planetToUse];
-                bool correctHalfE = false; ;
+                bool correctHalf = false; ;
 
                 // Verify this is the correct half of the galaxy for the squishians.
                 if (axis == Axis_AllAround)
-                    correctHalfE = true;
+                    correctHalf = true;
                 if ((axis == Axis_LeftRight) && (pl.Position.X > 0))
-                    correctHalfE = true;
+                    correctHalf = true;
                 if ((axis == Axis_TopBottom) && (pl.Position.Y < 0))
-                    correctHalfE = true;
+                    correctHalf = true;
 
                 // Set to a squishian planet.
                 if (pl.OwnerGod < 0)
                 {
-                    if (correctHalfE)
+                    if (correctHalf)
                     {
                         pl.SetSquishianPlanet();
                         squishyPlanets--;
@@ -520,7 +520,7 @@ namespace Relativity
                 }
 
                 // Catch any errors.
-                if (ii++ > 1000)
+                if (attempts++ > 1000)
                 {
                     created = false;
                     break;
@@ -541,7 +541,7 @@ namespace Relativity
      
 
             float planetSep = 10.0f;
-            float minPlanetSize = 5.0f;
+            float extraPlanetSep = 5.0f;
 
             Random localR = new Random(randSeed);
             Star newStar = new Star();
@@ -557,15 +557,15 @@ namespace Relativity
             int seed = (int)(rnd * 100000);
             RelativityGame.GeneralRandom = new Random(seed);
 
-            float textureP = 3.0f;
-            float textureO = 1.0f / textureP;
-            int textureI = 0;
+            float sunTextureCount = 3.0f;
+            float sunTextureStep = 1.0f / sunTextureCount;
+            int sunTextureIndex = 0;
             while (rnd > 0)
             {
-                textureI++;
-                rnd -= textureO;
+                sunTextureIndex++;
+                rnd -= sunTextureStep;
             }
-            newStar.TextureName = "sun" + (char)(((int)'0') + textureI);
+            newStar.TextureName = "sun" + (char)('0' + sunTextureIndex);
 
             RelativityGame.Galaxies[galax].AddHeavyObject(newStar);
             newStar.LoadRelativityContent();
@@ -580,7 +580,7 @@ namespace Relativity
                 newStar.AddPlanet(newPlanet);
 
                 newPlanet.Radius = 2.5f + (float)localR.NextDouble() * 1.0f;
-                distance += planetSep + (float)localR.NextDouble() * minPlanetSize;
+                distance += planetSep + (float)localR.NextDouble() * extraPlanetSep;
                 distance += newPlanet.Radius;
 
                 double angle = localR.NextDouble() * 2.0 * System.Math.PI;
@@ -601,15 +601,15 @@ namespace Relativity
                     newPlanet.HabitableLevel = 3;
 
                 float rnd2 = (float)localR.NextDouble();
-                float textureP2 = 4.0f;
-                float textureO2 = 1.0f / textureP2;
-                int textureI2 = 0;
+                float textureCount = 4.0f;
+                float textureStep = 1.0f / textureCount;
+                int textureIndex = 0;
                 while (rnd2 > 0)
                 {
-                    textureI2++;
-                    rnd2 -= textureO2;
+                    textureIndex++;
+                    rnd2 -= textureStep;
                 }
-                newPlanet.TextureName = "Planet1" + (char)(((int)'0') + textureI2);
+                newPlanet.TextureName = "Planet1" + (char)('0' + textureIndex);
 
                 RelativityGame.Galaxies[galax].AddHeavyObject(newPlanet);
                 newPlanet.LoadRelativityContent();
@@ -617,16 +617,16 @@ namespace Relativity
                 distance += newPlanet.Radius;
             }
             
-            int habitableP = localR.Next(2, 4);
+            int numHabitablePlanets = localR.Next(2, 4);
             newStar.FirstHabitable = newStar.NumStarPlanets;
-            newStar.NumHabitable = habitableP;
-            for (i = 0; i < habitableP; i++)
+            newStar.NumHabitable = numHabitablePlanets;
+            for (i = 0; i < numHabitablePlanets; i++)
             {
                 Planet newPlanet = new Planet();
                 newStar.AddPlanet(newPlanet);
 
                 newPlanet.Radius = 3.5f + (float)localR.NextDouble() * 2.0f;
-                distance += planetSep + (float)localR.NextDouble() * minPlanetSize;
+                distance += planetSep + (float)localR.NextDouble() * extraPlanetSep;
                 distance += newPlanet.Radius;
 
                 double angle = localR.NextDouble() * 2.0 * System.Math.PI;
@@ -652,15 +652,15 @@ namespace Relativity
                     newPlanet.HabitableLevel = localR.Next(1, 3);
 
                 float rnd2 = (float)localR.NextDouble();
-                float textureP2 = 8.0f;
-                float textureO2 = 1.0f / textureP2;
-                int textureI2 = 0;
+                float textureCount = 8.0f;
+                float textureStep = 1.0f / textureCount;
+                int textureIndex = 0;
                 while (rnd2 > 0)
                 {
-                    textureI2++;
-                    rnd2 -= textureO2;
+                    textureIndex++;
+                    rnd2 -= textureStep;
                 }
-                newPlanet.TextureName = "Planet2" + (char)(((int)'0') + textureI2);
+                newPlanet.TextureName = "Planet2" + (char)('0' + textureIndex);
 
                 RelativityGame.Galaxies[galax].AddHeavyObject(newPlanet);
                 newPlanet.LoadRelativityContent();
@@ -676,7 +676,7 @@ namespace Relativity
                 newStar.AddPlanet(newPlanet);
 
                 newPlanet.Radius = 3.5f + (float)localR.NextDouble() * 4.0f;
-                distance += planetSep + (float)localR.NextDouble() * minPlanetSize;
+                distance += planetSep + (float)localR.NextDouble() * extraPlanetSep;
                 distance += newPlanet.Radius;
 
                 double angle = localR.NextDouble() * 2.0 * System.Math.PI;
@@ -696,15 +696,15 @@ namespace Relativity
                     newPlanet.HabitableLevel = 3;
 
                 float rnd2 = (float)localR.NextDouble();
-                float textureP2 = 4.0f;
-                float textureO2 = 1.0f / textureP2;
-                int textureI2 = 0;
+                float textureCount = 4.0f;
+                float textureStep = 1.0f / textureCount;
+                int textureIndex = 0;
                 while (rnd2 > 0)
                 {
-                    textureI2++;
-                    rnd2 -= textureO2;
+                    textureIndex++;
+                    rnd2 -= textureStep;
                 }
-                newPlanet.TextureName = "Planet3" + (char)(((int)'0') + textureI2);
+                newPlanet.TextureName = "Planet3" + (char)('0' + textureIndex);
 
                 RelativityGame.Galaxies[galax].AddHeavyObject(newPlanet);
                 newPlanet.LoadRelativityContent();
@@ -753,10 +753,10 @@ namespace Relativity
                 if (popLimit > 8000.0f)
                     popLimit = 8000.0f;
 
-                int commerceC = RelativityGame.Gods[0].CountResearch();
-                if (commerceC > 5)
-                    commerceC = 5;
-                float inventioBonus = 0.75f + 0.15f * commerceC;
+                int researchCount = RelativityGame.Gods[0].CountResearch();
+                if (researchCount > 5)
+                    researchCount = 5;
+                float inventioBonus = 0.75f + 0.15f * researchCount;
 
                 float workForTime = inventioBonus * RelativityGame.BuildModifier * elapsed * (popLimit + 2000.0f);
                 inventionWorkDone[inventionI] += workForTime;

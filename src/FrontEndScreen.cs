@@ -187,10 +187,10 @@ namespace Relativity
                     this.bFromStart = false;
                     RelativityGame.TheGame.GotoFrontEnd();
                 }
-                float num = XInputHelper.GamePads[RelativityGame.ControllerIdx].ThumbStickLeftY;
+                float stickY = XInputHelper.GamePads[RelativityGame.ControllerIdx].ThumbStickLeftY;
                 if (this.swapTimer <= 0f)
                 {
-                    if (num < -0.5f)
+                    if (stickY < -0.5f)
                     {
                         this.currentSelected++;
                         while (!ShouldUseOpt(currentSelected))
@@ -208,7 +208,7 @@ namespace Relativity
                         this.swapTimer = 0.25f;
                         return;
                     }
-                    if (num > 0.5f)
+                    if (stickY > 0.5f)
                     {
                         this.currentSelected--;
                         while (!ShouldUseOpt(currentSelected))
@@ -229,8 +229,8 @@ namespace Relativity
                 }
                 else
                 {
-                    float num2 = (float)gameTime.ElapsedGameTime.TotalSeconds;
-                    this.swapTimer -= num2;
+                    float elapsed = (float)gameTime.ElapsedGameTime.TotalSeconds;
+                    this.swapTimer -= elapsed;
                 }
             }
         }
@@ -269,10 +269,10 @@ namespace Relativity
                 this.imagePlayer.Update();
                 return false;
             }
-            float num = (float)gameTime.ElapsedGameTime.TotalSeconds;
+            float elapsed = (float)gameTime.ElapsedGameTime.TotalSeconds;
             if (this.fadeLevel < 1f)
             {
-                this.fadeLevel += num;
+                this.fadeLevel += elapsed;
             }
             if (this.fadeOutLevel <= 0f)
             {
@@ -281,7 +281,7 @@ namespace Relativity
             }
             if (this.fadeOutLevel < 10f && this.fadeOutLevel > 0f)
             {
-                this.fadeOutLevel -= num;
+                this.fadeOutLevel -= elapsed;
             }
             else
             {
@@ -309,15 +309,15 @@ namespace Relativity
             this.batch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
             if (this.backgroundfadeLevel > 0f)
             {
-                byte alpha2 = (byte)(this.backgroundfadeLevel * 255f);
+                byte backgroundAlpha = (byte)(this.backgroundfadeLevel * 255f);
                 Microsoft.Xna.Framework.Rectangle bgRect = new Microsoft.Xna.Framework.Rectangle(0, 0, 1280, 720);
                 if (this.bFromStart)
                 {
-                    this.batch.Draw(RelativityGame.FrontEndBackground, bgRect, new Color((byte)255, (byte)255, (byte)255, alpha2));
+                    this.batch.Draw(RelativityGame.FrontEndBackground, bgRect, new Color((byte)255, (byte)255, (byte)255, backgroundAlpha));
                 }
                 else
                 {
-                    this.batch.Draw(RelativityGame.FrontEndBlank, bgRect, new Color((byte)255, (byte)255, (byte)255, alpha2));
+                    this.batch.Draw(RelativityGame.FrontEndBlank, bgRect, new Color((byte)255, (byte)255, (byte)255, backgroundAlpha));
                 }
             }
             if (this.fadeLevel > 100f)
@@ -330,10 +330,10 @@ namespace Relativity
                 Microsoft.Xna.Framework.Rectangle rectangle = new Microsoft.Xna.Framework.Rectangle(0, 0, 1280, 720);
                 this.batch.Draw(RelativityGame.FrontEndBackground, rectangle, new Color((byte)255, (byte)255, (byte)255, alpha));
                 int height = 65;
-                int num = height * 7;
-                int left = 1165 - num;
+                int width = height * 7;
+                int left = 1165 - width;
                 int top = 225;
-                Microsoft.Xna.Framework.Rectangle rectangle2 = new Microsoft.Xna.Framework.Rectangle(left, top, num, height);
+                Microsoft.Xna.Framework.Rectangle optionRect = new Microsoft.Xna.Framework.Rectangle(left, top, width, height);
                 for (int i = 0; i < NUM_SELECTIONS; i++)
                 {
                     bool shouldUseOpt = ShouldUseOpt(i);
@@ -341,13 +341,13 @@ namespace Relativity
                     {
                         if (this.currentSelected == i)
                         {
-                            this.batch.Draw(this.selectedTextures[i], rectangle2, new Color((byte)255, (byte)255, (byte)255, alpha));
+                            this.batch.Draw(this.selectedTextures[i], optionRect, new Color((byte)255, (byte)255, (byte)255, alpha));
                         }
                         else
                         {
-                            this.batch.Draw(this.unselectedTextures[i], rectangle2, new Color((byte)255, (byte)255, (byte)255, alpha));
+                            this.batch.Draw(this.unselectedTextures[i], optionRect, new Color((byte)255, (byte)255, (byte)255, alpha));
                         }
-                        rectangle2.Y += height - 15;
+                        optionRect.Y += height - 15;
                     }
                     else if (this.currentSelected == i)
                     {

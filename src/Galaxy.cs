@@ -88,9 +88,9 @@ namespace Relativity
 
         public void FixLinks()
         {
-			for (Object erip = heavyObjectListHead; erip != null; erip = erip.Next)
+			for (Object obj = heavyObjectListHead; obj != null; obj = obj.Next)
             {
-                erip.FixLinks();
+                obj.FixLinks();
             }
         }
 
@@ -116,48 +116,48 @@ namespace Relativity
             newobj.Galaxy = this;
         }
 
-        public void RemoveHeavyObject(Object Object)
+        public void RemoveHeavyObject(Object obj)
         {
             // Remove a heavy object from the list
 
-            if (heavyObjectListHead == Object)
+            if (heavyObjectListHead == obj)
             {
-                heavyObjectListHead = Object.Next;
+                heavyObjectListHead = obj.Next;
             }
-            if (heavyObjectListTail == Object)
+            if (heavyObjectListTail == obj)
             {
-                heavyObjectListTail = Object.Previous;
+                heavyObjectListTail = obj.Previous;
             }
-            if (Object.Next != null)
+            if (obj.Next != null)
             {
-                Object.Next.Previous = Object.Previous;
+                obj.Next.Previous = obj.Previous;
             }
-            if (Object.Previous != null)
+            if (obj.Previous != null)
             {
-                Object.Previous.Next = Object.Next;
+                obj.Previous.Next = obj.Next;
             }
-            Object.Next = null;
-            Object.Previous = null;
+            obj.Next = null;
+            obj.Previous = null;
         }
 
         public void StopAllSounds()
         {
-            for (Object erip = heavyObjectListHead; erip != null; erip = erip.Next)
+            for (Object obj = heavyObjectListHead; obj != null; obj = obj.Next)
             {
-                erip.StopSounds();
+                obj.StopSounds();
             }
 
         }
 
         public void ClearHeavyObjectList()
         {
-            for (Object erip = heavyObjectListHead; erip != null; )
+            for (Object obj = heavyObjectListHead; obj != null; )
             {
-                Object tmp = erip.Next;
-                erip.Previous = null;
-                erip.Next = null;
-                erip.Cleanup();
-                erip = tmp;
+                Object tmp = obj.Next;
+                obj.Previous = null;
+                obj.Next = null;
+                obj.Cleanup();
+                obj = tmp;
             }
 
             heavyObjectListHead = null;
@@ -189,38 +189,38 @@ namespace Relativity
             newobj.CalculateHeight(heavyObjectListHead);
         }
 
-        public void RemoveProjectile(Projectile Object)
+        public void RemoveProjectile(Projectile proj)
         {
             // Remove a projectile object from the list
 
-            if (projectileListHead == Object)
+            if (projectileListHead == proj)
             {
-                projectileListHead = Object.Next;
+                projectileListHead = proj.Next;
             }
-            if (projectileListTail == Object)
+            if (projectileListTail == proj)
             {
-                projectileListTail = Object.Previous;
+                projectileListTail = proj.Previous;
             }
-            if (Object.Next != null)
+            if (proj.Next != null)
             {
-                Object.Next.Previous = Object.Previous;
+                proj.Next.Previous = proj.Previous;
             }
-            if (Object.Previous != null)
+            if (proj.Previous != null)
             {
-                Object.Previous.Next = Object.Next;
+                proj.Previous.Next = proj.Next;
             }
-            Object.Next = null;
-            Object.Previous = null;
+            proj.Next = null;
+            proj.Previous = null;
         }
 
         public void ClearProjectileList()
         {
-            for (Projectile erip = projectileListHead; erip != null;)
+            for (Projectile proj = projectileListHead; proj != null;)
             {
-                Projectile tmp = erip.Next;
-                erip.Previous = null;
-                erip.Next = null;
-                erip = tmp;
+                Projectile tmp = proj.Next;
+                proj.Previous = null;
+                proj.Next = null;
+                proj = tmp;
             }
 
             projectileListHead = null;
@@ -238,7 +238,7 @@ namespace Relativity
             // write out the number of objects in the galaxy
 
             numObjects = 0;
-            for (Object erip = heavyObjectListHead; erip != null; erip = erip.Next)
+            for (Object obj = heavyObjectListHead; obj != null; obj = obj.Next)
             {
                 numObjects++;
             }
@@ -246,10 +246,10 @@ namespace Relativity
             RelativityGame.Write(sw, numObjects);
 
             // Now write out each normal object
-            for (Object erip = heavyObjectListHead; erip != null; erip = erip.Next)
+            for (Object obj = heavyObjectListHead; obj != null; obj = obj.Next)
             {
-                RelativityGame.Write(sw, erip.Type);
-                erip.SaveObjectData(sw);
+                RelativityGame.Write(sw, obj.Type);
+                obj.SaveObjectData(sw);
             }
         }
 
@@ -278,11 +278,11 @@ namespace Relativity
 
         public Object FindObject(int idx)
         {
-            for (Object erip = heavyObjectListHead; erip != null; erip = erip.Next)
+            for (Object obj = heavyObjectListHead; obj != null; obj = obj.Next)
             {
-                if (erip.ObjIndex == idx)
+                if (obj.ObjIndex == idx)
                 {
-                    return erip;
+                    return obj;
                 }
             }
 

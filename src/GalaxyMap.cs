@@ -115,17 +115,17 @@ namespace Relativity
 			}
 
 			// Show the planets first.
-			Object temp = currentGalaxy.HeavyObjectListHead;
-			while(temp != null)
+			Object obj = currentGalaxy.HeavyObjectListHead;
+			while(obj != null)
 			{
 				// Work out what the Pos is as a ratio.
-				float xratio = (temp.Position.X - currentGalaxy.TopCorner.X) / 
+				float xratio = (obj.Position.X - currentGalaxy.TopCorner.X) / 
 					(2.0f * currentGalaxy.Extents.X);
-				float yratio = (temp.Position.Y - currentGalaxy.TopCorner.Y) / 
+				float yratio = (obj.Position.Y - currentGalaxy.TopCorner.Y) / 
 					(2.0f * currentGalaxy.Extents.Y);
-				// The next link is read before any removal, so unlinking temp doesn't cut the walk
+				// The next link is read before any removal, so unlinking obj doesn't cut the walk
 				// short.
-				Object tempnext = temp.Next;
+				Object next = obj.Next;
 				if(xratio > 0 && xratio < 1 && yratio > 0 && yratio < 1)
 				{
 					rect.X = rectangle.X + (int)(xratio * rectangle.Width) - 
@@ -133,7 +133,7 @@ namespace Relativity
 					rect.Y = rectangle.Y + (int)(yratio * rectangle.Height) - 
 						dotsize;
 					spriteBatch.Draw(RelativityGame.Background, rect, 
-					                 temp.GetMapColor());
+					                 obj.GetMapColor());
 				}
 				// Check bounds here and get rid of stuff way outside (i.e.
 				// stuff that's made it through the portal).
@@ -141,10 +141,10 @@ namespace Relativity
 				        yratio > 1.2f)
 				{
 					// It's probably left the portal and is no longer needed.
-					temp.Destroy(false);
-					currentGalaxy.RemoveHeavyObject(temp);
+					obj.Destroy(false);
+					currentGalaxy.RemoveHeavyObject(obj);
 				}
-				temp = tempnext;
+				obj = next;
 			}
 			// Show the pitch as well.
 			int pitchDotSize = 20;
@@ -155,17 +155,17 @@ namespace Relativity
 			pitchrect.Height = 2 * pitchDotSize;
 			pitchrect.Width = 2 * pitchDotSize;
 			// Work out what the Pos is as a ratio.
-			float xratio1 = (RelativityGame.Camera.CameraLookAt.X -
+			float lookAtXRatio = (RelativityGame.Camera.CameraLookAt.X -
 			                 currentGalaxy.TopCorner.X) / 
 				(2.0f * currentGalaxy.Extents.X);
-			float yratio1 = (RelativityGame.Camera.CameraLookAt.Z -
+			float lookAtYRatio = (RelativityGame.Camera.CameraLookAt.Z -
 			                 currentGalaxy.TopCorner.Y) / 
 				(2.0f * currentGalaxy.Extents.Y);
-			if(xratio1 > 0 && xratio1 < 1 && yratio1 > 0 && yratio1 < 1)
+			if(lookAtXRatio > 0 && lookAtXRatio < 1 && lookAtYRatio > 0 && lookAtYRatio < 1)
 			{
-				pitchrect.X = rectangle.X + (int)(xratio1 * rectangle.Width) - 
+				pitchrect.X = rectangle.X + (int)(lookAtXRatio * rectangle.Width) - 
 					pitchDotSize;
-				pitchrect.Y = rectangle.Y + (int)(yratio1 * rectangle.Height) -
+				pitchrect.Y = rectangle.Y + (int)(lookAtYRatio * rectangle.Height) -
 					pitchDotSize;
 				spriteBatch.Draw(RelativityGame.CameraHud, pitchrect, 
 				                 Color.White);

@@ -59,13 +59,13 @@ namespace Relativity
             //gauge
 
             int height = rectangle.Height - 2 * 10;
-            float fheight = (float)height * (currentLevel / maxLevel);
+            float fheight = height * (currentLevel / maxLevel);
             int iheight = (int)fheight;
 
             if (iheight > 0)
             {
-                Rectangle guageRect = new Rectangle(rectangle.X + 10, rectangle.Y + 10 + (height - iheight), rectangle.Width - 2 * 10, iheight);
-                spriteBatch.Draw(RelativityGame.Background, guageRect, gaugeColor);
+                Rectangle gaugeRect = new Rectangle(rectangle.X + 10, rectangle.Y + 10 + (height - iheight), rectangle.Width - 2 * 10, iheight);
+                spriteBatch.Draw(RelativityGame.Background, gaugeRect, gaugeColor);
             }
 
 

@@ -55,8 +55,8 @@ namespace Relativity
         public override void SetCentreAndMargin(int xmargin, int ymargin)
         {
             // Margins 128 and 72 give a 1024 by 576 box at (128, 72).
-            int left = (1280 - (2 * xmargin));
-            this.rectangle = new Rectangle(xmargin, ymargin, left, 720 - 2 * ymargin);
+            int width = (1280 - (2 * xmargin));
+            this.rectangle = new Rectangle(xmargin, ymargin, width, 720 - 2 * ymargin);
         }
 
 

@@ -71,7 +71,7 @@ namespace Relativity
 				}
 				else
 				{
-					float absY = (float)Math.Abs( Y );
+					float absY = Math.Abs( Y );
 					if( absY > 0.5f )
 					{
 						if( Y > 0.0f )
@@ -120,7 +120,7 @@ namespace Relativity
 		{
 			int totalWidth = 1280 - 2 * xmargin;
 
-			int listWidth = (int)( 0.3f * (float)totalWidth );
+			int listWidth = (int)( 0.3f * totalWidth );
 
 			rectangle = new Rectangle( xmargin, ymargin,
 				listWidth, 720 - 2 * ymargin );

@@ -12,7 +12,7 @@ namespace Relativity
     {
         bool bFromFrontEnd;
 
-        public HelpMenuPopup(bool bFrom)
+        public HelpMenuPopup(bool fromFrontEnd)
             
         {
             
@@ -22,8 +22,8 @@ namespace Relativity
             
             this.numSelections = 6;
             
-            this.bFromFrontEnd = bFrom;
-            if (bFrom)
+            this.bFromFrontEnd = fromFrontEnd;
+            if (fromFrontEnd)
             {
                 this.lines[0] = "Return To Main Menu";
             }
@@ -157,7 +157,7 @@ namespace Relativity
                 }
                 else
                 {
-                    float absY = (float)Math.Abs(Y);
+                    float absY = Math.Abs(Y);
                     if (absY > 0.5f)
                     {
                         if (Y > 0)

@@ -134,12 +134,12 @@ namespace Relativity
 			bool fadeOverDetails = (stage < numImages - 1 && 
 			                        fadeOverTop[stage + 1]);
 			// if so, slow it down.
-			float fadeAtom = fadeTime;
+			float fadeInWindow = fadeTime;
 			if(fadeOverDetails)
 			{
 				// The window is doubled, but blend is divided by fadeTime and clamped, so it
 				// reaches 1 after fadeTime. fadeTop stays set across the whole wider window.
-				fadeAtom *= 2.0f;
+				fadeInWindow *= 2.0f;
 			}
 			// Don't fade out if the NEXT one is supposed to fade over.
 			if(timer < fadeTime && !fadeOverDetails)
@@ -151,7 +151,7 @@ namespace Relativity
 					blend = 0;
 				}
 			}
-			else if(timer > imagesTimes[stage] - fadeAtom)
+			else if(timer > imagesTimes[stage] - fadeInWindow)
 			{
 				// Fade down over the next one.
 				blend = (imagesTimes[stage] - timer) / fadeTime;
@@ -199,10 +199,10 @@ namespace Relativity
 		public void LoadData(string directory)
 		{
 			// Figure out the file names to load.
-			string dir = "content/" + directory + "/picinfo.txt";
+			string infoPath = "content/" + directory + "/picinfo.txt";
 
 			using (System.IO.StreamReader file = 
-			       new System.IO.StreamReader(dir))
+			       new System.IO.StreamReader(infoPath))
 			{
 				string line = file.ReadLine();
 				// The first line is the number of images.

@@ -164,7 +164,7 @@ namespace Relativity
         {
             int queueHeight = 330;
             int xdelta = 1280 - 2 * xmargin;
-            int xpart = (int)(0.5f * (float)xdelta);
+            int xpart = (int)(0.5f * xdelta);
 
             this.rectangle = new Rectangle(xmargin, ymargin, xpart, 720 - 2 * ymargin);
 
@@ -197,7 +197,7 @@ namespace Relativity
             {
                 if (RelativityGame.CurrentFlowController.InventionFlags[i] == 0)
                 {
-                    bool canCare = true;
+                    bool inventable = true;
                     for (int j = 0; j < RelativityGame.Inventions[i].NumRequisites; j++)
                     {
                         int preReqInvent = RelativityGame.Inventions[i].PreRequisiteIds[j];
@@ -207,7 +207,7 @@ namespace Relativity
                             if ((RelativityGame.CurrentFlowController.InventionFlags[preReqInvent] & 0x01) == 0 && (RelativityGame.CurrentFlowController.InventionFlags[preReqInvent] & 0x02) == 0)
                             {
                                 //not got this invention READY, or btw, yet
-                                canCare = false;
+                                inventable = false;
                             }
                         }
                         else
@@ -225,11 +225,11 @@ namespace Relativity
                             if (!found)
                             {
                                 //no suitable building
-                                canCare = false;
+                                inventable = false;
                             }
                         }
                     }
-                    if (canCare)
+                    if (inventable)
                     {
                         // we meet all the pre-reqs
                         this.lines[this.numSelections] = RelativityGame.Inventions[i].Name;

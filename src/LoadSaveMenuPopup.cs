@@ -215,7 +215,7 @@ namespace Relativity
                 }
                 else
                 {
-                    float absY = (float)Math.Abs(Y);
+                    float absY = Math.Abs(Y);
 
                     if (absY > 0.5f)
                     {

@@ -1117,14 +1117,14 @@ namespace Relativity
                     }
                     else
                     {
-                        float dist3 = (float)distTowards - originalOrbitalDist;
+                        float dist3 = distTowards - originalOrbitalDist;
                         if (dist3 < 0)
                         {
                             dist3 = -dist3;
                         }
                         if (dist3 < 20.0f)
                         {
-                            orbitalDist = (float)distTowards;
+                            orbitalDist = distTowards;
 
                             orbitHoldSpeed = (float)Math.Sqrt(orbitHoldGrav / orbitalDist);
                             orbitHoldStrength = 0.5f;

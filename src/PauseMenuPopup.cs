@@ -28,7 +28,7 @@ namespace Relativity
         private int exitIdx;
         private int nextIdx;
         private int continueIdx;
-        private int reIdx;
+        private int restartIdx;
         private int moveOnIdx;
 
         protected int from;
@@ -53,7 +53,7 @@ namespace Relativity
                 helpIdx = 1;
                 exitIdx = 2;
                 saveIdx = 3;
-                reIdx = 4;
+                restartIdx = 4;
                 loadIdx = 5;
                 nextIdx = 6;
                 SetCentreAndMargin(450, 250);
@@ -75,7 +75,7 @@ namespace Relativity
                     helpIdx = 4;
                     loadIdx = 5;
                     saveIdx = 6;
-                    reIdx = 7;
+                    restartIdx = 7;
                     SetCentreAndMargin(350, 280);
                 }
                 else
@@ -106,7 +106,7 @@ namespace Relativity
                                 loadIdx = 3;
                                 saveIdx = 4;
                                 exitIdx = 5;
-                                reIdx = 6;
+                                restartIdx = 6;
 
                                 SetCentreAndMargin(350, 210);
                             }
@@ -127,7 +127,7 @@ namespace Relativity
                                 loadIdx = 3;
                                 saveIdx = 4;
                                 exitIdx = 5;
-                                reIdx = 6;
+                                restartIdx = 6;
 
                                 SetCentreAndMargin(350, 210);
                             }
@@ -148,7 +148,7 @@ namespace Relativity
                             loadIdx = 3;
                             saveIdx = 4;
                             exitIdx = 5;
-                            reIdx = 6;
+                            restartIdx = 6;
 
                             SetCentreAndMargin(350, 210);
                         }
@@ -164,7 +164,7 @@ namespace Relativity
                         lines[3] = "Save";
                         lines[4] = "Quit";
 
-                        reIdx = 0;
+                        restartIdx = 0;
                         helpIdx = 1;
                         loadIdx = 2;
                         saveIdx = 3;
@@ -189,7 +189,7 @@ namespace Relativity
                         helpIdx = 1;
                         loadIdx = 2;
                         saveIdx = 3;
-                        reIdx = 4;
+                        restartIdx = 4;
                         exitIdx = 5;
                         nextIdx = 6;
 
@@ -296,10 +296,10 @@ namespace Relativity
                     return false;
                 }
 
-                if (currentSelected == reIdx)
+                if (currentSelected == restartIdx)
                 {
                     // restart level
-                    if (reIdx == 4)
+                    if (restartIdx == 4)
                     {
                         SurePopup popup = new SurePopup(this, 2, "Restart Level - Are you sure?");
                         nextPopup = popup;
@@ -376,7 +376,7 @@ namespace Relativity
                     else
                     {
                         // move up and down the selection list
-                        float absY = (float)(Math.Abs(Y));
+                        float absY = Math.Abs(Y);
                         if (absY > 0.5f)
                         {
                             if (Y > 0.0f)

@@ -195,7 +195,7 @@ namespace Relativity
         {
             if (ownerGod >= 0) // Owned
             {
-                return RelativityGame.Gods[(int)ownerGod].MapColour; // Player colour
+                return RelativityGame.Gods[ownerGod].MapColour; // Player colour
             }
             else // Unowned, not attackable yet
             {
@@ -305,8 +305,8 @@ namespace Relativity
             }
 
             str = sr.ReadLine();
-            int bIsPlayer = System.Convert.ToInt32(str);
-            if (bIsPlayer == 1)
+            int hasPlayerPlanet = System.Convert.ToInt32(str);
+            if (hasPlayerPlanet == 1)
             {
                 if (ownerGod == GOD_SQUISHIANS)
                 {
@@ -650,7 +650,7 @@ namespace Relativity
 
             if (ownerGod >= 0)
             {
-                RelativityGame.Gods[(int)ownerGod].UpdatePlanet(this, gameTime);
+                RelativityGame.Gods[ownerGod].UpdatePlanet(this, gameTime);
             }
             else
             {
@@ -675,11 +675,6 @@ namespace Relativity
 
             if (attackListHead != null)
             {
-                Vector3 vel = new Vector3(Velocity.X * speedModifier, 0, Velocity.Y * speedModifier);
-
-                Vector2 minPos = RelativityGame.MainScreen.DrawMin();
-                Vector2 maxPos = RelativityGame.MainScreen.DrawMax();
-
                 UpdateAttack(gameTime);
             }
             
@@ -703,7 +698,7 @@ namespace Relativity
 					else
 					{
 						waveDamageTimer = 0.5f;
-						float pp = playerPlanet.Population;
+						float oldPopulation = playerPlanet.Population;
 						if (waveHeight > 0.5f)
 						{
 							playerPlanet.Population -= (waveHeight - 0.5f) * 40.0f;
@@ -723,7 +718,7 @@ namespace Relativity
                             playerPlanet.Population -= 5.0f;
                         }
 						
-						PopulationChangePopup pop1 = new PopulationChangePopup(this, new Vector2(-20.0f, -60.0f), pp, playerPlanet.Population, 0.5f);
+						PopulationChangePopup pop1 = new PopulationChangePopup(this, new Vector2(-20.0f, -60.0f), oldPopulation, playerPlanet.Population, 0.5f);
 						RelativityGame.MainScreen.AddPopup(pop1);
 
 						if (playerPlanet.Population < 0)
@@ -764,12 +759,9 @@ namespace Relativity
 
             if (attackListHead == null) return;
             
-            Vector3 lvl2 = new Vector3(Position.X, Height, Position.Y);
+            Vector3 worldPos = new Vector3(Position.X, Height, Position.Y);
 
-            Vector3 SL3 = Vector3.Transform(lvl2, RelativityGame.Camera.CameraViewMatrix);
-            Vector3 SL4 = Vector3.Transform(SL3, RelativityGame.Camera.CameraProjectionMatrix);
-
-            Vector3 vec = RelativityGame.Device.Viewport.Project(lvl2,
+            Vector3 vec = RelativityGame.Device.Viewport.Project(worldPos,
                 RelativityGame.Camera.CameraProjectionMatrix,
                 RelativityGame.Camera.CameraViewMatrix, Matrix.Identity);
 
@@ -820,7 +812,7 @@ namespace Relativity
                         new Vector2(0, 0), effects, 0);
 
                     RelativityGame.MainScreen.Batch.Draw(defender.Texture, rect, null,
-                        new Color((byte)255, (byte)255, (byte)255, (byte)trans), MathHelper.ToRadians(-90),
+                        new Color((byte)255, (byte)255, (byte)255, trans), MathHelper.ToRadians(-90),
                         new Vector2(0, 0), effects, 0);
                 }
                 else
@@ -853,7 +845,7 @@ namespace Relativity
                     new Vector2(0, 0), effects, 0);
 
                 RelativityGame.MainScreen.Batch.Draw(attacker.Texture, rect2, null,
-                    new Color((byte)255, (byte)255, (byte)255, (byte)trans), MathHelper.ToRadians(90),
+                    new Color((byte)255, (byte)255, (byte)255, trans), MathHelper.ToRadians(90),
                     new Vector2(0, 0), effects, 0);
             }
             else

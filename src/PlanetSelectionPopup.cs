@@ -83,9 +83,9 @@ namespace Relativity
                 }
                 else
                 {
-                    float fY = (float)Math.Abs(Y);
+                    float absY = Math.Abs(Y);
                     
-                    if (fY > 0.5f)
+                    if (absY > 0.5f)
                     {
                         if (Y > 0)
                         {
@@ -158,8 +158,8 @@ namespace Relativity
 
         public void InsertSorted(Planet plan, float[] dists)
         {
-            Vector2 gplane2 = new Vector2(RelativityGame.Camera.CameraLookAt.X, RelativityGame.Camera.CameraLookAt.Z);
-            float d = (plan.Position - gplane2).Length();
+            Vector2 lookAt2D = new Vector2(RelativityGame.Camera.CameraLookAt.X, RelativityGame.Camera.CameraLookAt.Z);
+            float d = (plan.Position - lookAt2D).Length();
             if (numSelections < numLines)
                 numSelections++;
             for (int i = 0; i < numLines; i++)

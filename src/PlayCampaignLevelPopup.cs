@@ -84,11 +84,11 @@ namespace Relativity
                     }
                     else
                     {
-                        float fY = (float)Math.Abs(Y);
+                        float absY = Math.Abs(Y);
                         // Only a deflection past 0.5 counts. Up (positive Y) moves the highlight
                         // up, and at entry 0 with ten entries it wraps to 9. Down wraps from 9
                         // back to 0.
-                        if (fY > 0.5f)
+                        if (absY > 0.5f)
                         {
                             if (Y > 0.0f)
                             {
@@ -149,9 +149,9 @@ namespace Relativity
         /// </summary>
         public override void SetCentreAndMargin(int xmargin, int ymargin)
         {
-            int _width = 1280 - 2 * xmargin;
+            int width = 1280 - 2 * xmargin;
             rectangle = new Rectangle(xmargin, ymargin,
-                                              _width, 720 - 2 * ymargin);
+                                              width, 720 - 2 * ymargin);
         }
     }
 }

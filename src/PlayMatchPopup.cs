@@ -100,7 +100,7 @@ namespace Relativity
                     }
                     else
                     {
-                        float absY = (float)Math.Abs(Y);
+                        float absY = Math.Abs(Y);
                         if (absY > 0.5f)
                         {
                             if (Y > 0.0f)

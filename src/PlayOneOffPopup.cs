@@ -119,18 +119,18 @@ namespace Relativity
 
         public void FillInfo()
         {
-            string str = "Galaxy ";
-            string text = "";
-            text += (char)(this.parameters[0] + 64);
-            string text1 = "";
-            text1 += (char)(this.parameters[1] + 64);
-            string text2 = "";
-            text2 += (char)(this.parameters[2] + 64);
-            str = str + text + text1 + text2;
-            this.infoPop.Lines[0] = str;
-            this.infoPop.Lines[1] = text;
-            this.infoPop.Lines[2] = text1;
-            this.infoPop.Lines[3] = text2;
+            string galaxyName = "Galaxy ";
+            string letter1 = "";
+            letter1 += (char)(this.parameters[0] + 64);
+            string letter2 = "";
+            letter2 += (char)(this.parameters[1] + 64);
+            string letter3 = "";
+            letter3 += (char)(this.parameters[2] + 64);
+            galaxyName = galaxyName + letter1 + letter2 + letter3;
+            this.infoPop.Lines[0] = galaxyName;
+            this.infoPop.Lines[1] = letter1;
+            this.infoPop.Lines[2] = letter2;
+            this.infoPop.Lines[3] = letter3;
             if (this.parameters[3] == 1)
             {
                 this.infoPop.Lines[4] = "Walkover";
@@ -216,13 +216,13 @@ namespace Relativity
                 {
                     if (this.moveTimer > 0f)
                     {
-                        float num = (float)gameTime.ElapsedGameTime.TotalSeconds;
-                        this.moveTimer -= num;
+                        float elapsed = (float)gameTime.ElapsedGameTime.TotalSeconds;
+                        this.moveTimer -= elapsed;
                     }
                     else
                     {
-                        float num2 = Math.Abs(Y);
-                        if (num2 > 0.5f)
+                        float absY = Math.Abs(Y);
+                        if (absY > 0.5f)
                         {
                             if (Y > 0f)
                             {
@@ -258,12 +258,12 @@ namespace Relativity
 
         public override void SetCentreAndMargin(int xmargin, int ymargin)
         {
-            int num = 1280 - 2 * xmargin;
-            int num2 = (int)(0.6f * num);
-            this.rectangle = new Microsoft.Xna.Framework.Rectangle(xmargin, ymargin, num2, 720 - 2 * ymargin);
-            this.infoPop.SetX(xmargin + num2);
+            int width = 1280 - 2 * xmargin;
+            int selectionWidth = (int)(0.6f * width);
+            this.rectangle = new Microsoft.Xna.Framework.Rectangle(xmargin, ymargin, selectionWidth, 720 - 2 * ymargin);
+            this.infoPop.SetX(xmargin + selectionWidth);
             this.infoPop.SetY(ymargin);
-            this.infoPop.SetWidth(num - num2);
+            this.infoPop.SetWidth(width - selectionWidth);
             this.infoPop.SetHeight(720 - 2 * ymargin);
         }
     }

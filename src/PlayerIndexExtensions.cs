@@ -12,14 +12,13 @@ namespace Relativity
         {
             // Make sure we own the device we want to save to
             // and make sure the player isn't in a 'guest' account
-            PlayerIndex ControllerIdx = RelativityGame.ControllerIdx;
             if (RelativityGame.StorageDevice == null || !RelativityGame.StorageDevice.IsConnected)
                 return false;
 
             if (Microsoft.Xna.Framework.GamerServices.Guide.IsVisible)
                 return false;
 
-            var gamer = Microsoft.Xna.Framework.GamerServices.Gamer.SignedInGamers[ControllerIdx];
+            var gamer = Microsoft.Xna.Framework.GamerServices.Gamer.SignedInGamers[RelativityGame.ControllerIdx];
             if (gamer == null)
                 return false;
 

@@ -571,8 +571,8 @@ namespace Relativity
 
             loc = new Vector2(xPos + 680, yPos);
             int popInt = (int)population;
-            string popY = "Population: ";
-            spriteBatch.DrawString(RelativityGame.FontVedana30, popY + popInt, loc,
+            string popLabel = "Population: ";
+            spriteBatch.DrawString(RelativityGame.FontVedana30, popLabel + popInt, loc,
                     Color.White, 0, origin, 1, SpriteEffects.None, 0.5f);
 
             yPos += 110;

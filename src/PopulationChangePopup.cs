@@ -52,12 +52,10 @@ namespace Relativity
         {
             //move to screen space:
             Vector3 position = new Vector3(planet.Position.X, planet.Height, planet.Position.Y);
-            Vector3 pos = Vector3.Transform(position, RelativityGame.Camera.CameraViewMatrix);
-            pos = Vector3.Transform(pos, RelativityGame.Camera.CameraProjectionMatrix);
-            Vector3 pos2 = RelativityGame.Device.Viewport.Project(position, RelativityGame.Camera.CameraProjectionMatrix, RelativityGame.Camera.CameraViewMatrix, Matrix.Identity);
+            Vector3 screenPoint = RelativityGame.Device.Viewport.Project(position, RelativityGame.Camera.CameraProjectionMatrix, RelativityGame.Camera.CameraViewMatrix, Matrix.Identity);
             Vector2 screenPos;
-            screenPos.X = (int)(pos2.X + offset.X);
-            screenPos.Y = (int)(pos2.Y + offset.Y);
+            screenPos.X = (int)(screenPoint.X + offset.X);
+            screenPos.Y = (int)(screenPoint.Y + offset.Y);
             float prop = time / totalTime;
             float pop = prop * startPop + (1.0f - prop) * endPop;
             string popStr = ((int)pop).ToString();

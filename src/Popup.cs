@@ -65,15 +65,15 @@ namespace Relativity
         }
 
 
-        public void SetX(int h)
+        public void SetX(int x)
         {
-            rectangle.X = h;
+            rectangle.X = x;
         }
 
 
-        public void SetY(int h)
+        public void SetY(int y)
         {
-            rectangle.Y = h;
+            rectangle.Y = y;
         }
 
 

@@ -67,7 +67,7 @@ namespace Relativity
             }
         }
 
-        public void RunLogo(bool showCom)
+        public void RunLogo(bool showCompletePics)
         {
             // In DEV_SETUP the logo is skipped and the screen starts directly at the press-start
             // fade-in.
@@ -76,7 +76,7 @@ namespace Relativity
                 fadeLevel = 0.0f;  //fake out
                 return;
             }
-            if (showCom)
+            if (showCompletePics)
             {
                 imagePlayer = new ImagePlayer("FrontMenu/CompletePics", this);
                 RelativityGame.SoundManager.ChangeVolume(0.2f);
@@ -139,18 +139,18 @@ namespace Relativity
 
         public override void Draw(GameTime gameTime)
         {
-            byte c = 255;
+            byte alpha = 255;
             // Alpha follows fadeLevel during fade-in; for example, 0.5 s gives 127.
             if (fadeLevel < 1.0f)
             {
-                c = (byte)((fadeLevel / 1.0f) * 255.0f);
+                alpha = (byte)((fadeLevel / 1.0f) * 255.0f);
             }
 
             // The fade-out alpha overrides the fade-in alpha. fadeOutLevel 0.25 gives 63 as it
             // counts down toward the front end.
             if (fadeOutLevel < 10.0f)
             {
-                c = (byte)((MathHelper.Max(fadeOutLevel, 0.0f) / 1.0f) * 255.0f);
+                alpha = (byte)((MathHelper.Max(fadeOutLevel, 0.0f) / 1.0f) * 255.0f);
             }
 
             batch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied); 
@@ -159,7 +159,7 @@ namespace Relativity
             {
                 // backgroundfadeLevel is only ever set to 0 or 1 here, so the front-end background
                 // is either hidden or fully opaque behind the fading image.
-                byte level = (byte)(((float)backgroundfadeLevel) * 255.0f); 
+                byte level = (byte)(backgroundfadeLevel * 255.0f); 
                 Rectangle r2 = new Rectangle(0,0,1280,720); 
                 batch.Draw(RelativityGame.FrontEndBackground,r2,new Color((byte)255,(byte)255,(byte)255,level));   
             }
@@ -172,7 +172,7 @@ namespace Relativity
             }
             
             Rectangle r = new Rectangle(0, 0, 1280, 720);
-            batch.Draw(RelativityGame.PressStart, r, new Color((byte)255, (byte)255, (byte)255, c));
+            batch.Draw(RelativityGame.PressStart, r, new Color((byte)255, (byte)255, (byte)255, alpha));
             batch.End();
         }
     }

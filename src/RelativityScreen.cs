@@ -560,7 +560,7 @@ namespace Relativity
 		public void AddInfoPausePopup(string st, 
 				int xmargin, int ymargin,
 				float delay,
-				bool inv)
+				bool renderPopupsBehind)
 		{
 			inventedPopup = new TextPopup();
 
@@ -591,8 +591,8 @@ namespace Relativity
 			bu.Timer = delay;
 			bu.MessageTo = this;
 
-			inventedrenderPop = inv;
-			oneUpdate = inv;
+			inventedrenderPop = renderPopupsBehind;
+			oneUpdate = renderPopupsBehind;
 		}
 
 		//first time planet build popped 
@@ -980,7 +980,7 @@ namespace Relativity
 							maxGap = maxMove;
 
 						gapDiff.Normalize();
-						currentLookAt = currentLookAt + (float)maxGap * gapDiff;
+						currentLookAt = currentLookAt + maxGap * gapDiff;
 						RelativityGame.Camera.CameraLookAt = currentLookAt;
 
 						//target very far away, snap to it

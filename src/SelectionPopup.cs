@@ -50,9 +50,9 @@ namespace Relativity
                 }
                 else
                 {
-                    float abs = (float)System.Math.Abs(Y);
+                    float absY = System.Math.Abs(Y);
 
-                    if (abs > 0.5f)
+                    if (absY > 0.5f)
                     {
                         if (Y > 0)
                         {
@@ -100,7 +100,7 @@ namespace Relativity
                 spriteBatch.DrawString(RelativityGame.FontVedana22, title, pos, Color.White, 0, origin, 1.0f, SpriteEffects.None, 0.5f);
             }
 
-            y += (int)RelativityGame.FontVedana22.LineSpacing + 20;
+            y += RelativityGame.FontVedana22.LineSpacing + 20;
 
             for (int i = 0; i < NumLines; ++i)
             {

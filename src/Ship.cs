@@ -561,8 +561,8 @@ namespace Relativity
         {
             int x = 80;
             Vector2 pos = new Vector2((float)x, (float)y);
-            Vector2 verbosePos = new Vector2(0.0f, 0.0f);
-            spriteBatch.DrawString(RelativityGame.FontVedana14, text, pos, Color.White, 0.0f, verbosePos, 1.0f, SpriteEffects.None, 0.5f);
+            Vector2 origin = new Vector2(0.0f, 0.0f);
+            spriteBatch.DrawString(RelativityGame.FontVedana14, text, pos, Color.White, 0.0f, origin, 1.0f, SpriteEffects.None, 0.5f);
             y += 27;
 
             for (int i = 0; i < level; i++)
@@ -580,14 +580,14 @@ namespace Relativity
 
             int x = 80;
 
-            Vector2 verbosePos = new Vector2(0.0f, 0.0f);
+            Vector2 origin = new Vector2(0.0f, 0.0f);
 
             Vector2 pos = new Vector2((float)x, (float)y);
 
-            spriteBatch.DrawString(RelativityGame.FontVedana30, Name, pos, Color.White, 0.0f, verbosePos, 1.0f, SpriteEffects.None, 0.5f);
+            spriteBatch.DrawString(RelativityGame.FontVedana30, Name, pos, Color.White, 0.0f, origin, 1.0f, SpriteEffects.None, 0.5f);
 
             pos = new Vector2((float)(x + 550), (float)(y + 15));
-            spriteBatch.DrawString(RelativityGame.FontVedana22, "Shield:", pos, Color.White, 0.0f, verbosePos, 1.0f, SpriteEffects.None, 0.5f);
+            spriteBatch.DrawString(RelativityGame.FontVedana22, "Shield:", pos, Color.White, 0.0f, origin, 1.0f, SpriteEffects.None, 0.5f);
 
             Rectangle shieldBox = new Rectangle(x + 660, y + 15, (int)(230*(currentShield / fullShield)), 40);
             
@@ -726,7 +726,7 @@ namespace Relativity
 
 
             Vector2 tPos = targetPos;
-            bool bFixed = false;
+            bool bRetarget = false;
             if (targetPlanet.AsPlanet() != null)
             {
 
@@ -734,18 +734,18 @@ namespace Relativity
                 targetPos = tPos;
                 if (targetPlanet.AsPlanet().FadeOutTime > 0.0f)
                 {
-                    bFixed = true;
+                    bRetarget = true;
                 }
             }
             else
             {
                 if (targetPlanet.Index > 0.0f)
                 {
-                    bFixed = true;
+                    bRetarget = true;
                 }
             }
 
-            if (bFixed)
+            if (bRetarget)
             {
                 int newGod = OwnerGod;
                 if (RelativityGame.Gods[newGod].NumPlanets == 0)
@@ -889,7 +889,7 @@ namespace Relativity
 
 
             Vector2 vBraking = velocity - (autoPlanetDir * Vector2.Dot(autoPlanetDir, velocity));
-            float lenBraking = (float)Vector2.Dot(velocity, autoPlanetDir);
+            float lenBraking = Vector2.Dot(velocity, autoPlanetDir);
 
             bool doAccel = false;
             if (enginesLevel > 1)
@@ -1666,9 +1666,9 @@ namespace Relativity
         {
             Wormhole w = new Wormhole();
             w.OwnerGod = OwnerGod;
-            float gridHalf = RelativityGame.MainScreen.Continuum.GridSize;
-            float newX = gridHalf * (float)Math.Round(position.X / gridHalf);
-            float newY = gridHalf * (float)Math.Round(position.Y / gridHalf);
+            float gridSize = RelativityGame.MainScreen.Continuum.GridSize;
+            float newX = gridSize * (float)Math.Round(position.X / gridSize);
+            float newY = gridSize * (float)Math.Round(position.Y / gridSize);
 
             w.Position = new Vector2(newX, newY);
             w.IsFixed = true;
@@ -1699,9 +1699,9 @@ namespace Relativity
                         Wormhole w = new Wormhole();
                         w.OwnerGod = OwnerGod;
 
-                        float gridHalf = RelativityGame.MainScreen.Continuum.GridSize;
-                        float newX = gridHalf * (float)Math.Round(position.X / gridHalf);
-                        float newY = gridHalf * (float)Math.Round(position.Y / gridHalf);
+                        float gridSize = RelativityGame.MainScreen.Continuum.GridSize;
+                        float newX = gridSize * (float)Math.Round(position.X / gridSize);
+                        float newY = gridSize * (float)Math.Round(position.Y / gridSize);
                         w.Position = new Vector2(newX, newY);
                         w.IsFixed = true;
 
@@ -1800,7 +1800,7 @@ namespace Relativity
             {
                 return;
             }
-            float currentShieldVal = currentShield;
+            float previousShield = currentShield;
             currentShield -= Projectile.Damage;
 
             if (currentShield < 0)
@@ -1809,7 +1809,7 @@ namespace Relativity
             }
             if (OwnerGod == 1)
             {
-                PopulationChangePopup popup = new PopulationChangePopup(this, new Vector2(-20, -60), currentShieldVal, currentShield, 1.0f);
+                PopulationChangePopup popup = new PopulationChangePopup(this, new Vector2(-20, -60), previousShield, currentShield, 1.0f);
                 RelativityGame.MainScreen.AddPopup(popup);
             }
         }
@@ -2021,10 +2021,10 @@ namespace Relativity
 
             Vector3 vVec = dir * elapsedUncorrectedSecs;
             Vector2 newDir = new Vector2(vVec.X, vVec.Z);
-            float fuelGuage = vVec.Length() * fuelConsumptionPerSec;
+            float fuelUsed = vVec.Length() * fuelConsumptionPerSec;
             if( RelativityGame.DEV_SETUP == false )
             {
-                fuel -= fuelGuage;
+                fuel -= fuelUsed;
             }
             
             if (newDir.Length() > 0.00000001f)

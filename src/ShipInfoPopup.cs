@@ -39,10 +39,10 @@ namespace Relativity
         /// </summary>
         public override void SetCentreAndMargin(int xmargin, int ymargin)
         {
-            int _width = 1280 - 2 * xmargin;
-            int _width2 = (int)(0.5f * (float)_width);
+            int width = 1280 - 2 * xmargin;
+            int halfWidth = (int)(0.5f * width);
             rectangle = new Rectangle(xmargin, ymargin,
-                                              _width2, 720 - 2 * ymargin);
+                                              halfWidth, 720 - 2 * ymargin);
         }
 
         public void FillInfo()
@@ -65,8 +65,7 @@ namespace Relativity
             }
 
             infoPop.AddText(currentShip.Name, 0);
-            String str = currentShip.Info;
-            infoPop.AddText(str, 1);
+            infoPop.AddText(currentShip.Info, 1);
         }
 
         /// <summary>

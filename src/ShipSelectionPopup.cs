@@ -117,7 +117,7 @@ namespace Relativity
 
             if (!bRight && numSelections > 0)
             {
-                float elapsedSeconds, diff;
+                float elapsedSeconds, absY;
 
                 if (moveTimer > 0)
                 {
@@ -126,8 +126,8 @@ namespace Relativity
                 }
                 else
                 {
-                    diff = (float)Math.Abs(Y);
-                    if (diff > 0.5f)
+                    absY = Math.Abs(Y);
+                    if (absY > 0.5f)
                     {
                         if (Y > 0)
                         {
@@ -160,11 +160,11 @@ namespace Relativity
         public override void SetCentreAndMargin(int xmargin, int ymargin)
         {
             int w = RelativityGame.SCREEN_X - 2 * xmargin;
-            int h1 = (int)(0.4f * w);
-            rectangle = new Rectangle(xmargin, ymargin, h1, RelativityGame.SCREEN_Y - 2 * ymargin);
-            infoPop.SetX(xmargin + h1);
+            int listWidth = (int)(0.4f * w);
+            rectangle = new Rectangle(xmargin, ymargin, listWidth, RelativityGame.SCREEN_Y - 2 * ymargin);
+            infoPop.SetX(xmargin + listWidth);
             infoPop.SetY(ymargin);
-            infoPop.SetWidth(w - h1);
+            infoPop.SetWidth(w - listWidth);
             infoPop.SetHeight(RelativityGame.SCREEN_Y - 2 * ymargin);
         }
         public void FillList()

@@ -23,8 +23,8 @@ namespace Relativity
     {
         /// <summary>
         /// Eleven settings read by index: 0 to 2 form the galaxy letters and number, 3 picks the AI
-        /// file, 4 and 5 seed the minQuick values, 6 is the AI strength, and 7 to 10 gate
-        /// inventions, build flags and AI limits.
+        /// file, 4 and 5 are the starting player and enemy planets, 6 is the max star systems, and
+        /// 7 to 10 gate inventions, build flags and AI limits.
         /// </summary>
         private int[] parameters;
         private TextPopup pop;
@@ -70,8 +70,7 @@ namespace Relativity
                 // One setting per line; Convert.ToInt32 throws on a non-numeric line, and the
                 // values overwrite the array given to the constructor, which therefore needs at
                 // least eleven entries.
-                string text = sr.ReadLine();
-                parameters[i] = Convert.ToInt32(text);
+                parameters[i] = Convert.ToInt32(sr.ReadLine());
             }
             base.LoadData(sr);
         }
@@ -236,7 +235,6 @@ namespace Relativity
 
         public override void Update(GameTime gameTime)
         {
-            float elapsedTime = (float)gameTime.ElapsedGameTime.TotalSeconds;
             base.Update(gameTime);
             bool bVictory = false;
 
@@ -405,9 +403,9 @@ namespace Relativity
         {
             timePlayed = 0.0f;
             // startNumRangers is the number of ships each player planet gets after the build;
-            // firstPass starts at 1 and is cleared after the first failed build.
-            int i, m, startNumRangers = 1, aiStrength = parameters[6], firstPass = 1;
-            int minQuick1 = parameters[4], minQuick2 = parameters[5];
+            // axis starts at 1 and is cleared after the first failed build.
+            int i, m, startNumRangers = 1, maxStars = parameters[6], axis = 1;
+            int playerPlanets = parameters[4], enemyPlanets = parameters[5];
             string aiFile;
             // Packs the three galaxy settings into one number, two decimal digits each: settings
             // 1, 2 and 3 give 1000000 + 20000 + 300 = 1020300. Values up to 99 keep the digits
@@ -417,7 +415,7 @@ namespace Relativity
             aiFile = "content/Levels/singleAI";
             // Setting 3 selects the AI file, so a value of 2 loads content/Levels/singleAI2.txt.
             aiFile += parameters[3] + ".txt";
-            int iterations = 10000000;
+            int restrictHabitable = 10000000;
             bool bLoaded = false;
             // need to set up galaxy
             while (!bLoaded)
@@ -428,50 +426,50 @@ namespace Relativity
                 RelativityGame.TheGame.AIFileName = aiFile;
 
                 GetStartInventionFlags(inventionFlags);
-                bLoaded = CreateGalaxy(galaxyNumber, 0, minQuick1, minQuick2, firstPass, iterations, aiStrength);
+                bLoaded = CreateGalaxy(galaxyNumber, 0, playerPlanets, enemyPlanets, axis, restrictHabitable, maxStars);
                 if (!bLoaded)
                 {
-                    // The first failure only retries with firstPass cleared and nothing else
+                    // The first failure only retries with axis cleared and nothing else
                     // changed.
-                    if (firstPass == 1)
+                    if (axis == 1)
                     {
-                        firstPass = 0;
+                        axis = 0;
                     }
                     else
                     {
-                        // Later failures loosen the minQuick values before changing the galaxy.
-                        // With aiStrength below 3 and either value above 4, each value above 3
+                        // Later failures loosen both planet counts before changing the galaxy.
+                        // With maxStars below 3 and either value above 4, each value above 3
                         // drops by one per retry; for example 6 and 4 become 5 and 3, then 4 and
                         // 3, after which this branch stops applying.
-                        if (aiStrength < 3)
+                        if (maxStars < 3)
                         {
-                            if (minQuick2 > 4 || minQuick1 > 4)
+                            if (enemyPlanets > 4 || playerPlanets > 4)
                             {
-                                if (minQuick2 > 3)
+                                if (enemyPlanets > 3)
                                 {
-                                    minQuick2--;
+                                    enemyPlanets--;
                                 }
-                                if (minQuick1 > 3)
+                                if (playerPlanets > 3)
                                 {
-                                    minQuick1--;
+                                    playerPlanets--;
                                 }
                                 continue;
                             }
                         }
-                        // With aiStrength below 2 the same happens down to a floor of 1 while
+                        // With maxStars below 2 the same happens down to a floor of 1 while
                         // either value is above 2; only when neither branch applies is
                         // galaxyNumber advanced to try the next galaxy.
-                        if (aiStrength < 2)
+                        if (maxStars < 2)
                         {
-                            if (minQuick2 > 2 || minQuick1 > 2)
+                            if (enemyPlanets > 2 || playerPlanets > 2)
                             {
-                                if (minQuick2 > 1)
+                                if (enemyPlanets > 1)
                                 {
-                                    minQuick2--;
+                                    enemyPlanets--;
                                 }
-                                if (minQuick1 > 1)
+                                if (playerPlanets > 1)
                                 {
-                                    minQuick1--;
+                                    playerPlanets--;
                                 }
                                 continue;
                             }

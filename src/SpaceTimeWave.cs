@@ -143,7 +143,7 @@ namespace Relativity
                 float u = uDif / wLength;
 
                 float v = vDif / wWidth;
-                float l = (float)Math.Sqrt((double)(u * u + v * v));
+                float l = (float)Math.Sqrt(u * u + v * v);
                 if (l > 1)
                     l = 1.0f;
                 l = 1.0f - l;
@@ -226,14 +226,14 @@ namespace Relativity
             {
                 if (dist < RelativityGame.WAVE_DEFLECTDISTANCE)
                 {
-                    float div = RelativityGame.WAVE_DAMPMULTIPLIERMAX;
-                    waveDamp *= div;
+                    float dampMultiplier = RelativityGame.WAVE_DAMPMULTIPLIERMAX;
+                    waveDamp *= dampMultiplier;
                 }
                 else
                 {
                     float l = (RelativityGame.SPACETIMEWAVE_INCHECKRADIUS_DEFAULT - dist) / RelativityGame.WAVE_DEFLECTDISTANCERANGE;
-                    float div = RelativityGame.WAVE_DAMPMULTIPLIERMAX * (1.0f - l) + RelativityGame.WAVE_DAMPMULTIPLIERMIN;
-                    waveDamp *= div;
+                    float dampMultiplier = RelativityGame.WAVE_DAMPMULTIPLIERMAX * (1.0f - l) + RelativityGame.WAVE_DAMPMULTIPLIERMIN;
+                    waveDamp *= dampMultiplier;
                 }
 
                 nearestEnemyObject = Obj;
@@ -258,7 +258,7 @@ namespace Relativity
 
                 float u = uDif / wLength;
                 float v = vDif / wWidth;
-                float l = (float)Math.Sqrt((double)(u * u + v * v));
+                float l = (float)Math.Sqrt(u * u + v * v);
                 if (l > 1)
                     l = 1.0f;
                 l = 1.0f - l;

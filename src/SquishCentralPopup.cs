@@ -37,12 +37,10 @@ namespace Relativity
 
         public override void Render(SpriteBatch spriteBatch, GameTime gameTime)
         {
-            Microsoft.Xna.Framework.Vector3 vector = new Microsoft.Xna.Framework.Vector3(RelativityGame.MainScreen.LookAtObject.Object.Position.X, RelativityGame.MainScreen.LookAtObject.Object.Height, RelativityGame.MainScreen.LookAtObject.Object.Position.Y);
-            Microsoft.Xna.Framework.Vector3 viewPos = Microsoft.Xna.Framework.Vector3.Transform(vector, RelativityGame.Camera.CameraViewMatrix);
-            Microsoft.Xna.Framework.Vector3.Transform(viewPos, RelativityGame.Camera.CameraProjectionMatrix);
-            Microsoft.Xna.Framework.Vector3 vec = RelativityGame.Device.Viewport.Project(vector, RelativityGame.Camera.CameraProjectionMatrix, RelativityGame.Camera.CameraViewMatrix, Microsoft.Xna.Framework.Matrix.Identity);
-            this.rectangle.X = (int)(vec.X - 190f);
-            this.rectangle.Y = (int)(vec.Y - 110f);
+            Microsoft.Xna.Framework.Vector3 worldPos = new Microsoft.Xna.Framework.Vector3(RelativityGame.MainScreen.LookAtObject.Object.Position.X, RelativityGame.MainScreen.LookAtObject.Object.Height, RelativityGame.MainScreen.LookAtObject.Object.Position.Y);
+            Microsoft.Xna.Framework.Vector3 screenPos = RelativityGame.Device.Viewport.Project(worldPos, RelativityGame.Camera.CameraProjectionMatrix, RelativityGame.Camera.CameraViewMatrix, Microsoft.Xna.Framework.Matrix.Identity);
+            this.rectangle.X = (int)(screenPos.X - 190f);
+            this.rectangle.Y = (int)(screenPos.Y - 110f);
             spriteBatch.Draw(RelativityGame.SquishCentral, this.rectangle, Color.White);
             base.Render(spriteBatch, gameTime);
         }

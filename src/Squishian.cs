@@ -387,7 +387,7 @@ namespace Relativity
                 // Spawn
                 // Find nearest Gyanese planet to attack
 
-                float minLength = 1000000000; // Infinity
+                float minLengthSquared = 1000000000; // Infinity
 
                 for (Object heavyObj = RelativityGame.Galaxies[0].HeavyObjectListHead; heavyObj != null; heavyObj = heavyObj.Next)
                 {
@@ -396,9 +396,9 @@ namespace Relativity
                         Planet plan = (Planet)heavyObj;
                         float lengthSquared = (plan.Position - fromPlanet.Position).LengthSquared();
 
-                        if (plan.OwnerGod != GOD_SQUISHIAN && lengthSquared < minLength)
+                        if (plan.OwnerGod != GOD_SQUISHIAN && lengthSquared < minLengthSquared)
                         {
-                            minLength = lengthSquared;
+                            minLengthSquared = lengthSquared;
                             chosenPlanet = plan;
                         }
                     }
@@ -511,11 +511,11 @@ namespace Relativity
                 for (int j = 1; j < RelativityGame.Gods[GOD_GYANESE].NumPlanets; j++)
                 {
                     checkPlanet = RelativityGame.Gods[GOD_GYANESE].Planets[j];
-                    float lengthSq = (checkPlanet.Position - plan.Position).Length();
+                    float distance = (checkPlanet.Position - plan.Position).Length();
 
-                    if (lengthSq < minDistanceToGyan)
+                    if (distance < minDistanceToGyan)
                     {
-                        minDistanceToGyan = lengthSq;
+                        minDistanceToGyan = distance;
                     }
                 }
 
@@ -656,8 +656,7 @@ namespace Relativity
                 Planet outermost = plan;
                 if (destStar.NumStarPlanets > 0)
                 {
-                    int s = destStar.NumStarPlanets - 1;
-                    outermost = destStar.StarPlanets[s];
+                    outermost = destStar.StarPlanets[destStar.NumStarPlanets - 1];
                 }
 
                 float plansMax = (outermost.Position - destStar.Position).Length();

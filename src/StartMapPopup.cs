@@ -85,9 +85,9 @@ namespace Relativity
 
         public override void SetCentreAndMargin(int xmargin, int ymargin)
         {
-            int _width = 1280 - 2 * xmargin;
+            int width = 1280 - 2 * xmargin;
             rectangle = new Rectangle(xmargin, ymargin,
-                                              _width, 720 - 2 * ymargin);
+                                              width, 720 - 2 * ymargin);
         }
     }
 }

@@ -83,7 +83,7 @@ namespace Relativity
             {
                 if (numSelections > 0)
                 {
-                    float elapsedSeconds, diff;
+                    float elapsedSeconds, absY;
 
                     if (moveTimer > 0)
                     {
@@ -92,8 +92,8 @@ namespace Relativity
                     }
                     else
                     {
-                        diff = (float)Math.Abs(Y);
-                        if (diff > 0.5f)
+                        absY = Math.Abs(Y);
+                        if (absY > 0.5f)
                         {
                             if (Y > 0)
                             {

@@ -129,7 +129,7 @@ namespace Relativity
         {
             int edge = rectangle.Width - 40;
 
-            int found = startLine;
+            int idx = startLine;
             string line;
             using(var sr = new StreamReader(fileName))
             {
@@ -169,14 +169,14 @@ namespace Relativity
 
                 // Stops at the end of the file or when all numLines slots are used, whichever
                 // comes first.
-                while(!sr.EndOfStream && found < numLines)
+                while(!sr.EndOfStream && idx < numLines)
                 {
                     line = sr.ReadLine();
-                    lines[found] = string.Empty;
+                    lines[idx] = string.Empty;
 
                     //make automatic right fragmenting on word boundaries
                     SpriteFont font = RelativityGame.FontVedana18;
-                    if((lineFlags[found]&TextLineFlag_Title)!=0)
+                    if((lineFlags[idx]&TextLineFlag_Title)!=0)
                     {
                         font = RelativityGame.FontVedana22;
                     }
@@ -186,13 +186,13 @@ namespace Relativity
                     {
                       if(bWrap)
                       {  
-                        Vector2 length = font.MeasureString(lines[found]+word);
+                        Vector2 length = font.MeasureString(lines[idx]+word);
                         if(length.Length()>edge-gapAtEnd)
                         {
                             // Before moving to the next slot, yPos is advanced by the height of
                             // the slot just finished, so it stays aligned with where Render will
                             // draw that slot.
-                            if((lineFlags[found]&TextLineFlag_Title)!=0)
+                            if((lineFlags[idx]&TextLineFlag_Title)!=0)
                             {
                                 yPos += RelativityGame.FontVedana22.LineSpacing + 5;
                                 if((textPopupFlags&TextPopupFlags_SelectionSpacing)!=0)
@@ -209,9 +209,9 @@ namespace Relativity
                                 }
                             }
 
-                            found+=1;
-                            if(found>=numLines) return;
-                            lines[found] = string.Empty;
+                            idx+=1;
+                            if(idx>=numLines) return;
+                            lines[idx] = string.Empty;
                         }
                         // Button tokens are matched only as whole space-separated words and only
                         // when wrapping. With bWrap false they stay as plain text.
@@ -220,7 +220,7 @@ namespace Relativity
                               // The icon starts at the current end of the text. It uses an X inset
                               // of 13 rather than Render's 20, and yPos is the top of the current
                               // slot.
-                              float startX = rectangle.X + 13 + font.MeasureString(lines[found]).X;
+                              float startX = rectangle.X + 13 + font.MeasureString(lines[idx]).X;
                               Button b = new Button(this);
                               b.Type = 6;
                               if(word=="(A)")
@@ -248,27 +248,27 @@ namespace Relativity
                               b.Position = new Vector2(startX,yPos);
                               // Four spaces reserve horizontal room in the text for the icon drawn
                               // over it.
-                              lines[found] = lines[found] + "    ";
+                              lines[idx] = lines[idx] + "    ";
                           }
                           else
                           {
-                              lines[found] = lines[found] + word + ' ';
+                              lines[idx] = lines[idx] + word + ' ';
                           }
                         }
                         else
                         {
                             // Without wrapping, each word that would overflow is dropped, but
                             // later shorter words on the same line can still be appended.
-                            Vector2 length = font.MeasureString(lines[found]+word);
+                            Vector2 length = font.MeasureString(lines[idx]+word);
                             if(length.Length()<edge-gapAtEnd)
                             {
-                                lines[found] = lines[found] + word + ' ';
+                                lines[idx] = lines[idx] + word + ' ';
                             }
                         }
                     }
                     // Advances yPos by the height of the slot just filled, then moves to a fresh
                     // slot for the next file line.
-                    if((lineFlags[found]&TextLineFlag_Title)!=0)
+                    if((lineFlags[idx]&TextLineFlag_Title)!=0)
                     {
                          yPos += RelativityGame.FontVedana22.LineSpacing + 5;
                          if((textPopupFlags&TextPopupFlags_SelectionSpacing)!=0)
@@ -284,7 +284,7 @@ namespace Relativity
                             yPos += 5;
                         }
                     }
-                    found+=1;
+                    idx+=1;
                 }
             }
         }

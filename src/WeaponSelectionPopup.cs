@@ -124,7 +124,7 @@ namespace Relativity
                 }
                 else
                 {
-                    float absY = (float)Math.Abs(Y);
+                    float absY = Math.Abs(Y);
                     if (absY > 0.5f)
                     {
                         if (Y > 0)
@@ -166,7 +166,7 @@ namespace Relativity
         public override void SetCentreAndMargin(int xmargin, int ymargin)
         {
             int xdelta = 1280 - 2 * xmargin;
-            int xpart = (int)(0.5f * (float)xdelta);
+            int xpart = (int)(0.5f * xdelta);
 
             this.rectangle = new Rectangle(xmargin, ymargin, xpart, 720 - 2 * ymargin);
 
