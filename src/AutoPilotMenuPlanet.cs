@@ -76,7 +76,7 @@ namespace Relativity
 
             if ((selFlags & 1) != 0)
             {
-                RelativityGame.MainScreen.Flags |= 32;
+                RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_RenderMap;
 
                 if (planet == null || (ship.DockedWith != null && ship.DockedWith == planet))
                 {
@@ -96,7 +96,7 @@ namespace Relativity
                     }
                     PreviousPopup = null;
                 }
-                RelativityGame.SoundManager.PlaySFX(12, 0.2f);
+                RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_CLOSE, RelativityGame.SOUND_EFFECT_VOLUME);
             }
             else if (planet != null)
             {
@@ -116,9 +116,9 @@ namespace Relativity
                 return base.PassButtonPress(button, gameTime);
             }
 
-            if(button == 3 || button == 4)
+            if(button == (int)XInputHelper.ButtonID.B_Button || button == (int)XInputHelper.ButtonID.Start_Button)
             {
-                RelativityGame.SoundManager.PlaySFX(12, 0.2f);
+                RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_CLOSE, RelativityGame.SOUND_EFFECT_VOLUME);
                 if (PreviousPopup != null)
                 {
                     PreviousPopup.NextPopup = null;
@@ -126,35 +126,35 @@ namespace Relativity
                 PreviousPopup = null;
             }
 
-            if (numSelections > 0 && button == 0)
+            if (numSelections > 0 && button == (int)XInputHelper.ButtonID.A_Button)
             {
                 // Auto Attack
                 if (currentSelected == 0)
                 {
-                    RelativityGame.SoundManager.PlaySFX(11, 0.2f);
+                    RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_OPEN, RelativityGame.SOUND_EFFECT_VOLUME);
                     PlanetSelectionPopup popup = new PlanetSelectionPopup(10, this);
                     infoPop.NextPopup = popup;
                     popup.PreviousPopup = infoPop;
                     popup.SetCentreAndMargin(200, 130);
                     popup.Title = "Auto Attack";
-                    popup.SelectType = 1;
+                    popup.SelectType = PlanetSelectionPopup.SelectType_Enemy;
 
-                    RelativityGame.MainScreen.Flags &= ~32;
+                    RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_RenderMap;
                     selectionMenuOpen = true;
                 }
 
                 // Auto Colonise
                 if (currentSelected == 1)
                 {
-                    RelativityGame.SoundManager.PlaySFX(11, 0.2f);
+                    RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_OPEN, RelativityGame.SOUND_EFFECT_VOLUME);
                     PlanetSelectionPopup popup = new PlanetSelectionPopup(10, this);
                     infoPop.NextPopup = popup;
                     popup.PreviousPopup = infoPop;
                     popup.SetCentreAndMargin(200, 130);
                     popup.Title = "Auto Colonise";
-                    popup.SelectType = 2;
+                    popup.SelectType = PlanetSelectionPopup.SelectType_UnInhabited;
 
-                    RelativityGame.MainScreen.Flags &= ~32;
+                    RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_RenderMap;
                     selectionMenuOpen = true;
                 }
 
@@ -162,9 +162,9 @@ namespace Relativity
                 if (currentSelected == 2)
                 {
                     // add another drone for defending
-                    if (RelativityGame.Gods[0].NumDefenceDrones < RelativityGame.MAX_PLAYER_DEFENCE_DRONES)
+                    if (RelativityGame.Gods[Planet.GOD_PLAYER].NumDefenceDrones < RelativityGame.MAX_PLAYER_DEFENCE_DRONES)
                     {
-                        RelativityGame.Gods[0].NumDefenceDrones++;
+                        RelativityGame.Gods[Planet.GOD_PLAYER].NumDefenceDrones++;
                         Vector2 targetPos = ship.Position;
                         if (ship.DockedWith != null)
                         {
@@ -179,7 +179,7 @@ namespace Relativity
                         }
                         PreviousPopup = null;
 
-                        RelativityGame.SoundManager.PlaySFX(12, 0.2f);
+                        RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_CLOSE, RelativityGame.SOUND_EFFECT_VOLUME);
                     }
                     else
                     {
@@ -190,14 +190,14 @@ namespace Relativity
                 // Auto Land
                 if (currentSelected == 3)
                 {
-                    RelativityGame.SoundManager.PlaySFX(11, 0.2f);
+                    RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_OPEN, RelativityGame.SOUND_EFFECT_VOLUME);
                     PlanetSelectionPopup popup = new PlanetSelectionPopup(10, this);
                     infoPop.NextPopup = popup;
                     popup.PreviousPopup = infoPop;
                     popup.SetCentreAndMargin(200, 130);
                     popup.Title = "Auto Land";
 
-                    RelativityGame.MainScreen.Flags &= ~32;
+                    RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_RenderMap;
                     selectionMenuOpen = true;
                 }
 
@@ -210,7 +210,7 @@ namespace Relativity
                     }
 
                     PreviousPopup = null;
-                    RelativityGame.SoundManager.PlaySFX(12, 0.2f);
+                    RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_CLOSE, RelativityGame.SOUND_EFFECT_VOLUME);
                 }
             }
 
@@ -357,13 +357,13 @@ namespace Relativity
 
         public override void SetCentreAndMargin(int xmargin, int ymargin)
         {
-            int height = 720 - 2 * ymargin;
+            int height = RelativityGame.SCREEN_Y - 2 * ymargin;
             int infoheight = (int)((float)height * 0.73f);
-            rectangle = new Rectangle(xmargin, ymargin, 1280 - 2 * xmargin, infoheight);
+            rectangle = new Rectangle(xmargin, ymargin, RelativityGame.SCREEN_X - 2 * xmargin, infoheight);
 
             infoPop.SetX(xmargin);
             infoPop.SetY(ymargin + infoheight);
-            infoPop.SetWidth(1280 - 2 * xmargin);
+            infoPop.SetWidth(RelativityGame.SCREEN_X - 2 * xmargin);
             infoPop.SetHeight(height - infoheight);
         }
     }

@@ -47,7 +47,7 @@ namespace Relativity
         {
             if ((selFlags & 1) != 0)
             {
-                RelativityGame.MainScreen.Flags |= 0x20; // close popup and remove HUD
+                RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_RenderMap; // close popup and remove HUD
 
                 if (planet == null || (this.ship.DockedWith != null && this.ship.DockedWith == planet))
                 {
@@ -69,12 +69,12 @@ namespace Relativity
                     // move ship in closer
                     this.ship.SetAutoPilot(planet);
                     
-                    RelativityGame.MainScreen.Flags &= ~0x08;
-                    RelativityGame.MainScreen.Flags &= ~0x10;
+                    RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
+                    RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
                     RelativityGame.MainScreen.EmptyPopupList();
-                    RelativityGame.MainScreen.Flags |= 0x100;
+                    RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_SkipFrameAPress;
                 }
-                RelativityGame.SoundManager.PlaySFX(12, 0.2f);
+                RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_CLOSE, RelativityGame.SOUND_EFFECT_VOLUME);
             }
             else
             {
@@ -92,65 +92,65 @@ namespace Relativity
             {
                 return base.PassButtonPress(button, gameTime);
             }
-            if (button == 3 || button == 4)
+            if (button == (int)XInputHelper.ButtonID.B_Button || button == (int)XInputHelper.ButtonID.Start_Button)
             {
                 //manual control
-                RelativityGame.SoundManager.PlaySFX(12, 0.2f);
+                RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_CLOSE, RelativityGame.SOUND_EFFECT_VOLUME);
                 this.ship.SetManualControl();
 
             }
-            if (this.numSelections > 0 && button == 0)
+            if (this.numSelections > 0 && button == (int)XInputHelper.ButtonID.A_Button)
             {
                 if (this.currentSelected == 0)
                 {
-                    RelativityGame.SoundManager.PlaySFX(11, 0.2f);
+                    RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_OPEN, RelativityGame.SOUND_EFFECT_VOLUME);
                     // attack select
                     PlanetSelectionPopup popup = new PlanetSelectionPopup(10, this);
                     RelativityGame.MainScreen.AddPopup(popup);
                     popup.SetCentreAndMargin(200, 130);
                     popup.Title = "Auto Attack";
-                    popup.SelectType = 1; //attack
-                    RelativityGame.MainScreen.Flags &= ~0x20; // don't remove HUD
+                    popup.SelectType = PlanetSelectionPopup.SelectType_Enemy; //attack
+                    RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_RenderMap; // don't remove HUD
                     this.selectionMenuOpen = true;
                 }
                 if (this.currentSelected == 1)
                 {
-                    RelativityGame.SoundManager.PlaySFX(11, 0.2f); // auto colonise
+                    RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_OPEN, RelativityGame.SOUND_EFFECT_VOLUME); // auto colonise
                     // auto colonise
                     PlanetSelectionPopup popup = new PlanetSelectionPopup(10, this);
                     RelativityGame.MainScreen.AddPopup(popup);
                     popup.SetCentreAndMargin(200, 130);
                     popup.Title = "Auto Colonise";
-                    popup.SelectType = 2; //colonise
-                    RelativityGame.MainScreen.Flags &= ~0x20; // don't remove HUD
+                    popup.SelectType = PlanetSelectionPopup.SelectType_UnInhabited; //colonise
+                    RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_RenderMap; // don't remove HUD
                     this.selectionMenuOpen = true;
                 }
                 if (this.currentSelected == 2)
                 {
                     // auto defend
-                    if (RelativityGame.Gods[0].NumDefenceDrones < RelativityGame.MAX_PLAYER_DEFENCE_DRONES)
+                    if (RelativityGame.Gods[Planet.GOD_PLAYER].NumDefenceDrones < RelativityGame.MAX_PLAYER_DEFENCE_DRONES)
                     {
-                        RelativityGame.Gods[0].NumDefenceDrones += 1;
+                        RelativityGame.Gods[Planet.GOD_PLAYER].NumDefenceDrones += 1;
                         this.ship.SetAutoPilot(this.ship.Position + new Vector2(0.1f, 0.1f));
-                        RelativityGame.MainScreen.Flags &= ~0x08;
-                        RelativityGame.MainScreen.Flags &= ~0x10;
+                        RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
+                        RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
                         RelativityGame.MainScreen.EmptyPopupList();
-                        RelativityGame.SoundManager.PlaySFX(12, 0.2f);
+                        RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_CLOSE, RelativityGame.SOUND_EFFECT_VOLUME);
                     }
                     else
                     {
-                        RelativityGame.SoundManager.RequestVoice(0); // no more
+                        RelativityGame.SoundManager.RequestVoice(SoundManager.VOICE_UNAVAIL); // no more
                     }
                 }
                 if (this.currentSelected == 3)
                 {
-                    RelativityGame.SoundManager.PlaySFX(11, 0.2f);
+                    RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_OPEN, RelativityGame.SOUND_EFFECT_VOLUME);
                     // autoland select
                     PlanetSelectionPopup popup = new PlanetSelectionPopup(10, this);
                     RelativityGame.MainScreen.AddPopup(popup);
                     popup.SetCentreAndMargin(200, 130);
                     popup.Title = "Auto Land";
-                    RelativityGame.MainScreen.Flags &= ~0x20; // don't remove HUD
+                    RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_RenderMap; // don't remove HUD
                     this.selectionMenuOpen = true;
                 }
                 if (this.currentSelected == 4)
@@ -278,14 +278,14 @@ namespace Relativity
         }  
         public override void SetCentreAndMargin(int xmargin, int ymargin)
         {
-            int ydelta = 720 - 2 * ymargin;
+            int ydelta = RelativityGame.SCREEN_Y - 2 * ymargin;
             int ypart = (int)(0.73f * (float)ydelta);
 
-            this.rectangle = new Rectangle(xmargin, ymargin, 1280 - 2 * xmargin, ypart);
+            this.rectangle = new Rectangle(xmargin, ymargin, RelativityGame.SCREEN_X - 2 * xmargin, ypart);
 
             this.infoPop.SetX(xmargin);
             this.infoPop.SetY(ymargin + ypart);
-            this.infoPop.SetWidth(1280 - 2 * xmargin);
+            this.infoPop.SetWidth(RelativityGame.SCREEN_X - 2 * xmargin);
             this.infoPop.SetHeight(ydelta - ypart);
         }
     }

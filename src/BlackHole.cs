@@ -15,7 +15,7 @@ namespace Relativity
 		{
 			speedModifier = 0.05f;
 			Mass = 200.0f;
-			Type = 7;
+			Type = Object.ObjectType_BlackHole;
 
 			TextureName = "BlackHole";
 

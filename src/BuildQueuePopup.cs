@@ -50,7 +50,7 @@ namespace Relativity
         public override bool PassButtonPress(int button, GameTime gameTime)
         {
             // remove the selected build from the queue
-            if (numSelections > 0 && button == 0 && parentPop != null)
+            if (numSelections > 0 && button == (int)XInputHelper.ButtonID.A_Button && parentPop != null)
             {
                 PlayerPlanet planet = parentPop.Planet.PlayerPlanet;
                 if (planet != null)
@@ -129,9 +129,9 @@ namespace Relativity
 
         public override void SetCentreAndMargin(int xmargin, int ymargin)
         {
-            int width = 1280 - 2 * xmargin;
+            int width = RelativityGame.SCREEN_X - 2 * xmargin;
             int twidth = (int)(width * 0.5f);
-            rectangle = new Rectangle(xmargin, ymargin, twidth, 720 - 2 * ymargin);
+            rectangle = new Rectangle(xmargin, ymargin, twidth, RelativityGame.SCREEN_Y - 2 * ymargin);
         }
 
         public void FillList()
@@ -210,7 +210,7 @@ namespace Relativity
 
                     float padjust = 0.8f;
                     // build rate improved if HiSpeedBuild
-                    if ((planet.BuildFlags[1] & 1) != 0)
+                    if ((planet.BuildFlags[1] & PlayerPlanet.BuildFlags_Built) != 0)
                     {
                         padjust += 0.4f;
                     }

@@ -69,21 +69,21 @@ namespace Relativity
         }
         public override bool PassButtonPress(int button, GameTime gameTime)
         {
-            if (button == 3)
+            if (button == (int)XInputHelper.ButtonID.B_Button)
             {
-                if (RelativityGame.CurrentFlowController.ActionAllowed(2, 5))
+                if (RelativityGame.CurrentFlowController.ActionAllowed(FlowController.Action_CloseMenu, FlowController.Area_BuildMenu))
                 {
-                    RelativityGame.SoundManager.PlaySFX(12, 0.2f);
+                    RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_CLOSE, RelativityGame.SOUND_EFFECT_VOLUME);
                     PreviousPopup.NextPopup = null;
                     PreviousPopup = null;
                     return false; //stop passing
                 }
                 else
                 {
-                    RelativityGame.SoundManager.RequestVoice(0);
+                    RelativityGame.SoundManager.RequestVoice(SoundManager.VOICE_UNAVAIL);
                 }
             }
-            if (numSelections > 0 && button == 0)
+            if (numSelections > 0 && button == (int)XInputHelper.ButtonID.A_Button)
             {
                 PlayerPlanet player = planet.PlayerPlanet;
 
@@ -188,15 +188,15 @@ namespace Relativity
         {
             int queueHeight = 330;
 
-            int screenWidth = 1280;
+            int screenWidth = RelativityGame.SCREEN_X;
             int width = screenWidth - 2 * xmargin;
             int selectionWidth = (int)(0.5f * width);
 
-            rectangle = new Rectangle(xmargin, ymargin, selectionWidth, 720 - 2 * ymargin);
+            rectangle = new Rectangle(xmargin, ymargin, selectionWidth, RelativityGame.SCREEN_Y - 2 * ymargin);
             infoPop.SetX(xmargin + selectionWidth);
             infoPop.SetY(ymargin + queueHeight);
             infoPop.SetWidth(width - selectionWidth);
-            infoPop.SetHeight(720 - 2 * ymargin - queueHeight);
+            infoPop.SetHeight(RelativityGame.SCREEN_Y - 2 * ymargin - queueHeight);
 
             queuePopup.SetX(xmargin + selectionWidth);
             queuePopup.SetY(ymargin);
@@ -226,21 +226,21 @@ namespace Relativity
                 lines[count] = null;
             }
 
-            for (count = 0; count < 11; ++count)
+            for (count = 0; count < Build.NumBuilds; ++count)
             {
                 bool available = false;
 
                 switch (RelativityGame.Builds[count].Type)
                 {
-                    case 1:
+                    case Build.Type_Ship:
                         {
-                            if ((player.BuildFlags[count] & 2) == 0)
+                            if ((player.BuildFlags[count] & PlayerPlanet.BuildFlags_UnAvailiable) == 0)
                             {
                                 available = true;
                             }
                             break;
                         }
-                    case 0:
+                    case Build.Type_Building:
                         {
                             if (player.BuildFlags[count] == 0)
                             {
@@ -252,27 +252,27 @@ namespace Relativity
                         {
                             if (count == 8)
                             {
-                                if ((RelativityGame.CurrentFlowController.InventionFlags[9] & 1) != 0)
+                                if ((RelativityGame.CurrentFlowController.InventionFlags[9] & FlowController.InventionFlags_Invented) != 0)
                                 {
                                     available = true;
                                 }
                             }
                             if (count == 9)
                             {
-                                if ((RelativityGame.CurrentFlowController.InventionFlags[10] & 1) != 0)
+                                if ((RelativityGame.CurrentFlowController.InventionFlags[10] & FlowController.InventionFlags_Invented) != 0)
                                 {
                                     available = true;
                                 }
                             }
                             if (count == 10)
                             {
-                                if ((RelativityGame.CurrentFlowController.InventionFlags[11] & 1) != 0)
+                                if ((RelativityGame.CurrentFlowController.InventionFlags[11] & FlowController.InventionFlags_Invented) != 0)
                                 {
                                     available = true;
                                 }
                             }
 
-                            if ((player.BuildFlags[count] & 2) != 0)
+                            if ((player.BuildFlags[count] & PlayerPlanet.BuildFlags_UnAvailiable) != 0)
                             {
                                 available = false;
                             }

@@ -53,7 +53,7 @@ namespace Relativity
             {
                 spriteBatch.Draw(Image, Position, Color.White);
             }
-            else if (Type == 0)
+            else if (Type == (int)XInputHelper.ButtonID.A_Button)
             {
                 Rectangle rect = new Rectangle((int)Position.X, (int)Position.Y, DEFAULT_SIZE, DEFAULT_SIZE);
                 spriteBatch.Draw(RelativityGame.AButtonS, rect, Color.White);

@@ -161,24 +161,24 @@ namespace Relativity
             {
                 bool bVictory;
                 if (settings[Set_GoalPlanets] > 0)
-                    bVictory = RelativityGame.Gods[0].NumPlanets >= settings[Set_GoalPlanets];
+                    bVictory = RelativityGame.Gods[Planet.GOD_PLAYER].NumPlanets >= settings[Set_GoalPlanets];
                 else
-                    bVictory = RelativityGame.Gods[1].NumPlanets == 0;
+                    bVictory = RelativityGame.Gods[Planet.GOD_SQUISHIANS].NumPlanets == 0;
 
                 if (bVictory)
                 {
                     RelativityGame.MainScreen.PausePopup = new PauseMenuPopup(true, false, GetFrom());
-                    RelativityGame.SoundManager.PlaySFX(3, 1.0f);
-                    RelativityGame.MainScreen.Flags |= 2;
+                    RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_FANFARE, 1.0f);
+                    RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_Paused;
                     IsLevelComplete = true;
                 }
             }
 
             // Opened once; the failed menu itself offers restart, load and quit.
-            if (!bChangeLevel && !IsLevelFailed && RelativityGame.Gods[0].NumPlanets < 1)
+            if (!bChangeLevel && !IsLevelFailed && RelativityGame.Gods[Planet.GOD_PLAYER].NumPlanets < 1)
             {
                 RelativityGame.MainScreen.PausePopup = new PauseMenuPopup(false, true, GetFrom());
-                RelativityGame.MainScreen.Flags |= 2;
+                RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_Paused;
                 IsLevelFailed = true;
             }
 
@@ -191,7 +191,7 @@ namespace Relativity
         // The briefing's button closed it: bring the music back up and stop the commentary.
         public override void DoCloseInventPopup()
         {
-            RelativityGame.MainScreen.Flags |= 256;
+            RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_SkipFrameAPress;
             RelativityGame.SoundManager.ChangeVolume(0.45f);
             RelativityGame.SoundManager.StopCommentry();
         }
@@ -245,7 +245,7 @@ namespace Relativity
             while (!bLoaded)
             {
                 RelativityGame.TheGame.Reset();
-                Squishian AI = (Squishian)RelativityGame.Gods[1];
+                Squishian AI = (Squishian)RelativityGame.Gods[Planet.GOD_SQUISHIANS];
                 AI.LoadAIInfo(aiFile);
                 RelativityGame.TheGame.AIFileName = aiFile;
 
@@ -258,16 +258,16 @@ namespace Relativity
                 }
             }
 
-            for (i = 0; i < RelativityGame.Gods[0].NumPlanets; i++)
+            for (i = 0; i < RelativityGame.Gods[Planet.GOD_PLAYER].NumPlanets; i++)
             {
                 for (m = 0; m < settings[Set_StartShips]; m++)
                 {
-                    RelativityGame.Gods[0].Planets[i].PlayerPlanet.AddNewShip();
+                    RelativityGame.Gods[Planet.GOD_PLAYER].Planets[i].PlayerPlanet.AddNewShip();
                 }
             }
             RelativityGame.MainScreen.EmptyPopupList();
 
-            Star star = RelativityGame.Gods[0].Planets[0].PlanetStar.AsStar();
+            Star star = RelativityGame.Gods[Planet.GOD_PLAYER].Planets[0].PlanetStar.AsStar();
             if (star != null)
             {
                 RelativityGame.Camera.CameraLookAt = new Vector3(star.Position.X, 0.0f, star.Position.Y);

@@ -39,9 +39,9 @@ namespace Relativity
         {
             // Button 3 closes the wheel only when no child popup is open and the flow controller
             // allows action (2, 1). Otherwise the press goes to the base popup handling.
-            if(button == 3 && nextPopup==null && RelativityGame.CurrentFlowController.ActionAllowed(2,1)==true)
+            if(button == (int)XInputHelper.ButtonID.B_Button && nextPopup==null && RelativityGame.CurrentFlowController.ActionAllowed(FlowController.Action_CloseMenu,FlowController.Area_CentralWheel)==true)
             {
-                RelativityGame.SoundManager.PlaySFX(12,0.2f);
+                RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_CLOSE,RelativityGame.SOUND_EFFECT_VOLUME);
                 RelativityGame.MainScreen.CentralWheelMenu = null;
                 return false;
             }
@@ -60,7 +60,7 @@ namespace Relativity
                 if (len > 0.8f)
                 {
                     // Menus open only for objects of type 1, which are cast to Planet.
-                    if (RelativityGame.MainScreen.LookAtObject.Object.Type == 1)
+                    if (RelativityGame.MainScreen.LookAtObject.Object.Type == Object.ObjectType_Planet)
                     {
                         Planet planet = (Planet)(RelativityGame.MainScreen.LookAtObject.Object);
                         // The dominant axis picks the direction: right opens build, left opens
@@ -71,7 +71,7 @@ namespace Relativity
                         {
                             if (X > 0.0f)
                             {
-                                if (RelativityGame.CurrentFlowController.ActionAllowed(1, 5)==true)
+                                if (RelativityGame.CurrentFlowController.ActionAllowed(FlowController.Action_OpenMenu, FlowController.Area_BuildMenu)==true)
                                 {
                                     // Each child is sized, filled, linked back to this wheel
                                     // through PreviousPopup, and reported to the flow controller
@@ -83,14 +83,14 @@ namespace Relativity
                                     nextPopup = b;
                                     b.PreviousPopup = this;
                                     RelativityGame.CurrentFlowController.MenuOpened(b);
-                                    RelativityGame.SoundManager.PlaySFX(11,0.2f);
+                                    RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_OPEN,RelativityGame.SOUND_EFFECT_VOLUME);
                                 }
                             }
                             else
                             {
-                                if (RelativityGame.CurrentFlowController.ActionAllowed(1, 2)==true)
+                                if (RelativityGame.CurrentFlowController.ActionAllowed(FlowController.Action_OpenMenu, FlowController.Area_ShipsMenu)==true)
                                 {
-                                    RelativityGame.SoundManager.PlaySFX(11,0.2f);
+                                    RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_OPEN,RelativityGame.SOUND_EFFECT_VOLUME);
                                     ShipSelectionPopup s = new ShipSelectionPopup(planet, 10);
                                     s.SetCentreAndMargin(200, 130);
                                     s.FillList();
@@ -104,9 +104,9 @@ namespace Relativity
                         {
                             if (Y > 0.0f)
                             {
-                                if (RelativityGame.CurrentFlowController.ActionAllowed(1, 4)==true)
+                                if (RelativityGame.CurrentFlowController.ActionAllowed(FlowController.Action_OpenMenu, FlowController.Area_InventionsMenu)==true)
                                 {
-                                    RelativityGame.SoundManager.PlaySFX(11,0.2f);
+                                    RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_OPEN,RelativityGame.SOUND_EFFECT_VOLUME);
                                     InventionSelectionPopup i = new InventionSelectionPopup(planet, 15);
                                     i.SetCentreAndMargin(200, 130);
                                     i.FillList();
@@ -117,9 +117,9 @@ namespace Relativity
                             }
                             else
                             {
-                                if (RelativityGame.CurrentFlowController.ActionAllowed(1, 3)==true)
+                                if (RelativityGame.CurrentFlowController.ActionAllowed(FlowController.Action_OpenMenu, FlowController.Area_WeaponsMenu)==true)
                                 {
-                                    RelativityGame.SoundManager.PlaySFX(11,0.2f);
+                                    RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_OPEN,RelativityGame.SOUND_EFFECT_VOLUME);
                                     WeaponSelectionPopup w = new WeaponSelectionPopup(planet, 15);
                                     w.SetCentreAndMargin(200, 130);
                                     w.FillList();

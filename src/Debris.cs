@@ -14,7 +14,7 @@ namespace Relativity
         {
             speedModifier = 1.0f;
             Mass = 0.001f;
-            Type = 3;
+            Type = Object.ObjectType_Debris;
         }
 
         public override Color GetMapColor()

@@ -166,7 +166,7 @@ namespace Relativity
 
         public virtual int GetFrom()
         {
-            return 0;
+            return PauseMenuPopup.FROM_NORMAL_LEVEL;
         }
 
         public  virtual void LoadData(System.IO.StreamReader sr)
@@ -743,17 +743,17 @@ namespace Relativity
                 int inventionI = inventionQueue[0];
 
                 float maxPop = 0.0f;
-                for (i = 0; i < RelativityGame.Gods[0].NumPlanets; i++)
+                for (i = 0; i < RelativityGame.Gods[Planet.GOD_PLAYER].NumPlanets; i++)
                 {
-                    if (RelativityGame.Gods[0].Planets[i].PlayerPlanet != null)
-                        if (RelativityGame.Gods[0].Planets[i].PlayerPlanet.Population > maxPop)
-                            maxPop = RelativityGame.Gods[0].Planets[i].PlayerPlanet.Population;
+                    if (RelativityGame.Gods[Planet.GOD_PLAYER].Planets[i].PlayerPlanet != null)
+                        if (RelativityGame.Gods[Planet.GOD_PLAYER].Planets[i].PlayerPlanet.Population > maxPop)
+                            maxPop = RelativityGame.Gods[Planet.GOD_PLAYER].Planets[i].PlayerPlanet.Population;
                 }
                 float popLimit = maxPop;
                 if (popLimit > 8000.0f)
                     popLimit = 8000.0f;
 
-                int researchCount = RelativityGame.Gods[0].CountResearch();
+                int researchCount = RelativityGame.Gods[Planet.GOD_PLAYER].CountResearch();
                 if (researchCount > 5)
                     researchCount = 5;
                 float inventioBonus = 0.75f + 0.15f * researchCount;
@@ -770,7 +770,7 @@ namespace Relativity
                     numInventionQueue--;
                     inventionFlags[inventionI] |= InventionFlags_Invented;
                     RelativityGame.CurrentFlowController.InventionInvented(inventionI);
-                    RelativityGame.Gods[0].AddTempHappinessAllPlanets(100.0f, 150.0f);
+                    RelativityGame.Gods[Planet.GOD_PLAYER].AddTempHappinessAllPlanets(100.0f, 150.0f);
                 }
             }
             else
@@ -787,7 +787,7 @@ namespace Relativity
                         for (j = 0; j < RelativityGame.Inventions[i].NumRequisites; j++)
                         {
                             int preReq = RelativityGame.Inventions[i].PreRequisiteIds[j];
-                            if (preReq < 1000)
+                            if (preReq < Invention.BUILD_ID_START)
                             {
                                 if ((RelativityGame.CurrentFlowController.InventionFlags[preReq] & InventionFlags_Invented) == 0
                                     && ((RelativityGame.CurrentFlowController.InventionFlags[preReq] & InventionFlags_UnAvailiable) == 0))
@@ -797,12 +797,12 @@ namespace Relativity
                             }
                             else
                             {
-                                preReq = preReq - 1000;
+                                preReq = preReq - Invention.BUILD_ID_START;
                                 bool foundB = false;
-                                for (k = 0; k < RelativityGame.Gods[0].NumPlanets; k++)
+                                for (k = 0; k < RelativityGame.Gods[Planet.GOD_PLAYER].NumPlanets; k++)
                                 {
-                                    if (((RelativityGame.Gods[0].Planets[k].PlayerPlanet.BuildFlags[preReq] & PlayerPlanet.BuildFlags_Built) != 0) ||
-                                        ((RelativityGame.Gods[0].Planets[k].PlayerPlanet.BuildFlags[preReq] & PlayerPlanet.BuildFlags_UnAvailiable) != 0))
+                                    if (((RelativityGame.Gods[Planet.GOD_PLAYER].Planets[k].PlayerPlanet.BuildFlags[preReq] & PlayerPlanet.BuildFlags_Built) != 0) ||
+                                        ((RelativityGame.Gods[Planet.GOD_PLAYER].Planets[k].PlayerPlanet.BuildFlags[preReq] & PlayerPlanet.BuildFlags_UnAvailiable) != 0))
                                     {
                                         foundB = true;
                                     }

@@ -310,7 +310,7 @@ namespace Relativity
             if (this.backgroundfadeLevel > 0f)
             {
                 byte backgroundAlpha = (byte)(this.backgroundfadeLevel * 255f);
-                Microsoft.Xna.Framework.Rectangle bgRect = new Microsoft.Xna.Framework.Rectangle(0, 0, 1280, 720);
+                Microsoft.Xna.Framework.Rectangle bgRect = new Microsoft.Xna.Framework.Rectangle(0, 0, RelativityGame.SCREEN_X, RelativityGame.SCREEN_Y);
                 if (this.bFromStart)
                 {
                     this.batch.Draw(RelativityGame.FrontEndBackground, bgRect, new Color((byte)255, (byte)255, (byte)255, backgroundAlpha));
@@ -327,7 +327,7 @@ namespace Relativity
             }
             else
             {
-                Microsoft.Xna.Framework.Rectangle rectangle = new Microsoft.Xna.Framework.Rectangle(0, 0, 1280, 720);
+                Microsoft.Xna.Framework.Rectangle rectangle = new Microsoft.Xna.Framework.Rectangle(0, 0, RelativityGame.SCREEN_X, RelativityGame.SCREEN_Y);
                 this.batch.Draw(RelativityGame.FrontEndBackground, rectangle, new Color((byte)255, (byte)255, (byte)255, alpha));
                 int height = 65;
                 int width = height * 7;

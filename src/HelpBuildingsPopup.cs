@@ -19,7 +19,7 @@ namespace Relativity
         public HelpBuildingsPopup()
             : base()
         {
-            SetNumberOfLines(11);
+            SetNumberOfLines(Build.NumBuilds);
             numSelections = 0;
 
             infoPop = new TextPopup();
@@ -45,7 +45,7 @@ namespace Relativity
                 {
                     // Unpause the game
                     RelativityGame.MainScreen.PausePopup = null;
-                    RelativityGame.MainScreen.Flags &= ~2;
+                    RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_Paused;
                 }
 
                 return false;
@@ -109,15 +109,15 @@ namespace Relativity
 
         public override void SetCentreAndMargin(int xmargin, int ymargin)
         {
-            int totalWidth = 1280 - 2 * xmargin;
+            int totalWidth = RelativityGame.SCREEN_X - 2 * xmargin;
             int listWidth = (int)(0.3f * totalWidth);
 
-            rectangle = new Rectangle(xmargin, ymargin, listWidth, 720 - 2 * ymargin);
+            rectangle = new Rectangle(xmargin, ymargin, listWidth, RelativityGame.SCREEN_Y - 2 * ymargin);
 
             infoPop.SetX(xmargin + listWidth);
             infoPop.SetY(ymargin);
             infoPop.SetWidth(totalWidth - listWidth);
-            infoPop.SetHeight(720 - 2 * ymargin);
+            infoPop.SetHeight(RelativityGame.SCREEN_Y - 2 * ymargin);
         }
 
         public void FillList()
@@ -170,7 +170,7 @@ namespace Relativity
                 lines[i] = null;
             }
 
-            for (int i = 0; i < 11; i++)
+            for (int i = 0; i < Build.NumBuilds; i++)
             {
                 lines[numSelections] = RelativityGame.Builds[i].ShortName;
                 numSelections++;

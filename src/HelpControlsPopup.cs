@@ -25,7 +25,7 @@ namespace Relativity
 
         public override bool PassButtonPress(int button, GameTime gameTime)
         {
-            if (button == 3 || button == 4)
+            if (button == (int)XInputHelper.ButtonID.B_Button || button == (int)XInputHelper.ButtonID.Start_Button)
             {
                 if (PreviousPopup != null)
                 {
@@ -34,10 +34,10 @@ namespace Relativity
                     PreviousPopup.NextPopup = null;
                 }
                 PreviousPopup = null;
-                if (button == 4)
+                if (button == (int)XInputHelper.ButtonID.Start_Button)
                 {
                     RelativityGame.MainScreen.PausePopup = null;
-                    RelativityGame.MainScreen.Flags &= ~(2);
+                    RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_Paused;
                 }
                 return false;
             }
@@ -55,8 +55,8 @@ namespace Relativity
         public override void SetCentreAndMargin(int xmargin, int ymargin)
         {
             // Margins 128 and 72 give a 1024 by 576 box at (128, 72).
-            int width = (1280 - (2 * xmargin));
-            this.rectangle = new Rectangle(xmargin, ymargin, width, 720 - 2 * ymargin);
+            int width = (RelativityGame.SCREEN_X - (2 * xmargin));
+            this.rectangle = new Rectangle(xmargin, ymargin, width, RelativityGame.SCREEN_Y - 2 * ymargin);
         }
 
 

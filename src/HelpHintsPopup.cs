@@ -149,7 +149,7 @@ namespace Relativity
             lines[numSelections] = "What next?";
             numSelections++;
 
-            for (ii=0; ii<4; ii++)
+            for (ii=0; ii<NUM_HINTS; ii++)
             {
 
                 fName = "content/Inventions/HintText0" + numSelections + ".txt";

@@ -39,7 +39,7 @@ namespace Relativity
 		public override bool PassButtonPress( int button, GameTime gameTime )
 		{
 			// back
-			if( button == 3 || button == 4 )
+			if( button == (int)XInputHelper.ButtonID.B_Button || button == (int)XInputHelper.ButtonID.Start_Button )
 			{
 				if( PreviousPopup != null )
 				{
@@ -48,10 +48,10 @@ namespace Relativity
 				PreviousPopup = null;
 
 				// back from main menu
-				if( button == 4 )
+				if( button == (int)XInputHelper.ButtonID.Start_Button )
 				{
 					RelativityGame.MainScreen.PausePopup = null;
-					RelativityGame.MainScreen.Flags &= ~2;
+					RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_Paused;
 				}
 				
 				return false;
@@ -118,18 +118,18 @@ namespace Relativity
 		// - rest is used to display invention text
 		public override void SetCentreAndMargin( int xmargin, int ymargin )
 		{
-			int totalWidth = 1280 - 2 * xmargin;
+			int totalWidth = RelativityGame.SCREEN_X - 2 * xmargin;
 
 			int listWidth = (int)( 0.3f * totalWidth );
 
 			rectangle = new Rectangle( xmargin, ymargin,
-				listWidth, 720 - 2 * ymargin );
+				listWidth, RelativityGame.SCREEN_Y - 2 * ymargin );
 
 			infoPop.SetX( xmargin + listWidth );
 			infoPop.SetY( ymargin );
 			infoPop.SetWidth( totalWidth - listWidth );
 
-			infoPop.SetHeight( 720 - 2 * ymargin );
+			infoPop.SetHeight( RelativityGame.SCREEN_Y - 2 * ymargin );
 		}
 
 		public void FillList()
@@ -181,7 +181,7 @@ namespace Relativity
 				lines[ i ] = null;
 			}
 
-			for( int i=0; i<20; i++ )
+			for( int i=0; i<Invention.NumInventions; i++ )
 			{
 				// at moment only important for negative experiments
 				bool show = false;

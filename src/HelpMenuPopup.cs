@@ -47,7 +47,7 @@ namespace Relativity
             {
                 return base.PassButtonPress(button, gameTime);
             }
-            if (button == 3 || button == 4)
+            if (button == (int)XInputHelper.ButtonID.B_Button || button == (int)XInputHelper.ButtonID.Start_Button)
             {
                 if (this.bFromFrontEnd)
                 {
@@ -62,15 +62,15 @@ namespace Relativity
                         this.PreviousPopup.NextPopup = null;
                     }
                     this.PreviousPopup = null;
-                    if (button == 4)
+                    if (button == (int)XInputHelper.ButtonID.Start_Button)
                     {
                         RelativityGame.MainScreen.PausePopup = null;
-                        RelativityGame.MainScreen.Flags = RelativityGame.MainScreen.Flags & ~0x02;
+                        RelativityGame.MainScreen.Flags = RelativityGame.MainScreen.Flags & ~RelativityScreen.Flag_Paused;
                     }
                     return false;
                 }
             }
-            if (this.numSelections > 0 && button == 0)
+            if (this.numSelections > 0 && button == (int)XInputHelper.ButtonID.A_Button)
             {
 
                 if (this.currentSelected == 0)
@@ -89,7 +89,7 @@ namespace Relativity
                         }
                         this.PreviousPopup = null;
                         RelativityGame.MainScreen.PausePopup = null;
-                        RelativityGame.MainScreen.Flags = RelativityGame.MainScreen.Flags & ~0x02;
+                        RelativityGame.MainScreen.Flags = RelativityGame.MainScreen.Flags & ~RelativityScreen.Flag_Paused;
                         return false;
                     }
                 }
@@ -209,9 +209,9 @@ namespace Relativity
         }
         public override void SetCentreAndMargin(int xmargin, int ymargin)
         {
-            int xdelta = 1280 - 2 * xmargin;
+            int xdelta = RelativityGame.SCREEN_X - 2 * xmargin;
             
-            this.rectangle = new Rectangle(xmargin, ymargin, xdelta, 720 - 2 * ymargin);
+            this.rectangle = new Rectangle(xmargin, ymargin, xdelta, RelativityGame.SCREEN_Y - 2 * ymargin);
 
             
 

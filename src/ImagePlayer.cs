@@ -122,8 +122,8 @@ namespace Relativity
 				return;
 			}
 			// Full screen image
-			Rectangle rectangle = new Rectangle(0, 0, RelativityGame.ScreenWidth,
-			                                    RelativityGame.ScreenHeight);
+			Rectangle rectangle = new Rectangle(0, 0, RelativityGame.SCREEN_X,
+			                                    RelativityGame.SCREEN_Y);
 			// First, work out the blend of the images.
 			bool fadeTop = false;
 			// The timer counts down from imagesTimes[stage] to 0, so a large timer means the image

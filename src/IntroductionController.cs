@@ -57,7 +57,7 @@ namespace Relativity
 			for(int i = 0; i < NUM_SPACE_JUNK; i++)
 				spaceJunk[i] = new ObjectLink(null);
 			
-			Type = 1;
+			Type = FlowType_Intro;
 			
 			RelativityGame.BuildModifier = 4f;
 			
@@ -145,9 +145,9 @@ namespace Relativity
 			habitablePlanet.AsPlanet().LoadRelativityContent();
 			habitablePlanet.AsPlanet().HabitableLevel = 0;
 			
-			homePlanet.AsPlanet().PlayerPlanet.BuildFlags[4] |= 1;
-			homePlanet.AsPlanet().PlayerPlanet.BuildFlags[5] |= 1;
-			homePlanet.AsPlanet().PlayerPlanet.BuildFlags[6] |= 1;
+			homePlanet.AsPlanet().PlayerPlanet.BuildFlags[4] |= PlayerPlanet.BuildFlags_Built;
+			homePlanet.AsPlanet().PlayerPlanet.BuildFlags[5] |= PlayerPlanet.BuildFlags_Built;
+			homePlanet.AsPlanet().PlayerPlanet.BuildFlags[6] |= PlayerPlanet.BuildFlags_Built;
 			
 			stage = 35;
 		}
@@ -159,7 +159,7 @@ namespace Relativity
 		
 		public override int GetFrom()
 		{
-			return 2;
+			return PauseMenuPopup.FROM_INTRO_LEVEL;
 		}
 		
 		public override void RestartLevel()
@@ -190,67 +190,67 @@ namespace Relativity
 		
 		public override bool ActionAllowed(int action, int area)
 		{
-			if(action == 5)
+			if(action == Action_PlayVoice)
 				return false;
 			
-			if((stage == 13) && (action == 2))
+			if((stage == 13) && (action == Action_CloseMenu))
 				return false;
 			
-			if((stage == 13) && (action == 1) &&
-			   (area != 2))
+			if((stage == 13) && (action == Action_OpenMenu) &&
+			   (area != Area_ShipsMenu))
 				return false;
 			
-			if((stage == 14) && (action == 2))
+			if((stage == 14) && (action == Action_CloseMenu))
 				return false;
 			
-			if((stage == 14) && (action == 4))
+			if((stage == 14) && (action == Action_AutoPilotShip))
 				return false;
 			
-			if((stage == 23) && (action == 2))
+			if((stage == 23) && (action == Action_CloseMenu))
 				return false;
 			
-			if((stage == 23) && (action == 1) &&
-			   (area != 4))
+			if((stage == 23) && (action == Action_OpenMenu) &&
+			   (area != Area_InventionsMenu))
 				return false;
 			
-			if((stage == 25) && (action == 2))
-				return false;
-			
-			if((stage >= 140) && (stage <= 190) &&
-			   ((area == 6) || (area == 7)))
+			if((stage == 25) && (action == Action_CloseMenu))
 				return false;
 			
 			if((stage >= 140) && (stage <= 190) &&
-			   (action == 1) &&
-			   ((area != 2) &&
-			    (area != 1)))
+			   ((area == Area_AutoPilotMenu) || (area == Area_PlanetSelect)))
 				return false;
 			
-			if((stage == 42) && (action == 1))
+			if((stage >= 140) && (stage <= 190) &&
+			   (action == Action_OpenMenu) &&
+			   ((area != Area_ShipsMenu) &&
+			    (area != Area_CentralWheel)))
 				return false;
 			
-			if((area == 7) && (stage < 41))
+			if((stage == 42) && (action == Action_OpenMenu))
 				return false;
 			
-			if( (stage == 41) && (action == 2))
+			if((area == Area_PlanetSelect) && (stage < 41))
 				return false;
 			
-			if((stage == 41) && (action == 1) &&
-			   (area != 7))
+			if( (stage == 41) && (action == Action_CloseMenu))
+				return false;
+			
+			if((stage == 41) && (action == Action_OpenMenu) &&
+			   (area != Area_PlanetSelect))
 				return false;
 			
 			if((stage == 42) && (completeTimer > 0) &&
-			   (action == 2))
+			   (action == Action_CloseMenu))
 				return false;
 			
 			if((stage > 50) && (stage < 59) &&
-			   (action == 3))
+			   (action == Action_LaunchShip))
 				return false;
 			
-			if((area == 6) && (stage <= 50))
+			if((area == Area_AutoPilotMenu) && (stage <= 50))
 				return false;
 			
-			if((area == 6) &&
+			if((area == Area_AutoPilotMenu) &&
 			   (stage >= 59) && (stage < 240))
 				return false;
 			
@@ -261,7 +261,7 @@ namespace Relativity
         {
 			float timeElapsed = (float) gameTime.ElapsedGameTime.TotalSeconds;
 			
-			if((RelativityGame.MainScreen.Flags & 2) != 0)
+			if((RelativityGame.MainScreen.Flags & RelativityScreen.Flag_Paused) != 0)
 				return;
 			
 			if((stage == 12) && (!bPlayed12))
@@ -299,7 +299,7 @@ namespace Relativity
 			{
 				case (12):
 					if((RelativityGame.MainScreen.LookAtObject.Object == homePlanet.Object) &&
-					   ((RelativityGame.MainScreen.Flags & 8) != 0))
+					   ((RelativityGame.MainScreen.Flags & RelativityScreen.Flag_LockLookAt) != 0))
 					{
 						bChangeStage = true;
 						stage++;
@@ -571,7 +571,7 @@ namespace Relativity
 		{			
 			if(stage == 21)
 			{
-				RelativityGame.MainScreen.Flags |= 8;
+				RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_LockLookAt;
 			}
 			
 			if((stage == 29) || (stage == 13) || (stage == 14) || (stage == 46) ||
@@ -580,7 +580,7 @@ namespace Relativity
 			{
 				bChangeStage = true;
 				stage = 140;
-				RelativityGame.MainScreen.Flags |= 8;
+				RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_LockLookAt;
 			}
 		}
 		
@@ -734,7 +734,7 @@ namespace Relativity
 		{
             switch(button)
             {
-            	case 0:
+            	case (int)XInputHelper.ButtonID.A_Button:
           			if(!bChangeStage)
             		{
             			bChangeStage = true;
@@ -747,10 +747,10 @@ namespace Relativity
             			
             			if(stage == 10)
   						{
-  							RelativityGame.MainScreen.PausePopup = new PauseMenuPopup(false, false, 3);
-  							RelativityGame.MainScreen.Flags |= 2;
+  							RelativityGame.MainScreen.PausePopup = new PauseMenuPopup(false, false, PauseMenuPopup.FROM_INTRO_FINSIHED);
+  							RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_Paused;
   							
-  							RelativityGame.SoundManager.PlaySFX(3, 1.0f);
+  							RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_FANFARE, 1.0f);
   							
   							RelativityGame.SoundManager.StopCommentry();
   						}
@@ -781,7 +781,7 @@ namespace Relativity
 			switch(stage)
 			{
 				case 1:
-					if(RelativityGame.Options[3] == 2)
+					if(RelativityGame.Options[OptionsPopup.OPTION_TEXT_ONLY] == 2)
 					{
 						pop = new TextPopup();
 					
@@ -817,12 +817,12 @@ namespace Relativity
           			
           			bChangeStage = false;
 					RelativityGame.Camera.CameraLookAt = new Vector3(0, 0, 15);
-					RelativityGame.MainScreen.Flags |= (16 | 128);
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_BlockSelection | RelativityScreen.Flag_BlockCameraMovement);
 					
 					RelativityGame.SoundManager.PlayIntro(1);
 					break;
 				case 2:
-					if(RelativityGame.Options[3] == 2)
+					if(RelativityGame.Options[OptionsPopup.OPTION_TEXT_ONLY] == 2)
 					{
 						pop = new TextPopup();
 					
@@ -862,7 +862,7 @@ namespace Relativity
 					RelativityGame.SoundManager.PlayIntro(2);
 					break;
 				case 3:
-					if(RelativityGame.Options[3] == 2)
+					if(RelativityGame.Options[OptionsPopup.OPTION_TEXT_ONLY] == 2)
 					{
 						pop = new TextPopup();
 					
@@ -916,8 +916,8 @@ namespace Relativity
 					nextButton.Position = new Vector2(1050, 55);
 					nextButton.MessageTo = this;
 					nextButton.Timer = 4;
-					RelativityGame.MainScreen.Flags |= (1 | 16 |
-					                                    128);
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_RenderContinuum | RelativityScreen.Flag_BlockSelection |
+					                                    RelativityScreen.Flag_BlockCameraMovement);
 					
 					bChangeStage = false;
 					RelativityGame.Camera.CameraLookAt = new Vector3(0, 0, 15);
@@ -955,8 +955,8 @@ namespace Relativity
 						homePlanet.AsPlanet().LoadRelativityContent();
 					}
 					
-					RelativityGame.MainScreen.Flags |= (16 | 128 |
-					                                    1);
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_BlockSelection | RelativityScreen.Flag_BlockCameraMovement |
+					                                    RelativityScreen.Flag_RenderContinuum);
 					RelativityGame.Camera.CameraLookAt = new Vector3(0, 0, 15);
 					bChangeStage = false;
 					
@@ -995,8 +995,8 @@ namespace Relativity
 					
 					RelativityGame.Camera.CameraLookAt = new Vector3(0, 0, 15);
 					
-					RelativityGame.MainScreen.Flags |= (1 | 16 |
-					                                    128);
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_RenderContinuum | RelativityScreen.Flag_BlockSelection |
+					                                    RelativityScreen.Flag_BlockCameraMovement);
 					bChangeStage = false;
 					
 					RelativityGame.SoundManager.PlayIntro(6);
@@ -1023,7 +1023,7 @@ namespace Relativity
 					if(homePlanet.Object != null)
 						RelativityGame.Camera.CameraLookAt = new Vector3(homePlanet.Object.Position.X, 0, homePlanet.Object.Position.Y + 15);
 					
-					RelativityGame.MainScreen.Flags |= (1 | 16 | 128);
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_RenderContinuum | RelativityScreen.Flag_BlockSelection | RelativityScreen.Flag_BlockCameraMovement);
 					bChangeStage = false;
 					
 					RelativityGame.SoundManager.PlayIntro(7);
@@ -1048,7 +1048,7 @@ namespace Relativity
 					if(homePlanet.Object != null)
 						RelativityGame.Camera.CameraLookAt = new Vector3(homePlanet.Object.Position.X, 0, homePlanet.Object.Position.Y + 15);
 					
-					RelativityGame.MainScreen.Flags |= (1 | 16 | 128);
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_RenderContinuum | RelativityScreen.Flag_BlockSelection | RelativityScreen.Flag_BlockCameraMovement);
 					
 					RelativityGame.SoundManager.PlayIntro(8);
 					bChangeStage = false;                                          
@@ -1088,9 +1088,9 @@ namespace Relativity
 						habitablePlanet.AsPlanet().LoadRelativityContent();
 						habitablePlanet.AsPlanet().HabitableLevel = 0;
 
-						homePlanet.AsPlanet().PlayerPlanet.BuildFlags[4] |= 1;
-						homePlanet.AsPlanet().PlayerPlanet.BuildFlags[5] |= 1;
-						homePlanet.AsPlanet().PlayerPlanet.BuildFlags[6] |= 1;
+						homePlanet.AsPlanet().PlayerPlanet.BuildFlags[4] |= PlayerPlanet.BuildFlags_Built;
+						homePlanet.AsPlanet().PlayerPlanet.BuildFlags[5] |= PlayerPlanet.BuildFlags_Built;
+						homePlanet.AsPlanet().PlayerPlanet.BuildFlags[6] |= PlayerPlanet.BuildFlags_Built;
 					}
 					
 					pop = new TextPopup();
@@ -1115,7 +1115,7 @@ namespace Relativity
 					RelativityGame.MainScreen.CameraPullRange = 100;
 					RelativityGame.MainScreen.CameraPullObject = new ObjectLink(homePlanet.Object);
 					
-					RelativityGame.MainScreen.Flags |= (1 | 16 | 128);
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_RenderContinuum | RelativityScreen.Flag_BlockSelection | RelativityScreen.Flag_BlockCameraMovement);
 					bChangeStage = false;
 					
 					RelativityGame.SoundManager.PlayIntro(9);
@@ -1138,8 +1138,8 @@ namespace Relativity
 					RelativityGame.MainScreen.CameraPullObject = new ObjectLink(homePlanet.Object);
 					RelativityGame.MainScreen.CameraPullRange = 100;
 				
-					RelativityGame.MainScreen.Flags |= (1 | 32);
-					RelativityGame.MainScreen.Flags &= ~128;
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_RenderContinuum | RelativityScreen.Flag_RenderMap);
+					RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_BlockCameraMovement;
 					bChangeStage = false;
 					
 					RelativityGame.SoundManager.PlayIntro(10);
@@ -1165,8 +1165,8 @@ namespace Relativity
 				
 					RelativityGame.MainScreen.CameraPullObject = new ObjectLink(habitablePlanet.Object);
 					RelativityGame.MainScreen.CameraPullRange = 10;
-					RelativityGame.MainScreen.Flags |= (16 | 1);
-					RelativityGame.MainScreen.Flags &= ~32;
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_BlockSelection | RelativityScreen.Flag_RenderContinuum);
+					RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_RenderMap;
 					bChangeStage = false;
 					
 					RelativityGame.SoundManager.PlayIntro(11);
@@ -1184,8 +1184,8 @@ namespace Relativity
 					RelativityGame.MainScreen.CameraPullObject = new ObjectLink(homePlanet.Object);
 					RelativityGame.MainScreen.CameraPullRange = 20;
 					
-					RelativityGame.MainScreen.Flags |= (1 | 32);
-					RelativityGame.MainScreen.Flags &= ~16;
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_RenderContinuum | RelativityScreen.Flag_RenderMap);
+					RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
 					bChangeStage = false;
 					
 					RelativityGame.CurrentFlowController.BuildFinished(0);
@@ -1216,8 +1216,8 @@ namespace Relativity
 					RelativityGame.MainScreen.CameraPullObject = new ObjectLink(null);
 					RelativityGame.MainScreen.CameraPullRange = 30;
 					habitablePlanet.AsPlanet().HabitableLevel = 0;
-					RelativityGame.MainScreen.Flags |= 1;
-					RelativityGame.MainScreen.Flags &= ~32;
+					RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+					RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_RenderMap;
 					bChangeStage = false;
 					
 					RelativityGame.SoundManager.PlayIntro(13);
@@ -1233,12 +1233,12 @@ namespace Relativity
 					pop.SetY(515);
 					pop.AddTextFrom("content/Introduction/introduction14.txt", 0, 0, true);
 					
-					RelativityGame.MainScreen.Flags |= (32 | 1);
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_RenderMap | RelativityScreen.Flag_RenderContinuum);
 					bChangeStage = false;
 					
 					RelativityGame.SoundManager.PlayIntro(14);
 					
-					RelativityGame.MainScreen.Flags &= ~16;
+					RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
 				
 					break;
 				case 19:				
@@ -1258,7 +1258,7 @@ namespace Relativity
 					
 					RelativityGame.MainScreen.CameraPullObject = new ObjectLink(habitablePlanet.Object);
 					RelativityGame.MainScreen.CameraPullRange = 20;
-					RelativityGame.MainScreen.Flags |= (1 | 32 | 16);
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_RenderContinuum | RelativityScreen.Flag_RenderMap | RelativityScreen.Flag_BlockSelection);
 					bChangeStage = false;
 					
 					RelativityGame.SoundManager.PlayIntro(19);
@@ -1291,11 +1291,11 @@ namespace Relativity
 					
 					pop.AddTextFrom("content/Introduction/introduction20.txt", 0, 0, true);
 					
-					RelativityGame.MainScreen.Flags |= (1 | 32);
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_RenderContinuum | RelativityScreen.Flag_RenderMap);
 					bChangeStage = false;
 					
 					RelativityGame.SoundManager.PlayIntro(20);
-					RelativityGame.MainScreen.Flags |= 16;
+					RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_BlockSelection;
 					break;
 				case 21:				
 					pop = new TextPopup();
@@ -1313,11 +1313,11 @@ namespace Relativity
 					
 					pop.AddTextFrom("content/Introduction/introduction21.txt", 0, 0, true);
 					
-					RelativityGame.MainScreen.Flags |= (1 | 32);
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_RenderContinuum | RelativityScreen.Flag_RenderMap);
 					bChangeStage = false;
 					
 					RelativityGame.SoundManager.PlayIntro(21);
-					RelativityGame.MainScreen.Flags |= 16;
+					RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_BlockSelection;
 					
 					RelativityGame.MainScreen.CameraPullObject = new ObjectLink(homePlanet.Object);
 					RelativityGame.MainScreen.CameraPullRange = 20;
@@ -1338,11 +1338,11 @@ namespace Relativity
 					
 					pop.AddTextFrom("content/Introduction/introduction22.txt", 0, 0, true);
 					
-					RelativityGame.MainScreen.Flags |= (1 | 32);
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_RenderContinuum | RelativityScreen.Flag_RenderMap);
 					bChangeStage = false;
 					
 					RelativityGame.SoundManager.PlayIntro(22);
-					RelativityGame.MainScreen.Flags |= 16;
+					RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_BlockSelection;
 					
 					RelativityGame.MainScreen.CameraPullObject = new ObjectLink(homePlanet.Object);
 					RelativityGame.MainScreen.CameraPullRange = 20;
@@ -1360,12 +1360,12 @@ namespace Relativity
 					pop.SetHeight(120);
 					pop.SetY(535);
 					pop.AddTextFrom("content/Introduction/introduction23.txt", 0, 0, true);
-					RelativityGame.MainScreen.Flags |= (32 | 1);
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_RenderMap | RelativityScreen.Flag_RenderContinuum);
 					bChangeStage = false;
 					
 					RelativityGame.SoundManager.PlayIntro(23);
 					
-					RelativityGame.MainScreen.Flags &= ~16;
+					RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
 					
 					RelativityGame.MainScreen.CameraPullObject = new ObjectLink(homePlanet.Object);
 					RelativityGame.MainScreen.CameraPullRange = 20;
@@ -1384,11 +1384,11 @@ namespace Relativity
 					pop.SetHeight(140);
 					pop.SetY(515);
 					pop.AddTextFrom("content/Introduction/introduction25.txt", 0, 0, true);
-					RelativityGame.MainScreen.Flags |= (32 | 1);
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_RenderMap | RelativityScreen.Flag_RenderContinuum);
 					bChangeStage = false;
 					RelativityGame.SoundManager.PlayIntro(25);
 					
-					RelativityGame.MainScreen.Flags &= ~16;
+					RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
 					
 					RelativityGame.MainScreen.CameraPullObject = new ObjectLink(homePlanet.Object);
 					RelativityGame.MainScreen.CameraPullRange = 30;
@@ -1407,11 +1407,11 @@ namespace Relativity
 					pop.SetHeight(140);
 					pop.SetY(515);
 					pop.AddTextFrom("content/Introduction/introduction27.txt", 0, 0, true);
-					RelativityGame.MainScreen.Flags |= (32 | 1);
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_RenderMap | RelativityScreen.Flag_RenderContinuum);
 					bChangeStage = false;
 					RelativityGame.SoundManager.PlayIntro(27);
 					
-					RelativityGame.MainScreen.Flags &= ~16;
+					RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
 					
 					RelativityGame.MainScreen.CameraPullObject = new ObjectLink(homePlanet.Object);
 					RelativityGame.MainScreen.CameraPullRange = 100;
@@ -1432,13 +1432,13 @@ namespace Relativity
 					nextButton.MessageTo = this;
 					nextButton.Timer = 14;
 					
-					RelativityGame.MainScreen.Flags |= (32 | 1);
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_RenderMap | RelativityScreen.Flag_RenderContinuum);
 					bChangeStage = false;
 					RelativityGame.SoundManager.PlayIntro(28);
 					
-					RelativityGame.MainScreen.Flags &= ~8;
+					RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
 					
-					RelativityGame.MainScreen.Flags |= 16;
+					RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_BlockSelection;
 					
 					RelativityGame.MainScreen.CameraPullObject = new ObjectLink(homePlanet.Object);
 					RelativityGame.MainScreen.CameraPullRange = 30;
@@ -1456,12 +1456,12 @@ namespace Relativity
 					pop.SetY(525);
 			        pop.AddTextFrom("content/Introduction/introduction29.txt", 0, 0, true);
 					
-					RelativityGame.MainScreen.Flags |= (32 | 1);
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_RenderMap | RelativityScreen.Flag_RenderContinuum);
 					bChangeStage = false;
 					RelativityGame.SoundManager.PlayIntro(29);
 					
-					RelativityGame.MainScreen.Flags &= ~8;
-					RelativityGame.MainScreen.Flags &= ~16;
+					RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
+					RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
 					
 					RelativityGame.MainScreen.CameraPullObject = new ObjectLink(homePlanet.Object);
 					RelativityGame.MainScreen.CameraPullRange = 30;
@@ -1493,9 +1493,9 @@ namespace Relativity
 					}
 			
 					RelativityGame.MainScreen.CameraPullRange = 10;
-					RelativityGame.MainScreen.Flags |= 1;
-					RelativityGame.MainScreen.Flags &= ~32;
-					RelativityGame.MainScreen.Flags |= 16;
+					RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+					RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_RenderMap;
+					RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_BlockSelection;
 					bChangeStage = false;
 					
 					RelativityGame.SoundManager.PlayIntro(35);
@@ -1520,7 +1520,7 @@ namespace Relativity
 					nextButton.MessageTo = this;
 					nextButton.Timer = 10;
 					
-					RelativityGame.MainScreen.Flags |= (1 | 32 | 16);
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_RenderContinuum | RelativityScreen.Flag_RenderMap | RelativityScreen.Flag_BlockSelection);
 					bChangeStage = false;
 					
 					RelativityGame.SoundManager.PlayIntro(40);
@@ -1537,7 +1537,7 @@ namespace Relativity
 					pop.SetY(525);
 			        pop.AddTextFrom("content/Introduction/introduction41.txt", 0, 0, true);
 					
-					RelativityGame.MainScreen.Flags |= (1 | 32 | 16);
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_RenderContinuum | RelativityScreen.Flag_RenderMap | RelativityScreen.Flag_BlockSelection);
 					bChangeStage = false;
 					RelativityGame.SoundManager.PlayIntro(41);
 					break;
@@ -1550,8 +1550,8 @@ namespace Relativity
 					pop.SetCentreAndMargin(230, 130);
 			        pop.AddTextFrom("content/Introduction/introduction42.txt", 0, 0, true);
 					
-					RelativityGame.MainScreen.Flags |= (1 | 32);
-					RelativityGame.MainScreen.Flags &= ~16;
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_RenderContinuum | RelativityScreen.Flag_RenderMap);
+					RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
 					bChangeStage = false;
 					RelativityGame.SoundManager.PlayIntro(42);
 					
@@ -1571,30 +1571,30 @@ namespace Relativity
 					nextButton.Position = new Vector2(1050, 135);
 					nextButton.MessageTo = this;
 					nextButton.Timer = 8;
-					RelativityGame.MainScreen.Flags |= (1 | 32 | 16);
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_RenderContinuum | RelativityScreen.Flag_RenderMap | RelativityScreen.Flag_BlockSelection);
 					bChangeStage = false;
 					RelativityGame.SoundManager.PlayIntro(43);
 					
-					RelativityGame.CurrentFlowController.InventionFlags[0] |= 1;
-					RelativityGame.CurrentFlowController.InventionFlags[1] |= 1;
-					RelativityGame.CurrentFlowController.InventionFlags[2] |= 1;
-					RelativityGame.CurrentFlowController.InventionFlags[6] |= 1;
-					RelativityGame.CurrentFlowController.InventionFlags[7] |= 1;
-					RelativityGame.CurrentFlowController.InventionFlags[8] |= 1;
-					RelativityGame.CurrentFlowController.InventionFlags[12] |= 1;
-					RelativityGame.CurrentFlowController.InventionFlags[13] |= 1;
-					RelativityGame.CurrentFlowController.InventionFlags[14] |= 1;
-					RelativityGame.CurrentFlowController.InventionFlags[15] |= 1;
-					RelativityGame.CurrentFlowController.InventionFlags[16] |= 1;
-					RelativityGame.CurrentFlowController.InventionFlags[17] |= 1;
+					RelativityGame.CurrentFlowController.InventionFlags[0] |= InventionFlags_Invented;
+					RelativityGame.CurrentFlowController.InventionFlags[1] |= InventionFlags_Invented;
+					RelativityGame.CurrentFlowController.InventionFlags[2] |= InventionFlags_Invented;
+					RelativityGame.CurrentFlowController.InventionFlags[6] |= InventionFlags_Invented;
+					RelativityGame.CurrentFlowController.InventionFlags[7] |= InventionFlags_Invented;
+					RelativityGame.CurrentFlowController.InventionFlags[8] |= InventionFlags_Invented;
+					RelativityGame.CurrentFlowController.InventionFlags[12] |= InventionFlags_Invented;
+					RelativityGame.CurrentFlowController.InventionFlags[13] |= InventionFlags_Invented;
+					RelativityGame.CurrentFlowController.InventionFlags[14] |= InventionFlags_Invented;
+					RelativityGame.CurrentFlowController.InventionFlags[15] |= InventionFlags_Invented;
+					RelativityGame.CurrentFlowController.InventionFlags[16] |= InventionFlags_Invented;
+					RelativityGame.CurrentFlowController.InventionFlags[17] |= InventionFlags_Invented;
 					RelativityGame.MainScreen.CameraPullObject = new ObjectLink(null);
 					
 					break;
 				case 44:
 					junkToDestroy = 5;
 					RelativityGame.MainScreen.EmptyPopupList();
-					RelativityGame.MainScreen.Flags |= (1 | 32);
-					RelativityGame.MainScreen.Flags &= ~16;
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_RenderContinuum | RelativityScreen.Flag_RenderMap);
+					RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
 					
 					bChangeStage = false;
 					RelativityGame.MainScreen.CameraPullObject = new ObjectLink(null);
@@ -1627,9 +1627,9 @@ namespace Relativity
 					nextButton.Position = new Vector2(1080, 225);
 					nextButton.MessageTo = this;
 					nextButton.Timer = 12;
-					RelativityGame.MainScreen.Flags |= (1 | 32);
-					RelativityGame.MainScreen.Flags &= ~16;
-					RelativityGame.MainScreen.Flags &= ~8;
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_RenderContinuum | RelativityScreen.Flag_RenderMap);
+					RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
+					RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
 					bChangeStage = false;
 					RelativityGame.SoundManager.PlayIntro(45);
 					RelativityGame.MainScreen.ControlledShip = null;
@@ -1648,8 +1648,8 @@ namespace Relativity
 					
 					bChangeStage = false;
 					
-					RelativityGame.MainScreen.Flags &= ~16;
-					RelativityGame.MainScreen.Flags &= ~8;
+					RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
+					RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
 					RelativityGame.MainScreen.CameraPullObject = new ObjectLink(null);
 					break;
 				case 50:				
@@ -1669,7 +1669,7 @@ namespace Relativity
 					nextButton.MessageTo = this;
 					nextButton.Timer = 10;
 					
-					RelativityGame.MainScreen.Flags |= (1 | 32 | 16);
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_RenderContinuum | RelativityScreen.Flag_RenderMap | RelativityScreen.Flag_BlockSelection);
 					bChangeStage = false;
 					RelativityGame.MainScreen.ControlledShip = null;
 					
@@ -1692,8 +1692,8 @@ namespace Relativity
 					nextButton.Position = new Vector2(1110, 173);
 					nextButton.MessageTo = this;
 					nextButton.Timer = 14;
-					RelativityGame.MainScreen.Flags |= (1 | 32);
-					RelativityGame.MainScreen.Flags &= ~16;
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_RenderContinuum | RelativityScreen.Flag_RenderMap);
+					RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
 					bChangeStage = false;
 					RelativityGame.MainScreen.ControlledShip = null;
 					RelativityGame.MainScreen.CameraPullObject = new ObjectLink(null);
@@ -1701,8 +1701,8 @@ namespace Relativity
 					break;
 				case 52:				
 					RelativityGame.MainScreen.EmptyPopupList();
-					RelativityGame.MainScreen.Flags |= (1 | 32);
-					RelativityGame.MainScreen.Flags &= ~16;
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_RenderContinuum | RelativityScreen.Flag_RenderMap);
+					RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
 					bChangeStage = false;
 					
 					RelativityGame.MainScreen.CameraPullObject = new ObjectLink(null);
@@ -1723,8 +1723,8 @@ namespace Relativity
 					nextButton.MessageTo = this;
 					nextButton.Timer = 15;
 					
-					RelativityGame.MainScreen.Flags |= (1 | 32);
-					RelativityGame.MainScreen.Flags &= ~16;
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_RenderContinuum | RelativityScreen.Flag_RenderMap);
+					RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
 					bChangeStage = false;
 					RelativityGame.MainScreen.ControlledShip = null;
 	
@@ -1732,8 +1732,8 @@ namespace Relativity
 					break;
 				case 61:
 					RelativityGame.MainScreen.EmptyPopupList();
-					RelativityGame.MainScreen.Flags |= (1 | 32);
-					RelativityGame.MainScreen.Flags &= ~16;
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_RenderContinuum | RelativityScreen.Flag_RenderMap);
+					RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
 					bChangeStage = false;
 	
 					RelativityGame.MainScreen.CameraPullObject = new ObjectLink(null);
@@ -1758,8 +1758,8 @@ namespace Relativity
 					nextButton.MessageTo = this;
 					nextButton.Timer = 8;
 					
-					RelativityGame.MainScreen.Flags |= (1 | 32);
-					RelativityGame.MainScreen.Flags &= ~16;
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_RenderContinuum | RelativityScreen.Flag_RenderMap);
+					RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
 					bChangeStage = false;
 					RelativityGame.MainScreen.ControlledShip = null;
 	
@@ -1779,7 +1779,7 @@ namespace Relativity
 			        	pop.AddTextFrom("content/Introduction/introduction140b.txt", 0, 0, true);
 					else
 			        	pop.AddTextFrom("content/Introduction/introduction140.txt", 0, 0, true);
-					RelativityGame.MainScreen.Flags |= (1 | 32);
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_RenderContinuum | RelativityScreen.Flag_RenderMap);
 					bChangeStage = false;
 					
 					if((squishianPlanet != null) && (squishianPlanet.Object != null))
@@ -1801,7 +1801,7 @@ namespace Relativity
 					RelativityGame.SoundManager.PlayIntro(75);
 					RelativityGame.MainScreen.CameraPullObject = new ObjectLink(homePlanet.Object);
 					RelativityGame.MainScreen.CameraPullRange = 20;
-					RelativityGame.MainScreen.Flags |= (1 | 32);
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_RenderContinuum | RelativityScreen.Flag_RenderMap);
 					bChangeStage = false;
 					break;	
 				case 160:				
@@ -1820,7 +1820,7 @@ namespace Relativity
 					
 			        pop.AddTextFrom("content/Introduction/introduction160.txt", 0, 0, true);
 					RelativityGame.SoundManager.PlayIntro(76);
-					RelativityGame.MainScreen.Flags |= (1 | 32);
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_RenderContinuum | RelativityScreen.Flag_RenderMap);
 					bChangeStage = false;
 					break;
 				case 170:				
@@ -1839,7 +1839,7 @@ namespace Relativity
 					
 			        pop.AddTextFrom("content/Introduction/introduction170.txt", 0, 0, true);
 					RelativityGame.SoundManager.PlayIntro(77);
-					RelativityGame.MainScreen.Flags |= (1 | 32);
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_RenderContinuum | RelativityScreen.Flag_RenderMap);
 					bChangeStage = false;
 					break;
 				case 180:				
@@ -1858,7 +1858,7 @@ namespace Relativity
 					
 			        pop.AddTextFrom("content/Introduction/introduction180.txt", 0, 0, true);
 					RelativityGame.SoundManager.PlayIntro(78);
-					RelativityGame.MainScreen.Flags |= (1 | 32);
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_RenderContinuum | RelativityScreen.Flag_RenderMap);
 					bChangeStage = false;
 					break;				
 				case 190:				
@@ -1877,24 +1877,24 @@ namespace Relativity
 					
 			        pop.AddTextFrom("content/Introduction/introduction190.txt", 0, 0, true);
 					RelativityGame.SoundManager.PlayIntro(79);
-					RelativityGame.MainScreen.Flags |= (1 | 32);
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_RenderContinuum | RelativityScreen.Flag_RenderMap);
 					bChangeStage = false;
 					break;
 					
 				case 300:
 					RelativityGame.MainScreen.EmptyPopupList();
-					RelativityGame.MainScreen.Flags |= (1 | 32);
-					RelativityGame.MainScreen.Flags &= ~16;
+					RelativityGame.MainScreen.Flags |= (RelativityScreen.Flag_RenderContinuum | RelativityScreen.Flag_RenderMap);
+					RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
 					bChangeStage = false;
 					
-					RelativityGame.SoundManager.PlaySFX(3, 1.0f);
+					RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_FANFARE, 1.0f);
 					
 					IsLevelComplete = true;
 					RelativityGame.MainScreen.CameraPullObject = new ObjectLink(null);
 					
 					RelativityGame.MainScreen.PausePopup = new PauseMenuPopup(RelativityGame.CurrentFlowController.IsLevelComplete, RelativityGame.CurrentFlowController.IsLevelFailed,
 					                                                          RelativityGame.CurrentFlowController.GetFrom());
-					RelativityGame.MainScreen.Flags |= 2;
+					RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_Paused;
 					break;
 				
 				default:

@@ -94,7 +94,7 @@ namespace Relativity
 		{
 			// The list is refilled even when currentSelected is -1 (control is with the parent
 			// list); only the removal is skipped.
-			if (numSelections > 0 && button == 0 && parentPop != null)
+			if (numSelections > 0 && button == (int)XInputHelper.ButtonID.A_Button && parentPop != null)
 			{
 				if (currentSelected >= 0)
 				{
@@ -180,9 +180,9 @@ namespace Relativity
 		{
 			// Assumes a 1280 by 720 layout: xmargin 100 and ymargin 50 give width 1080, so the
 			// rectangle is (100, 50, 540, 620), the left half.
-			int width = 1280 - (2 * xmargin);
+			int width = RelativityGame.SCREEN_X - (2 * xmargin);
 			int half = (int)(width * 0.5f);
-			rectangle = new Rectangle(xmargin, ymargin, half, 720 - 
+			rectangle = new Rectangle(xmargin, ymargin, half, RelativityGame.SCREEN_Y - 
 			                          (2 * ymargin));
 		}
 
@@ -261,14 +261,14 @@ namespace Relativity
 						InventionWorkDone[inventionIds[i]];
 					// Uses the largest population among Gods[0]'s player planets, not the sum.
 					float population = 0;
-					for(int j = 0; j < RelativityGame.Gods[0].NumPlanets;
+					for(int j = 0; j < RelativityGame.Gods[Planet.GOD_PLAYER].NumPlanets;
 					    j++)
 					{
-						if(RelativityGame.Gods[0].Planets[j].PlayerPlanet !=
-						   null && RelativityGame.Gods[0].Planets[j].
+						if(RelativityGame.Gods[Planet.GOD_PLAYER].Planets[j].PlayerPlanet !=
+						   null && RelativityGame.Gods[Planet.GOD_PLAYER].Planets[j].
 						   PlayerPlanet.Population > population)
 						{
-							population = RelativityGame.Gods[0].
+							population = RelativityGame.Gods[Planet.GOD_PLAYER].
 								Planets[j].PlayerPlanet.Population;
 						}
 					}
@@ -282,7 +282,7 @@ namespace Relativity
 					}
 					factor += 2000.0f;
 					// Get a research factor.
-					int research = RelativityGame.Gods[0].CountResearch();
+					int research = RelativityGame.Gods[Planet.GOD_PLAYER].CountResearch();
 					if(research > 5)
 					{
 						research = 5;

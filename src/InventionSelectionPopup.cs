@@ -55,12 +55,12 @@ namespace Relativity
 
         public override bool PassButtonPress(int button, GameTime gameTime)
         {
-            if (button == 3)
+            if (button == (int)XInputHelper.ButtonID.B_Button)
             {
                 // close popup and reasume game
-                if (RelativityGame.CurrentFlowController.ActionAllowed(2, 4))
+                if (RelativityGame.CurrentFlowController.ActionAllowed(FlowController.Action_CloseMenu, FlowController.Area_InventionsMenu))
                 {
-                    RelativityGame.SoundManager.PlaySFX(12, 0.2f);
+                    RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_CLOSE, RelativityGame.SOUND_EFFECT_VOLUME);
                     this.PreviousPopup.NextPopup = null;
                     this.PreviousPopup = null;
                     RelativityGame.CurrentFlowController.InventionPopOpen = false;
@@ -68,10 +68,10 @@ namespace Relativity
                 }
                 else
                 {
-                    RelativityGame.SoundManager.RequestVoice(0);
+                    RelativityGame.SoundManager.RequestVoice(SoundManager.VOICE_UNAVAIL);
                 }
             }
-            if (this.numSelections > 0 && button == 0 && !this.queueInControl)
+            if (this.numSelections > 0 && button == (int)XInputHelper.ButtonID.A_Button && !this.queueInControl)
             {
                 if (this.currentSelected >= 0)
                 {
@@ -163,15 +163,15 @@ namespace Relativity
         public override void SetCentreAndMargin(int xmargin, int ymargin)
         {
             int queueHeight = 330;
-            int xdelta = 1280 - 2 * xmargin;
+            int xdelta = RelativityGame.SCREEN_X - 2 * xmargin;
             int xpart = (int)(0.5f * xdelta);
 
-            this.rectangle = new Rectangle(xmargin, ymargin, xpart, 720 - 2 * ymargin);
+            this.rectangle = new Rectangle(xmargin, ymargin, xpart, RelativityGame.SCREEN_Y - 2 * ymargin);
 
             this.infoPop.SetX(xmargin + xpart);
             this.infoPop.SetY(ymargin+queueHeight);
             this.infoPop.SetWidth(xdelta - xpart);
-            this.infoPop.SetHeight(720 - 2 * ymargin-queueHeight);
+            this.infoPop.SetHeight(RelativityGame.SCREEN_Y - 2 * ymargin-queueHeight);
 
             this.queuePopup.SetX(xmargin + xpart);
             this.queuePopup.SetY(ymargin);
@@ -193,7 +193,7 @@ namespace Relativity
             {
                 this.lines[i] = null;
             }
-            for (int i = 0; i < 20; i++)
+            for (int i = 0; i < Invention.NumInventions; i++)
             {
                 if (RelativityGame.CurrentFlowController.InventionFlags[i] == 0)
                 {
@@ -201,10 +201,10 @@ namespace Relativity
                     for (int j = 0; j < RelativityGame.Inventions[i].NumRequisites; j++)
                     {
                         int preReqInvent = RelativityGame.Inventions[i].PreRequisiteIds[j];
-                        if (preReqInvent < 1000)
+                        if (preReqInvent < Invention.BUILD_ID_START)
                         {
                             // invention
-                            if ((RelativityGame.CurrentFlowController.InventionFlags[preReqInvent] & 0x01) == 0 && (RelativityGame.CurrentFlowController.InventionFlags[preReqInvent] & 0x02) == 0)
+                            if ((RelativityGame.CurrentFlowController.InventionFlags[preReqInvent] & FlowController.InventionFlags_Invented) == 0 && (RelativityGame.CurrentFlowController.InventionFlags[preReqInvent] & FlowController.InventionFlags_UnAvailiable) == 0)
                             {
                                 //not got this invention READY, or btw, yet
                                 inventable = false;
@@ -212,12 +212,12 @@ namespace Relativity
                         }
                         else
                         {
-                            preReqInvent -= 1000;
+                            preReqInvent -= Invention.BUILD_ID_START;
                             // building
                             bool found = false;
-                            for (int l = 0; l < RelativityGame.Gods[0].NumPlanets; l++)
+                            for (int l = 0; l < RelativityGame.Gods[Planet.GOD_PLAYER].NumPlanets; l++)
                             {
-                                if ((RelativityGame.Gods[0].Planets[l].PlayerPlanet.BuildFlags[preReqInvent] & 0x01) != 0 ||(RelativityGame.Gods[0].Planets[l].PlayerPlanet.BuildFlags[preReqInvent] & 0x02) != 0)
+                                if ((RelativityGame.Gods[Planet.GOD_PLAYER].Planets[l].PlayerPlanet.BuildFlags[preReqInvent] & PlayerPlanet.BuildFlags_Built) != 0 ||(RelativityGame.Gods[Planet.GOD_PLAYER].Planets[l].PlayerPlanet.BuildFlags[preReqInvent] & PlayerPlanet.BuildFlags_UnAvailiable) != 0)
                                 {
                                     found = true;
                                 }

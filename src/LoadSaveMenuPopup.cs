@@ -136,7 +136,7 @@ namespace Relativity
 				return base.PassButtonPress(button, gameTime);
 
 
-			if (button == 3 || button == 4)
+			if (button == (int)XInputHelper.ButtonID.B_Button || button == (int)XInputHelper.ButtonID.Start_Button)
 			{
                 if (m_bFromMain)
                 {
@@ -155,7 +155,7 @@ namespace Relativity
             // If ive pressed confirm ive selected
             if (numSelections > 0)
             {
-                if (button == 0)
+                if (button == (int)XInputHelper.ButtonID.A_Button)
                 {
                     if (loadmenu)
                     {
@@ -273,7 +273,7 @@ namespace Relativity
                 PreviousPopup = null;
 
                 RelativityGame.MainScreen.PausePopup = null;
-                RelativityGame.MainScreen.Flags &= ~2;
+                RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_Paused;
 
                 if (result)
                     RelativityGame.MainScreen.AddInfoPausePopup("Game Saved", 250, 280, 1.5f, false);
@@ -301,15 +301,15 @@ namespace Relativity
                 PreviousPopup = null;
 
                 RelativityGame.MainScreen.PausePopup = null;
-                RelativityGame.MainScreen.Flags &= ~2;
+                RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_Paused;
 
                 if (result)
                 {
                     // Move the camera to a planet
 
-                    if (RelativityGame.Gods[RelativityGame.GoodGod].NumPlanets > 0)
+                    if (RelativityGame.Gods[Planet.GOD_PLAYER].NumPlanets > 0)
                     {
-                        Star planStar = RelativityGame.Gods[RelativityGame.GoodGod].Planets[0].PlanetStar.AsStar();
+                        Star planStar = RelativityGame.Gods[Planet.GOD_PLAYER].Planets[0].PlanetStar.AsStar();
 
                         if (planStar != null)
                             RelativityGame.Camera.CameraLookAt = new Vector3(planStar.Position.X, 0, planStar.Position.Y);
@@ -333,10 +333,10 @@ namespace Relativity
 
         public override void SetCentreAndMargin(int xmargin, int ymargin)
         {
-            int width = 1280 - 2 * xmargin;
+            int width = RelativityGame.SCREEN_X - 2 * xmargin;
             
 
-            rectangle = new Rectangle(xmargin, ymargin, width, 720 - 2 * ymargin);
+            rectangle = new Rectangle(xmargin, ymargin, width, RelativityGame.SCREEN_Y - 2 * ymargin);
 
         }
 

@@ -474,11 +474,11 @@ namespace Relativity
                     }
                     if (type == ObjectType_Planet)
                     {
-                        RelativityGame.SoundManager.PlaySFX(6, f);
+                        RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_PLANETEXPLOSION, f);
                     }
                     else
                     {
-                        RelativityGame.SoundManager.PlaySFX(9, f);
+                        RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_SHIPEXPLOSION, f);
                     }
                 }
             }
@@ -584,13 +584,13 @@ namespace Relativity
 
             switch (type)
             {
-                case 1: newObject = new Planet(); break;
-                case 2: newObject = new Star(); break;
-                case 7: newObject = new BlackHole(); break;
-                case 3: newObject = new Debris(); break;
-                case 4: newObject = new Ship(); break;
-                case 6: newObject = new SpaceTimeWave(); break;
-                case 8: newObject = new Wormhole(); break;
+                case ObjectType_Planet: newObject = new Planet(); break;
+                case ObjectType_Star: newObject = new Star(); break;
+                case ObjectType_BlackHole: newObject = new BlackHole(); break;
+                case ObjectType_Debris: newObject = new Debris(); break;
+                case ObjectType_Ship: newObject = new Ship(); break;
+                case ObjectType_Wave: newObject = new SpaceTimeWave(); break;
+                case ObjectType_Wormhole: newObject = new Wormhole(); break;
                 default: break;
             }
 

@@ -223,7 +223,7 @@ namespace Relativity
 
             if (!bFailed)
             {
-                if (button == 3 || button == 4)
+                if (button == (int)XInputHelper.ButtonID.B_Button || button == (int)XInputHelper.ButtonID.Start_Button)
                 {
                     // close
                     if (PreviousPopup != null)
@@ -232,12 +232,12 @@ namespace Relativity
                     }
                     PreviousPopup = null;
                     RelativityGame.MainScreen.PausePopup = null;
-                    RelativityGame.MainScreen.Flags &= ~2;
+                    RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_Paused;
                     return false;
                 }
             }
 
-            if (numSelections > 0 && button == 0)
+            if (numSelections > 0 && button == (int)XInputHelper.ButtonID.A_Button)
             {
                 if (currentSelected == loadIdx)
                 {
@@ -292,7 +292,7 @@ namespace Relativity
                     }
                     PreviousPopup = null;
                     RelativityGame.MainScreen.PausePopup = null;
-                    RelativityGame.MainScreen.Flags &= ~2;
+                    RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_Paused;
                     return false;
                 }
 
@@ -316,7 +316,7 @@ namespace Relativity
                         }
                         PreviousPopup = null;
                         RelativityGame.MainScreen.PausePopup = null;
-                        RelativityGame.MainScreen.Flags &= ~2;
+                        RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_Paused;
                     }
                     return false;
                 }
@@ -330,7 +330,7 @@ namespace Relativity
                     }
                     PreviousPopup = null;
                     RelativityGame.MainScreen.PausePopup = null;
-                    RelativityGame.MainScreen.Flags &= ~2;
+                    RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_Paused;
                     return false;
                 }
 
@@ -426,7 +426,7 @@ namespace Relativity
                 }
                 PreviousPopup = null;
                 RelativityGame.MainScreen.PausePopup = null;
-                RelativityGame.MainScreen.Flags &= ~2;
+                RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_Paused;
             }
 
             if ((m_bLoadRequested) && (result.IsCompleted))
@@ -447,9 +447,9 @@ namespace Relativity
                 }
                 PreviousPopup = null;
                 RelativityGame.MainScreen.PausePopup = null;
-                RelativityGame.MainScreen.Flags &= ~2;
+                RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_Paused;
 
-                Star star = RelativityGame.Gods[0].Planets[0].PlanetStar.AsStar();
+                Star star = RelativityGame.Gods[Planet.GOD_PLAYER].Planets[0].PlanetStar.AsStar();
                 if (star != null)
                 {
                     RelativityGame.Camera.CameraLookAt = new Vector3(star.Position.X, 0, star.Position.Y);
@@ -472,8 +472,8 @@ namespace Relativity
 
         public override void SetCentreAndMargin(int xmargin, int ymargin)
         {
-            int width = 1280 - 2 * xmargin;
-            int height = 720 - 2 * ymargin;
+            int width = RelativityGame.SCREEN_X - 2 * xmargin;
+            int height = RelativityGame.SCREEN_Y - 2 * ymargin;
             rectangle = new Rectangle(xmargin, ymargin, width, height);
         }
 
@@ -496,7 +496,7 @@ namespace Relativity
                     }
                     PreviousPopup = null;
                     RelativityGame.MainScreen.PausePopup = null;
-                    RelativityGame.MainScreen.Flags &= ~2;
+                    RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_Paused;
                 }
             }
         }

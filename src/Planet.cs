@@ -144,7 +144,7 @@ namespace Relativity
             {
                 RelativityGame.Gods[ownerGod].RemovePlanet(this);
 
-                if (ownerGod == 0)
+                if (ownerGod == GOD_PLAYER)
                 {
                     RelativityGame.SoundManager.RequestVoice(SoundManager.VOICE_DESTROYED);
                 }
@@ -199,7 +199,7 @@ namespace Relativity
             }
             else // Unowned, not attackable yet
             {
-                if (habitableLevel <= RelativityGame.Gods[(int)0].TerraformLevel) // Easy
+                if (habitableLevel <= RelativityGame.Gods[GOD_PLAYER].TerraformLevel) // Easy
                 {
                     return new Color(0, 100, 255, 255);
                 }
@@ -654,7 +654,7 @@ namespace Relativity
             }
             else
             {
-                if (habitableLevel <= RelativityGame.Gods[(int)0].TerraformLevel)
+                if (habitableLevel <= RelativityGame.Gods[GOD_PLAYER].TerraformLevel)
                 {
                     Vector2 minPos = RelativityGame.MainScreen.DrawMin();
                     Vector2 maxPos = RelativityGame.MainScreen.DrawMax();
@@ -686,8 +686,8 @@ namespace Relativity
             }
 
             if (waveHeight > 0.5f || dist > QUICK_WIN_RADIUS || 
-                (RelativityGame.QUICK_WIN && ownerGod==1) ||
-                (RelativityGame.QUICK_DEATH && ownerGod==0))
+                (RelativityGame.QUICK_WIN && ownerGod==GOD_SQUISHIANS) ||
+                (RelativityGame.QUICK_DEATH && ownerGod==GOD_PLAYER))
             {
                 if (playerPlanet != null)
                 {
@@ -708,12 +708,12 @@ namespace Relativity
                             playerPlanet.Population -= 40.0f;
                         }
 
-                        if (RelativityGame.QUICK_WIN && ownerGod == 1)
+                        if (RelativityGame.QUICK_WIN && ownerGod == GOD_SQUISHIANS)
                         {
                             playerPlanet.Population -= 200.0f;
                         }
 
-                        if (RelativityGame.QUICK_DEATH && ownerGod == 0)
+                        if (RelativityGame.QUICK_DEATH && ownerGod == GOD_PLAYER)
                         {
                             playerPlanet.Population -= 5.0f;
                         }

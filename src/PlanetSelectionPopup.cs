@@ -54,7 +54,7 @@ namespace Relativity
             { 
                 if(RelativityGame.CurrentFlowController.ActionAllowed(FlowController.Action_CloseMenu, FlowController.Area_PlanetSelect) == true)
                 {
-	                RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_CLOSE, 0.2f);
+	                RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_CLOSE, RelativityGame.SOUND_EFFECT_VOLUME);
 	                int flags = Messenger.SELECT_PLANET_OK;
 	                flags |= Messenger.SELECT_PLANET_STOP;
 	                messageTo.PlanetSelected(null, flags);
@@ -120,18 +120,18 @@ namespace Relativity
 
         public override void SetCentreAndMargin(int xmargin, int ymargin)
         {
-            int fullWidth = RelativityGame.ScreenWidth - 2 * xmargin;
+            int fullWidth = RelativityGame.SCREEN_X - 2 * xmargin;
             int rectWidth = (int)(0.50f * fullWidth);
-            rectangle = new Rectangle(xmargin, ymargin, rectWidth, RelativityGame.ScreenHeight - 2 * ymargin);
+            rectangle = new Rectangle(xmargin, ymargin, rectWidth, RelativityGame.SCREEN_Y - 2 * ymargin);
             infoPop.SetX(xmargin + rectWidth);
             infoPop.SetY(ymargin);
             infoPop.SetWidth(fullWidth - rectWidth);
-            infoPop.SetHeight(RelativityGame.ScreenHeight - 2 * ymargin);
+            infoPop.SetHeight(RelativityGame.SCREEN_Y - 2 * ymargin);
 
             map.SetX(xmargin + rectWidth + 10);
             map.SetY(ymargin + 10);
             map.SetWidth(fullWidth - rectWidth - 20);
-            map.SetHeight(RelativityGame.ScreenHeight - 2 * ymargin - 20);
+            map.SetHeight(RelativityGame.SCREEN_Y - 2 * ymargin - 20);
         }
 
         public void FillList()
@@ -198,20 +198,20 @@ namespace Relativity
 			switch(selectType)
 			{
 			case SelectType_Toodian:
-				for(i=0; i<RelativityGame.Gods[RelativityGame.GoodGod].NumPlanets; i++)
-            		InsertSorted(RelativityGame.Gods[RelativityGame.GoodGod].Planets[i], dists);
+				for(i=0; i<RelativityGame.Gods[Planet.GOD_PLAYER].NumPlanets; i++)
+            		InsertSorted(RelativityGame.Gods[Planet.GOD_PLAYER].Planets[i], dists);
 			break;
 			
 			case SelectType_Enemy:
-				for(i=0; i<RelativityGame.Gods[RelativityGame.BadGod].NumPlanets; i++)
-            		InsertSorted(RelativityGame.Gods[RelativityGame.BadGod].Planets[i], dists);
+				for(i=0; i<RelativityGame.Gods[Planet.GOD_SQUISHIANS].NumPlanets; i++)
+            		InsertSorted(RelativityGame.Gods[Planet.GOD_SQUISHIANS].Planets[i], dists);
 			break;
 
 			case SelectType_UnInhabited:	// this traverses all the planets, and searches for the unowned ones
 				for(Object ob=RelativityGame.Galaxies[0].HeavyObjectListHead;ob!=null;ob=ob.Next) {
 					if(ob.Type == Object.ObjectType_Planet) {
             			Planet plan = (Planet) ob;
-            			if(plan.OwnerGod < 0 && plan.HabitableLevel <= RelativityGame.Gods[RelativityGame.GoodGod].TerraformLevel)	// unowned but terraformable
+            			if(plan.OwnerGod < 0 && plan.HabitableLevel <= RelativityGame.Gods[Planet.GOD_PLAYER].TerraformLevel)	// unowned but terraformable
             				InsertSorted(plan, dists);
             		}
 				}

@@ -19,9 +19,9 @@ namespace Relativity
             // Options[4] sets how many levels are listed, and SINGLEMATCH_FORCE overrides it to
             // all ten. Each name below is filled only when its index is within that count, so a
             // count of 3 shows just the first three names.
-            numSelections = RelativityGame.Options[4];
+            numSelections = RelativityGame.Options[OptionsPopup.OPTION_LEVELS_COMPLETED];
             if (RelativityGame.SINGLEMATCH_FORCE)
-                numSelections = 10;
+                numSelections = CampaignController.NumLevels;
             SetNumberOfLines(numSelections);
             if (numSelections > 0) lines[0] = "OPEN SPACE";
             if (numSelections > 1) lines[1] = "THE SQUISHIANS";
@@ -42,7 +42,7 @@ namespace Relativity
             // While a child popup opened by Load is present, this menu's own handling is skipped
             // and the press goes straight to the base class.
             if (nextPopup != null) return base.PassButtonPress(button, gameTime);
-            if (button == 3)
+            if (button == (int)XInputHelper.ButtonID.B_Button)
             {
                 RelativityGame.MainScreen.RemovePopup(this);
                 return false;
@@ -51,14 +51,14 @@ namespace Relativity
             // The list is zero-based and campaign levels are one-based, so selection 0 starts
             // level 1. All 11 building flags and 20 invention flags are marked as done before. The
             // press still reaches the base class afterwards.
-            if (numSelections > 0 && button == 0)
+            if (numSelections > 0 && button == (int)XInputHelper.ButtonID.A_Button)
             {
                 CampaignController cont = RelativityGame.TheGame.StartCampaign();
                 cont.Level = currentSelected + 1;
-                for (int i = 0; i < 11; i++)
+                for (int i = 0; i < Build.NumBuilds; i++)
                     cont.BuildingBuiltBefore[i] = true;
 
-                for (int i = 0; i < 20; i++)
+                for (int i = 0; i < Invention.NumInventions; i++)
                     cont.InventionInventedBefore[i] = true;
             }
             return base.PassButtonPress(button, gameTime);
@@ -149,9 +149,9 @@ namespace Relativity
         /// </summary>
         public override void SetCentreAndMargin(int xmargin, int ymargin)
         {
-            int width = 1280 - 2 * xmargin;
+            int width = RelativityGame.SCREEN_X - 2 * xmargin;
             rectangle = new Rectangle(xmargin, ymargin,
-                                              width, 720 - 2 * ymargin);
+                                              width, RelativityGame.SCREEN_Y - 2 * ymargin);
         }
     }
 }

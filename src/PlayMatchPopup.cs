@@ -44,13 +44,13 @@ namespace Relativity
             if (nextPopup != null)
                 return base.PassButtonPress(button, gameTime);
 
-            if (button == 3)
+            if (button == (int)XInputHelper.ButtonID.B_Button)
             {
                 RelativityGame.TheGame.GotoFrontEnd();
                 return false;
             }
 
-            if ((numSelections > 0) && (button == 0))
+            if ((numSelections > 0) && (button == (int)XInputHelper.ButtonID.A_Button))
             {
                 if (currentSelected == 0)
                 {
@@ -149,8 +149,8 @@ namespace Relativity
         #region Helper Functions
         public override void SetCentreAndMargin(int xmargin, int ymargin)
         {
-            int width = 1280 - 2 * xmargin;
-            int height = 720 - 2 * ymargin;
+            int width = RelativityGame.SCREEN_X - 2 * xmargin;
+            int height = RelativityGame.SCREEN_Y - 2 * ymargin;
 
 
             this.rectangle = new Rectangle(xmargin, ymargin, width, height);

@@ -61,12 +61,12 @@ namespace Relativity
             this.FillInfo();
             this.SetCentreAndMargin(250, 95);
             Button button = new Button(this);
-            button.Type = 6;
+            button.Type = Button.TYPE_CUSTOM;
             button.Image = RelativityGame.AMore;
             AddButton(button);
             button.Position = new Microsoft.Xna.Framework.Vector2(550f, 105f);
             button = new Button(this);
-            button.Type = 6;
+            button.Type = Button.TYPE_CUSTOM;
             button.Image = RelativityGame.YLess;
             AddButton(button);
             button.Position = new Microsoft.Xna.Framework.Vector2(580f, 130f);
@@ -80,7 +80,7 @@ namespace Relativity
 
         public override bool PassButtonPress(int button, GameTime gameTime)
         {
-            if (button == 3)
+            if (button == (int)XInputHelper.ButtonID.B_Button)
             {
                 RelativityGame.MainScreen.RemovePopup(this.infoPop);
                 RelativityGame.MainScreen.RemovePopup(this);
@@ -88,7 +88,7 @@ namespace Relativity
             }
             if (this.numSelections > 0)
             {
-                if (button == 0)
+                if (button == (int)XInputHelper.ButtonID.A_Button)
                 {
                     if (this.currentSelected < NUM_PARAMS)
                     {
@@ -104,7 +104,7 @@ namespace Relativity
                         this.StartMatch();
                     }
                 }
-                if (button == 5 && this.currentSelected < 11)
+                if (button == (int)XInputHelper.ButtonID.Y_Button && this.currentSelected < NUM_PARAMS)
                 {
                     this.parameters[this.currentSelected]--;
                     if (this.parameters[this.currentSelected] < 1)
@@ -258,13 +258,13 @@ namespace Relativity
 
         public override void SetCentreAndMargin(int xmargin, int ymargin)
         {
-            int width = 1280 - 2 * xmargin;
+            int width = RelativityGame.SCREEN_X - 2 * xmargin;
             int selectionWidth = (int)(0.6f * width);
-            this.rectangle = new Microsoft.Xna.Framework.Rectangle(xmargin, ymargin, selectionWidth, 720 - 2 * ymargin);
+            this.rectangle = new Microsoft.Xna.Framework.Rectangle(xmargin, ymargin, selectionWidth, RelativityGame.SCREEN_Y - 2 * ymargin);
             this.infoPop.SetX(xmargin + selectionWidth);
             this.infoPop.SetY(ymargin);
             this.infoPop.SetWidth(width - selectionWidth);
-            this.infoPop.SetHeight(720 - 2 * ymargin);
+            this.infoPop.SetHeight(RelativityGame.SCREEN_Y - 2 * ymargin);
         }
     }
 }

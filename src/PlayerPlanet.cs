@@ -148,8 +148,8 @@ namespace Relativity
 
         protected int numBuildQueue;
         protected int[] buildQueue = new int[MaxBuildQueueSize];
-        protected int[] buildFlags = new int[11];
-        protected float[] buildWorkDone = new float[11];//how much energy has been added to the currently built item
+        protected int[] buildFlags = new int[Build.NumBuilds];
+        protected float[] buildWorkDone = new float[Build.NumBuilds];//how much energy has been added to the currently built item
 
         protected float population;
 
@@ -227,7 +227,7 @@ namespace Relativity
         /// </summary>
         public void SaveData(System.IO.StreamWriter sw)
         {
-            for (int i = 0; i < 11; i++)
+            for (int i = 0; i < Build.NumBuilds; i++)
             {
                 RelativityGame.Write(sw, buildFlags[i]);
                 RelativityGame.Write(sw, buildWorkDone[i]);
@@ -264,7 +264,7 @@ namespace Relativity
         {
             string str;
 
-            for (int i = 0; i < 11; i++)
+            for (int i = 0; i < Build.NumBuilds; i++)
             {
                 str = sr.ReadLine();
                 buildFlags[i] = (Convert.ToInt32(str));
@@ -366,7 +366,7 @@ namespace Relativity
             {
                 Projectile laser = new Projectile();
                 laser.OwnerGod = owner.OwnerGod;
-                if (owner.OwnerGod == 1)
+                if (owner.OwnerGod == Planet.GOD_SQUISHIANS)
                     laser.ProjectileColor = new Vector3(0.5f, 0.2f, 1);
                 else if (planetDefenceLevel == 1)
                     laser.ProjectileColor = new Vector3(0.3f, 1, 0.3f);
@@ -395,7 +395,7 @@ namespace Relativity
                 if (laser.Position.X > drawMin.X && laser.Position.X < drawMax.X
                     && laser.Position.Y > drawMin.Y && laser.Position.Y < drawMax.Y)
                 {
-                    RelativityGame.SoundManager.PlaySFX(2, 0.1f);
+                    RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_DEFLASER, 0.1f);
                 }
 
                 timeTillNextLazerShot = 1;
@@ -428,7 +428,7 @@ namespace Relativity
 
             int god = owner.OwnerGod;
 
-            if (god == 1)
+            if (god == Planet.GOD_SQUISHIANS)
                 return;
 
             enginesLevel = 0;
@@ -445,9 +445,9 @@ namespace Relativity
                 Owner.CheckRadius = 160f;
             }
             //defences scale to weapon level
-            for (int i = 0; i < 20; i++)
+            for (int i = 0; i < Invention.NumInventions; i++)
             {
-                if ((RelativityGame.CurrentFlowController.InventionFlags[i] & BuildFlags_Built) != 0)
+                if ((RelativityGame.CurrentFlowController.InventionFlags[i] & FlowController.InventionFlags_Invented) != 0)
                 {
                     switch (i)
                     {
@@ -590,9 +590,9 @@ namespace Relativity
                 DrawLevel(spriteBatch, ref yPos, "Defences", planetDefenceLevel);
                 DrawLevel(spriteBatch, ref yPos, "Lifespans", lifespanLevel);
                 DrawLevel(spriteBatch, ref yPos, "Zen Level", zenLevel);
-                DrawLevel(spriteBatch, ref yPos, "Terraform", RelativityGame.Gods[0].TerraformLevel);
+                DrawLevel(spriteBatch, ref yPos, "Terraform", RelativityGame.Gods[Planet.GOD_PLAYER].TerraformLevel);
             }
-            else if (owner.OwnerGod == 0)
+            else if (owner.OwnerGod == Planet.GOD_PLAYER)
             {
                 //to player
                 Rectangle backgroundGlowRect = new Rectangle(xPos - 10, yPos - 10, 120, 460);
@@ -630,7 +630,7 @@ namespace Relativity
 
             Rectangle happyIconRect = new Rectangle(1150, 65, 60, 60);
             int frameIdx = 0;
-            if (owner.OwnerGod == 1)//wild planet
+            if (owner.OwnerGod == Planet.GOD_SQUISHIANS)//wild planet
             {
                 frameIdx = 5;
             }
@@ -729,7 +729,7 @@ namespace Relativity
             newShip.LoadRelativityContent();
 
             //set ship as docked
-            newShip.ObjectFlags |= 4;
+            newShip.ObjectFlags |= Object.ObjFlag_Selectable;
 
             //add new ship to base!
             owner.AddDockedShip(newShip);
@@ -742,11 +742,11 @@ namespace Relativity
         public void BuildFinished(int idx)
         {
 
-            if (RelativityGame.Builds[idx].Type == 1)
+            if (RelativityGame.Builds[idx].Type == Build.Type_Ship)
             {
                 AddNewShip();
             }
-            if (RelativityGame.Builds[idx].Type == 2)
+            if (RelativityGame.Builds[idx].Type == Build.Type_Weapon)
             {
                 if (idx == 9)
                     numSpaceTimeWaves++;

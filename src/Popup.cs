@@ -112,7 +112,7 @@ namespace Relativity
             for (Button b = buttonList, next; b != null; b = next)
             {
                 next = b.Next;
-                if (b.Type != 6)
+                if (b.Type != Button.TYPE_CUSTOM)
                 {
                     RemoveButton(b);
                 }
@@ -150,7 +150,7 @@ namespace Relativity
         {
             // Sizes are against a fixed 1280 by 720 layout: margins 70 and 45 give a rectangle at
             // (70, 45) that is 1140 wide and 630 high.
-            rectangle = new Rectangle(xmargin, ymargin, 1280 - (2 * xmargin), 720 - (2 * ymargin));
+            rectangle = new Rectangle(xmargin, ymargin, RelativityGame.SCREEN_X - (2 * xmargin), RelativityGame.SCREEN_Y - (2 * ymargin));
         }
 
 

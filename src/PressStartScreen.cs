@@ -160,7 +160,7 @@ namespace Relativity
                 // backgroundfadeLevel is only ever set to 0 or 1 here, so the front-end background
                 // is either hidden or fully opaque behind the fading image.
                 byte level = (byte)(backgroundfadeLevel * 255.0f); 
-                Rectangle r2 = new Rectangle(0,0,1280,720); 
+                Rectangle r2 = new Rectangle(0,0,RelativityGame.SCREEN_X,RelativityGame.SCREEN_Y); 
                 batch.Draw(RelativityGame.FrontEndBackground,r2,new Color((byte)255,(byte)255,(byte)255,level));   
             }
 
@@ -171,7 +171,7 @@ namespace Relativity
                 return;
             }
             
-            Rectangle r = new Rectangle(0, 0, 1280, 720);
+            Rectangle r = new Rectangle(0, 0, RelativityGame.SCREEN_X, RelativityGame.SCREEN_Y);
             batch.Draw(RelativityGame.PressStart, r, new Color((byte)255, (byte)255, (byte)255, alpha));
             batch.End();
         }

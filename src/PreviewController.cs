@@ -58,7 +58,7 @@ namespace Relativity
             for (int i = 0; i < NUM_SPACE_JUNK; ++i)
                 spaceJunk[i] = new ObjectLink(null);
 
-            Type = 3;
+            Type = FlowController.FlowType_Preview;
 
             bLoadedStage = false;
             bombTimer = -1.0f;
@@ -105,7 +105,7 @@ namespace Relativity
 
         public override int GetFrom()
         {
-            return 4;
+            return PauseMenuPopup.FROM_PREVIEW;
         }
 
         public override void FillContextHint(TextPopup infoPop)
@@ -136,7 +136,7 @@ namespace Relativity
 
             newBomb.LoadRelativityContent();
 
-            newBomb.ShipType = 2;
+            newBomb.ShipType = Ship.ShipType_Bomb;
 
             newBomb.EnginePower = 100f;
             newBomb.EnginesLevel = 2;
@@ -165,7 +165,7 @@ namespace Relativity
             RelativityGame.MainScreen.CameraFadeInTime = 1.0f;
 
             newBomb.CalculateHeightAndAccel(RelativityGame.Galaxies[0].HeavyObjectListHead);
-            RelativityGame.SoundManager.PlaySFX(11, 0.2f);
+            RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_OPEN, RelativityGame.SOUND_EFFECT_VOLUME);
 
             // Stage increments from explosions take visible effect here: from stage 5 on, each
             // launch reruns ChangeState for the current stage on the next Update.
@@ -316,7 +316,7 @@ namespace Relativity
             if (stage == 4)
                 bombTimer = 12.0f;
 
-            RelativityGame.MainScreen.Flags |= 16;
+            RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_BlockSelection;
             if (stage < 7)
                 ++stage;
         }
@@ -339,23 +339,23 @@ namespace Relativity
         {
             // A bomb, ship type 2, lost before its time ran out gets a tip and an almost immediate
             // replacement. The stage does not advance.
-            if (ship.ShipType == 2 && ship.TimeRemaining > 0)
+            if (ship.ShipType == Ship.ShipType_Bomb && ship.TimeRemaining > 0)
             {
                 RelativityGame.MainScreen.Tip(6);
 
                 bombTimer = 0.001f;  // really quick follow up bomb
-                RelativityGame.MainScreen.Flags |= 16;
+                RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_BlockSelection;
             }
         }
 
         public override void ShipBurnedUp(Ship ship, Planet plan)
         {
-            if (ship.ShipType == 2 && ship.TimeRemaining > 0)
+            if (ship.ShipType == Ship.ShipType_Bomb && ship.TimeRemaining > 0)
             {
                 RelativityGame.MainScreen.Tip(6);
 
                 bombTimer = 0.001f; // really quick follow up bomb
-                RelativityGame.MainScreen.Flags |= 16;
+                RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_BlockSelection;
             }
         }
 
@@ -391,13 +391,13 @@ namespace Relativity
         {
             switch (button)
             {
-                case 0:
+                case (int)XInputHelper.ButtonID.A_Button:
                     if (bChangeStage == false)
                     {
                         bChangeStage = true;
                         ++stage;
                     }
-                    RelativityGame.MainScreen.Flags |= 256;
+                    RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_SkipFrameAPress;
                     break;
                 case 5:
                     if (bChangeStage == false)
@@ -432,8 +432,8 @@ namespace Relativity
 
                     bChangeStage = false;
                     RelativityGame.Camera.CameraLookAt = new Vector3(250, 0, 300);
-                    RelativityGame.MainScreen.Flags |= 16;
-                    RelativityGame.MainScreen.Flags |= 128;
+                    RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_BlockSelection;
+                    RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_BlockCameraMovement;
                     RelativityGame.SoundManager.PlayIntro(66);
                     break;
                 case 2:
@@ -454,10 +454,10 @@ namespace Relativity
                     b.MessageTo = this;
                     b.Timer = 2.0f;
 
-                    RelativityGame.MainScreen.Flags |= 1;
-                    RelativityGame.MainScreen.Flags |= 32;
-                    RelativityGame.MainScreen.Flags |= 16;
-                    RelativityGame.MainScreen.Flags |= 128;
+                    RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+                    RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_RenderMap;
+                    RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_BlockSelection;
+                    RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_BlockCameraMovement;
 
                     bChangeStage = false;
                     RelativityGame.Camera.CameraLookAt = new Vector3(250, 0, 300);
@@ -479,10 +479,10 @@ namespace Relativity
                     pop.SetWidth(800);
                     pop.AddTextFrom("content/Preview/Preview4.txt", 0, 0, true);
 
-                    RelativityGame.MainScreen.Flags |= 1;
-                    RelativityGame.MainScreen.Flags |= 32;
-                    RelativityGame.MainScreen.Flags |= 16;
-                    RelativityGame.MainScreen.Flags &= ~128;
+                    RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+                    RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_RenderMap;
+                    RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_BlockSelection;
+                    RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_BlockCameraMovement;
 
                     bChangeStage = false;
                     RelativityGame.SoundManager.PlayIntro(69);
@@ -501,17 +501,17 @@ namespace Relativity
                     pop.SetWidth(800);
                     pop.AddTextFrom("content/Preview/Preview5.txt", 0, 0, true);
 
-                    RelativityGame.MainScreen.Flags |= 1;
-                    RelativityGame.MainScreen.Flags |= 16;
-                    RelativityGame.MainScreen.Flags &= ~128;
+                    RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+                    RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_BlockSelection;
+                    RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_BlockCameraMovement;
 
                     bChangeStage = false;
                     RelativityGame.SoundManager.PlayIntro(4);
-                    RelativityGame.MainScreen.Flags |= 32;
+                    RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_RenderMap;
                     RelativityGame.SoundManager.PlayIntro(70);
 
                     // Stage 5 builds a galaxy through CreateGalaxy on top of the caption.
-                    CreateGalaxy(12, 0, 0, 20, 0, 10000, 10000);
+                    CreateGalaxy(12, 0, 0, 20, FlowController.Axis_AllAround, 10000, 10000);
                     break;
                 case 6:
                     pop = new TextPopup();
@@ -524,10 +524,10 @@ namespace Relativity
                     pop.SetWidth(800);
                     pop.AddTextFrom("content/Preview/Preview6.txt", 0, 0, true);
 
-                    RelativityGame.MainScreen.Flags |= 1;
-                    RelativityGame.MainScreen.Flags |= 16;
-                    RelativityGame.MainScreen.Flags &= ~128;
-                    RelativityGame.MainScreen.Flags |= 32;
+                    RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+                    RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_BlockSelection;
+                    RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_BlockCameraMovement;
+                    RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_RenderMap;
 
                     bChangeStage = false;
                     RelativityGame.SoundManager.PlayIntro(71);
@@ -543,10 +543,10 @@ namespace Relativity
                     pop.SetWidth(800);
                     pop.AddTextFrom("content/Preview/Preview7.txt", 0, 0, true);
 
-                    RelativityGame.MainScreen.Flags |= 1;
-                    RelativityGame.MainScreen.Flags |= 16;
-                    RelativityGame.MainScreen.Flags &= ~128;
-                    RelativityGame.MainScreen.Flags |= 32;
+                    RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+                    RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_BlockSelection;
+                    RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_BlockCameraMovement;
+                    RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_RenderMap;
 
                     bChangeStage = false;
                     RelativityGame.SoundManager.PlayIntro(72);

@@ -21,17 +21,9 @@ namespace Relativity
     {
         public const int SCREEN_X = 1280;
         public const int SCREEN_Y = 720;
-        public const int ScreenWidth = SCREEN_X;
-        public const int ScreenHeight = SCREEN_Y;
-
-        public const int GoodGod = 0;
-        public const int BadGod = 1;
 
         public const float MIN_POP_LAUNCH = 110f;
-        public const int SFX_MENU_CLOSE = SoundManager.SFX_CLOSE;
         public const float SOUND_EFFECT_VOLUME = 0.2f;
-        public const int VOICE_ACTION_NOT_ALLOWED = SoundManager.VOICE_UNAVAIL;
-        public const int VOICE_NOT_ENOUGH_POP = SoundManager.VOICE_NOTENOUGH;
         public const float STARTING_LOUD_VOLUME = 0.6f;
         public const float BUILD_TIME = 40000f;
         public const int MAX_PLAYER_DEFENCE_DRONES = 5;
@@ -334,7 +326,7 @@ namespace Relativity
         {
             StartMenu();
             // the load menu only gets Update through the pause popup
-            PauseMenuPopup p = new PauseMenuPopup(false, false, 0);
+            PauseMenuPopup p = new PauseMenuPopup(false, false, PauseMenuPopup.FROM_NORMAL_LEVEL);
             p.Load(true);
             MainScreen.PausePopup = p;
             MainScreen.Flags |= RelativityScreen.Flag_Paused;
@@ -516,7 +508,7 @@ namespace Relativity
                     else if (type == FlowController.FlowType_Campaign)
                         controller = new CampaignController();
                     else
-                        controller = new SingleMatchController(new int[11]);
+                        controller = new SingleMatchController(new int[PlayOneOffPopup.NUM_PARAMS]);
 
                     // the controller must be current before any planet loads
                     CurrentFlowController = controller;
@@ -526,7 +518,7 @@ namespace Relativity
                     if (aiFile != "")
                     {
                         TheGame.AIFileName = aiFile;
-                        ((Squishian)Gods[1]).LoadAIInfo(aiFile);
+                        ((Squishian)Gods[Planet.GOD_SQUISHIANS]).LoadAIInfo(aiFile);
                     }
 
                     // the objects register themselves with the new gods

@@ -276,9 +276,9 @@ namespace Relativity
 		public Vector2 DrawMin()
 		{
 			Vector2 temp = new Vector2(RelativityGame.Camera.CameraLookAt.X - 
-				19 * continuum.GridSize * 1.1f,
+				Continuum.LEFT_GRIDSQUARES * continuum.GridSize * 1.1f,
 				RelativityGame.Camera.CameraLookAt.Z - 
-				22 * continuum.GridSize * 1.3f);
+				Continuum.UP_GRIDSQUARES * continuum.GridSize * 1.3f);
 			return temp;
 		}
 
@@ -289,9 +289,9 @@ namespace Relativity
 		public Vector2 DrawMax()
 		{
 			Vector2 temp = new Vector2(RelativityGame.Camera.CameraLookAt.X + 
-				19 * continuum.GridSize * 1.1f,
+				Continuum.RIGHT_GRIDSQUARES * continuum.GridSize * 1.1f,
 				RelativityGame.Camera.CameraLookAt.Z + 
-				5 * continuum.GridSize * 1.2f);
+				Continuum.DOWN_GRIDSQUARES * continuum.GridSize * 1.2f);
 			return temp;
 		}
 
@@ -397,9 +397,9 @@ namespace Relativity
 		{
 			PlayerPlanet docked = ship.DockedWith.PlayerPlanet;
 
-			if (ship.ShipType == 0) {
-				if (docked.Population <= 100 + 10f) {
-					RelativityGame.SoundManager.RequestVoice(11);
+			if (ship.ShipType == Ship.ShipType_PlayerShip) {
+				if (docked.Population <= RelativityGame.MIN_POP_LAUNCH) {
+					RelativityGame.SoundManager.RequestVoice(SoundManager.VOICE_NOTENOUGH);
 					return;
 				}
 
@@ -430,7 +430,7 @@ namespace Relativity
 		//Galaxy Scren, for the moment)
 		public override void ButtonClicked(int button, Messenger clicker)
 		{
-			if(button == 0)
+			if(button == (int)XInputHelper.ButtonID.A_Button)
 			{
 				if(inventedPopup != null)
 				{
@@ -486,7 +486,7 @@ namespace Relativity
 
 			Button bu = new Button(inventedPopup);
             inventedPopup.AddButton(bu);
-            bu.Position = new Vector2(1280/2-30, 590);
+            bu.Position = new Vector2(RelativityGame.SCREEN_X/2-30, 590);
             bu.Timer = timeToShow;
 			bu.MessageTo = this;
 		}
@@ -528,7 +528,7 @@ namespace Relativity
 
 			Button bu = new Button(inventedPopup);
             inventedPopup.AddButton(bu);
-            bu.Position = new Vector2(1280/2-30, 590);
+            bu.Position = new Vector2(RelativityGame.SCREEN_X/2-30, 590);
             bu.Timer = timeToShow;
 			bu.MessageTo = this;
 		}
@@ -549,7 +549,7 @@ namespace Relativity
 
 			Button bu = new Button(inventedPopup);
             inventedPopup.AddButton(bu);
-            bu.Position = new Vector2(1280-150, 270);
+            bu.Position = new Vector2(RelativityGame.SCREEN_X-150, 270);
             bu.Timer = timeToShow;
 			bu.MessageTo = this;
 		}
@@ -585,8 +585,8 @@ namespace Relativity
 			Button bu = new Button(inventedPopup);
             inventedPopup.AddButton(bu);
 			
-            bu.Position = new Vector2(1280/2-30, 
-					720-ymargin-80);
+            bu.Position = new Vector2(RelativityGame.SCREEN_X/2-30, 
+					RelativityGame.SCREEN_Y-ymargin-80);
 			
 			bu.Timer = delay;
 			bu.MessageTo = this;
@@ -632,7 +632,7 @@ namespace Relativity
 
 			Button bu = new Button(inventedPopup);
             inventedPopup.AddButton(bu);
-            bu.Position = new Vector2(1280/2-30, 590);
+            bu.Position = new Vector2(RelativityGame.SCREEN_X/2-30, 590);
             bu.Timer = timeToShow;
 			bu.MessageTo = this;
 		}
@@ -817,10 +817,10 @@ namespace Relativity
 							else
 							{
 								if ((flags & Flag_BlockSelection) == 0 && (flags & Flag_LockLookAt) == 0 && lookAtObject.Object != null && (lookAtObject.Object.ObjectFlags & Object.ObjFlag_Selectable) != 0) {
-									if (lookAtObject.Object.Type == 1) {
-										if (lookAtObject.Object.OwnerGod == 0) {
+									if (lookAtObject.Object.Type == Object.ObjectType_Planet) {
+										if (lookAtObject.Object.OwnerGod == Planet.GOD_PLAYER) {
 											CentralWheelPopup cwp = new CentralWheelPopup();
-											RelativityGame.SoundManager.PlaySFX(11, 0.2f);
+											RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_OPEN, RelativityGame.SOUND_EFFECT_VOLUME);
 											centralWheelMenu = cwp;
 											RelativityGame.MainScreen.Flags |= Flag_LockLookAt;
 										}
@@ -886,14 +886,14 @@ namespace Relativity
 
 					if (XInputHelper.GamePads[RelativityGame.ControllerIdx].XPressed) {
 						if (RelativityGame.CurrentFlowController != null && 
-								RelativityGame.CurrentFlowController.ActionAllowed(1, 7)) {
+								RelativityGame.CurrentFlowController.ActionAllowed(FlowController.Action_OpenMenu, FlowController.Area_PlanetSelect)) {
 				
-							RelativityGame.SoundManager.PlaySFX(11, 0.2f);
+							RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_OPEN, RelativityGame.SOUND_EFFECT_VOLUME);
 							OpenPlanetNavigateMenu();
 						}
 						else
 						{
-							RelativityGame.SoundManager.RequestVoice(0);
+							RelativityGame.SoundManager.RequestVoice(SoundManager.VOICE_UNAVAIL);
 						}		
 					}	
 					}
@@ -1036,7 +1036,7 @@ namespace Relativity
 			if (backgroundfadeLevel > 0) {
 				batch.Begin(SpriteSortMode.Deferred, BlendState.Additive);
 				byte alph = (byte)(backgroundfadeLevel * 255.0f);
-				Rectangle screenRect = new Rectangle(0, 0, 1280, 720);
+				Rectangle screenRect = new Rectangle(0, 0, RelativityGame.SCREEN_X, RelativityGame.SCREEN_Y);
 				batch.Draw(RelativityGame.FrontEndBlank, screenRect, new Color((byte)255, (byte)255, (byte)255, alph));
 				batch.End();
 			}
@@ -1045,7 +1045,7 @@ namespace Relativity
 				continuum.Render(gameTime, CurrentGalaxy.HeavyObjectListHead);
 
 if (RelativityGame.CurrentFlowController != null
-		&& RelativityGame.CurrentFlowController.GetFrom() != 4) { 
+		&& RelativityGame.CurrentFlowController.GetFrom() != PauseMenuPopup.FROM_PREVIEW) { 
 			if (controlledShip.Object == null && lookAtObject.Object != null)
 				lookAtObject.Object.RenderSelectedDisk();
 }
@@ -1091,7 +1091,7 @@ if (RelativityGame.CurrentFlowController != null
 						centralWheelMenu.Render(batch, gameTime);
 
 						Object lookAt = RelativityGame.MainScreen.LookAtObject.Object;
-						if (lookAt != null && lookAt.Type == 1) {
+						if (lookAt != null && lookAt.Type == Object.ObjectType_Planet) {
 							Planet pl = (Planet)lookAt;
 							if (pl.PlayerPlanet != null)
 								pl.PlayerPlanet.RenderSelectedHUD(batch, gameTime);

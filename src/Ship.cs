@@ -244,7 +244,7 @@ namespace Relativity
             gravityModifier = 8.0f;
             mass = 0.2f;
             radius = 3;
-            Type = 4;
+            Type = Object.ObjectType_Ship;
             dockedWith = null;
 
             enginePower = 30.0f;
@@ -616,11 +616,11 @@ namespace Relativity
             {
                 if (shipType == ShipType_PlayerShip)
                 {
-                    if (pPlanet.Population <= 110)
+                    if (pPlanet.Population <= RelativityGame.MIN_POP_LAUNCH)
                     {
-                        if (OwnerGod == 0)
+                        if (OwnerGod == Planet.GOD_PLAYER)
                         {
-                            RelativityGame.SoundManager.RequestVoice(11);
+                            RelativityGame.SoundManager.RequestVoice(SoundManager.VOICE_NOTENOUGH);
                         }
                         return;
                     }
@@ -629,9 +629,9 @@ namespace Relativity
 
                     Launched();
 
-                    if (OwnerGod == 0)
+                    if (OwnerGod == Planet.GOD_PLAYER)
                     {
-                        RelativityGame.SoundManager.RequestVoice(12);
+                        RelativityGame.SoundManager.RequestVoice(SoundManager.VOICE_SHIPLAUNCHED);
                     }
 
                 }
@@ -684,7 +684,7 @@ namespace Relativity
 
             float thisLength = Velocity.Length();
 
-            if (OwnerGod == 1)
+            if (OwnerGod == Planet.GOD_SQUISHIANS)
             {
                 if (thisLength > 16.0f)
                 {
@@ -750,7 +750,7 @@ namespace Relativity
                 int newGod = OwnerGod;
                 if (RelativityGame.Gods[newGod].NumPlanets == 0)
                 {
-                    newGod = 0;
+                    newGod = Planet.GOD_PLAYER;
                 }
                 int rand = RelativityGame.GeneralRandom.Next(0, RelativityGame.Gods[newGod].NumPlanets);
                 targetPlanet = new ObjectLink(RelativityGame.Gods[newGod].Planets[rand]);
@@ -788,19 +788,19 @@ namespace Relativity
                     // distance below which we try avoid
                     float cutOffDist = 50.0f;
 
-                    if (currentObject.Type == 2)
+                    if (currentObject.Type == Object.ObjectType_Star)
                     {
                         bCheck = true;
                     }
 
-                    if (currentObject.Type == 7)
+                    if (currentObject.Type == Object.ObjectType_BlackHole)
                     {
                         bCheck = true;
                         checkDist = 1000.0f;
                         cutOffDist = 100.0f;
                     }
 
-                    if (currentObject.Type == 1)
+                    if (currentObject.Type == Object.ObjectType_Planet)
                     {
                         bCheck = true;
                         checkDist = 70.0f;
@@ -1362,8 +1362,8 @@ namespace Relativity
                     if (RelativityGame.MainScreen.ControlledShip == this)
                     {
                         RelativityGame.MainScreen.ControlledShip = null;
-                        RelativityGame.MainScreen.Flags &= ~16;
-                        RelativityGame.MainScreen.Flags &= ~8;
+                        RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
+                        RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
                     }
                     if (autoPilotMenuOpen == true)
                     {
@@ -1371,8 +1371,8 @@ namespace Relativity
 
                         RelativityGame.MainScreen.CameraPullObject = new ObjectLink(null);
                         RelativityGame.MainScreen.CameraPullRange = 100.0f;
-                        RelativityGame.MainScreen.Flags &= ~16;
-                        RelativityGame.MainScreen.Flags &= ~8;
+                        RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
+                        RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
 
                         RelativityGame.MainScreen.CameraFadeInTime = 1.0f;
                         autoPilotMenuOpen = false;
@@ -1398,7 +1398,7 @@ namespace Relativity
                         BurnUp(plan);
                         return;
                     }
-                    if (OwnerGod == 0)
+                    if (OwnerGod == Planet.GOD_PLAYER)
                     {
                         RelativityGame.CurrentFlowController.PlanetSettled(plan, this);
 
@@ -1409,8 +1409,8 @@ namespace Relativity
                         if (RelativityGame.MainScreen.ControlledShip == this)
                         {
                             RelativityGame.MainScreen.ControlledShip = null;
-                            RelativityGame.MainScreen.Flags &= ~16;
-                            RelativityGame.MainScreen.Flags &= ~8;
+                            RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
+                            RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
                         }
                         if (autoPilotMenuOpen == true)
                         {
@@ -1419,8 +1419,8 @@ namespace Relativity
                             RelativityGame.MainScreen.CameraPullObject = new ObjectLink(null);
                             RelativityGame.MainScreen.CameraPullRange = 100.0f;
 
-                            RelativityGame.MainScreen.Flags &= ~16;
-                            RelativityGame.MainScreen.Flags &= ~8;
+                            RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
+                            RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
                             autoPilotMenuOpen = false;
                             RelativityGame.MainScreen.CameraFadeInTime = 1.0f;
                         }
@@ -1434,8 +1434,8 @@ namespace Relativity
                             RelativityGame.MainScreen.LookAtObject = new ObjectLink(null);
                             RelativityGame.MainScreen.CentralWheelMenu = null;
                         }
-                        RelativityGame.Gods[0].AddTempHappinessAllPlanets(110, 200);
-                        RelativityGame.SoundManager.RequestVoice(9);
+                        RelativityGame.Gods[Planet.GOD_PLAYER].AddTempHappinessAllPlanets(110, 200);
+                        RelativityGame.SoundManager.RequestVoice(SoundManager.VOICE_SETTLED);
                     }
                     else
                     {
@@ -1460,8 +1460,8 @@ namespace Relativity
                         if (RelativityGame.MainScreen.ControlledShip == this)
                         {
                             RelativityGame.MainScreen.ControlledShip = null;
-                            RelativityGame.MainScreen.Flags &= ~16;
-                            RelativityGame.MainScreen.Flags &= ~8;
+                            RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
+                            RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
                         }
                         if (autoPilotMenuOpen == true)
                         {
@@ -1469,8 +1469,8 @@ namespace Relativity
 
                             RelativityGame.MainScreen.CameraPullObject = new ObjectLink(null);
                             RelativityGame.MainScreen.CameraPullRange = 100.0f;
-                            RelativityGame.MainScreen.Flags &= ~16;
-                            RelativityGame.MainScreen.Flags &= ~8;
+                            RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
+                            RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
                             autoPilotMenuOpen = false;
                             RelativityGame.MainScreen.CameraFadeInTime = 1.0f;
                         }
@@ -1525,8 +1525,8 @@ namespace Relativity
             if (RelativityGame.MainScreen.ControlledShip == this)
             {
                 RelativityGame.MainScreen.ControlledShip = null;
-                RelativityGame.MainScreen.Flags &= ~16;
-                RelativityGame.MainScreen.Flags &= ~8;
+                RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
+                RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
                 RelativityGame.CurrentFlowController.ShipDestroyed(this);
             }
             if (autoPilotMenuOpen == true)
@@ -1535,8 +1535,8 @@ namespace Relativity
 
                 RelativityGame.MainScreen.CameraPullObject = new ObjectLink(null);
                 RelativityGame.MainScreen.CameraPullRange = 100.0f;
-                RelativityGame.MainScreen.Flags &= ~16;
-                RelativityGame.MainScreen.Flags &= ~8;
+                RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
+                RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
                 autoPilotMenuOpen = false;
                 RelativityGame.MainScreen.CameraFadeInTime = 1.0f;
             }
@@ -1564,8 +1564,8 @@ namespace Relativity
             if (RelativityGame.MainScreen.ControlledShip == this)
             {
                 RelativityGame.MainScreen.ControlledShip = null;
-                RelativityGame.MainScreen.Flags &= ~16;
-                RelativityGame.MainScreen.Flags &= ~8;
+                RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
+                RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
                 RelativityGame.CurrentFlowController.ShipBurnedUp(this, plan);
             }
             if (autoPilotMenuOpen == true)
@@ -1574,8 +1574,8 @@ namespace Relativity
 
                 RelativityGame.MainScreen.CameraPullObject = new ObjectLink(null);
                 RelativityGame.MainScreen.CameraPullRange = 100.0f;
-                RelativityGame.MainScreen.Flags &= ~16;
-                RelativityGame.MainScreen.Flags &= ~8;
+                RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
+                RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
                 autoPilotMenuOpen = false;
 
                 RelativityGame.MainScreen.CameraFadeInTime = 1.0f;
@@ -1598,8 +1598,8 @@ namespace Relativity
             if (RelativityGame.MainScreen.ControlledShip == this)
             {
                 RelativityGame.MainScreen.ControlledShip = null;
-                RelativityGame.MainScreen.Flags &= ~16;
-                RelativityGame.MainScreen.Flags &= ~8;
+                RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
+                RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
                 RelativityGame.CurrentFlowController.ShipOutOfFuel(this);
             }
 
@@ -1615,13 +1615,13 @@ namespace Relativity
             if( shipType == ShipType_Bomb)
             {
                 SpaceTimeWave shock = new SpaceTimeWave();
-                shock.WaveType = 2;
+                shock.WaveType = SpaceTimeWave.WaveType_Outwards;
                 shock.Velocity = new Vector2(0.0f);
                 shock.StengthAtCentre = 34.0f;
 
                 shock.Position = position;
                 shock.Setup();
-                shock.OwnerGod = 0;
+                shock.OwnerGod = Planet.GOD_PLAYER;
                 RelativityGame.Galaxies[0].AddHeavyObject(shock);
 
                 RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_BOMB, 1.0f);
@@ -1648,8 +1648,8 @@ namespace Relativity
                 if (RelativityGame.MainScreen.ControlledShip == this)
                 {
                     RelativityGame.MainScreen.ControlledShip = null;
-                    RelativityGame.MainScreen.Flags &= ~16;
-                    RelativityGame.MainScreen.Flags &= ~8;
+                    RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
+                    RelativityGame.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
                     RelativityGame.CurrentFlowController.ShipOutOfTime(this);
                 }
 
@@ -1690,7 +1690,7 @@ namespace Relativity
         }
         public override bool PassButtonPress(int button, GameTime gameTime)
         {
-            if (button == 0 && !autoPilotMenuOpen)
+            if (button == (int)XInputHelper.ButtonID.A_Button && !autoPilotMenuOpen)
             {
                 if( shipType == ShipType_Wormhole)
                 {
@@ -1718,13 +1718,13 @@ namespace Relativity
                     
                 }
             }
-            if (button == 5 && !autoPilotMenuOpen)
+            if (button == (int)XInputHelper.ButtonID.Y_Button && !autoPilotMenuOpen)
             {
                 if( shipType == ShipType_PlayerShip )
                 {
-                    if (RelativityGame.CurrentFlowController.ActionAllowed(1, 6))
+                    if (RelativityGame.CurrentFlowController.ActionAllowed(FlowController.Action_OpenMenu, FlowController.Area_AutoPilotMenu))
                     {
-                        RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_OPEN, 0.2f);
+                        RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_OPEN, RelativityGame.SOUND_EFFECT_VOLUME);
                         AutoPilotMenuShip menu = new AutoPilotMenuShip(this);
                         RelativityGame.MainScreen.EmptyPopupList();
                         RelativityGame.MainScreen.AddPopup(menu);
@@ -1807,7 +1807,7 @@ namespace Relativity
             {
                 Destroy(true);
             }
-            if (OwnerGod == 1)
+            if (OwnerGod == Planet.GOD_SQUISHIANS)
             {
                 PopulationChangePopup popup = new PopulationChangePopup(this, new Vector2(-20, -60), previousShield, currentShield, 1.0f);
                 RelativityGame.MainScreen.AddPopup(popup);
@@ -1817,7 +1817,7 @@ namespace Relativity
         public float GetShipCombatScore()
         {
             float combat = 0;
-            if (OwnerGod == 1)
+            if (OwnerGod == Planet.GOD_SQUISHIANS)
             {
                 combat = currentShield;
             }
@@ -1845,7 +1845,7 @@ namespace Relativity
                 if (shootTimer <= 0.0f)
                 {
                     Projectile projectile = new Projectile();
-                    if (OwnerGod == 1)
+                    if (OwnerGod == Planet.GOD_SQUISHIANS)
                     {
                         projectile.ProjectileColor = new Vector3(1.0f, 0.3f, 0.8f);
                     }
@@ -1868,7 +1868,7 @@ namespace Relativity
 
                     float thisLength = velocity.Length();
 
-                    if (OwnerGod == 1)
+                    if (OwnerGod == Planet.GOD_SQUISHIANS)
                     {
                         if (thisLength > 16.0f)
                         {
@@ -1936,7 +1936,7 @@ namespace Relativity
                 bOnScreen = true;
             }
 
-            if (OwnerGod == 1)
+            if (OwnerGod == Planet.GOD_SQUISHIANS)
             {
                 bOnScreen = false;
             }
@@ -2093,12 +2093,12 @@ namespace Relativity
                         newDir *= 28.0f;
 
                         SpaceTimeWave wave = new SpaceTimeWave();
-                        wave.WaveType = 1;
+                        wave.WaveType = SpaceTimeWave.WaveType_Forwards;
                         wave.Velocity = newDir;
 
                         wave.Position = newPos;
                         wave.Setup();
-                        wave.OwnerGod = 0;
+                        wave.OwnerGod = Planet.GOD_PLAYER;
                         RelativityGame.Galaxies[0].AddHeavyObject(wave);
                     }
                     else

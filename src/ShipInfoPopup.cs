@@ -39,10 +39,10 @@ namespace Relativity
         /// </summary>
         public override void SetCentreAndMargin(int xmargin, int ymargin)
         {
-            int width = 1280 - 2 * xmargin;
+            int width = RelativityGame.SCREEN_X - 2 * xmargin;
             int halfWidth = (int)(0.5f * width);
             rectangle = new Rectangle(xmargin, ymargin,
-                                              halfWidth, 720 - 2 * ymargin);
+                                              halfWidth, RelativityGame.SCREEN_Y - 2 * ymargin);
         }
 
         public void FillInfo()

@@ -52,14 +52,14 @@ namespace Relativity
             {
                 if (RelativityGame.CurrentFlowController.ActionAllowed(FlowController.Action_CloseMenu, FlowController.Area_ShipsMenu))
                 {
-                    RelativityGame.SoundManager.PlaySFX(RelativityGame.SFX_MENU_CLOSE, RelativityGame.SOUND_EFFECT_VOLUME);
+                    RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_CLOSE, RelativityGame.SOUND_EFFECT_VOLUME);
                     PreviousPopup.NextPopup = null;
                     PreviousPopup = null;
                     return false;
                 }
                 else
                 {
-                    RelativityGame.SoundManager.RequestVoice(RelativityGame.VOICE_ACTION_NOT_ALLOWED);
+                    RelativityGame.SoundManager.RequestVoice(SoundManager.VOICE_UNAVAIL);
                 }
             }
 
@@ -72,7 +72,7 @@ namespace Relativity
                         RelativityGame.MainScreen.LaunchShip(ships[currentSelected]);
                     }
                     else
-                        RelativityGame.SoundManager.RequestVoice(RelativityGame.VOICE_ACTION_NOT_ALLOWED);
+                        RelativityGame.SoundManager.RequestVoice(SoundManager.VOICE_UNAVAIL);
                 }
                 if (button == (int)XInputHelper.ButtonID.Y_Button)
                 {
@@ -87,9 +87,9 @@ namespace Relativity
                         }
                     }
                     else if(planet.PlayerPlanet.Population <= RelativityGame.MIN_POP_LAUNCH)
-                        RelativityGame.SoundManager.RequestVoice(RelativityGame.VOICE_NOT_ENOUGH_POP);
+                        RelativityGame.SoundManager.RequestVoice(SoundManager.VOICE_NOTENOUGH);
                     else
-                        RelativityGame.SoundManager.RequestVoice(RelativityGame.VOICE_ACTION_NOT_ALLOWED);
+                        RelativityGame.SoundManager.RequestVoice(SoundManager.VOICE_UNAVAIL);
                 }
             }
             return base.PassButtonPress(button, gameTime);

@@ -36,7 +36,7 @@ namespace Relativity
             // parameters must be assigned before this call, because GetStartInventionFlags reads
             // it and leaves every flag at zero when it is null.
             GetStartInventionFlags(inventionFlags);
-            Type = 3;
+            Type = FlowController.FlowType_SingleMatch;
 
             // BuildModifier is a static, so it is set on every construction rather than left over
             // from an earlier match; DEV_SETUP raises it to 100000.
@@ -48,13 +48,13 @@ namespace Relativity
         }
 
         // this tells render screen that it is gameplay and not intro up
-        public override int GetFrom() { return 1; }
+        public override int GetFrom() { return PauseMenuPopup.FROM_LAST_LEVEL; }
 
         public override void SaveData(StreamWriter sw)
         {
             // Exactly eleven values are written, one per call, ahead of the base data; LoadData
             // reads them back in the same order, so the count and position must match.
-            for (int i = 0; i < 11; i++)
+            for (int i = 0; i < PlayOneOffPopup.NUM_PARAMS; i++)
             {
                 RelativityGame.Write(sw, parameters[i]);
             }
@@ -65,7 +65,7 @@ namespace Relativity
 
         public override void LoadData(StreamReader sr)
         {
-            for (int i = 0; i < 11; i++)
+            for (int i = 0; i < PlayOneOffPopup.NUM_PARAMS; i++)
             {
                 // One setting per line; Convert.ToInt32 throws on a non-numeric line, and the
                 // values overwrite the array given to the constructor, which therefore needs at
@@ -129,14 +129,14 @@ namespace Relativity
         {
             // All eleven entries are cleared first, so the only bit ever set is bit 2 of entry 7,
             // and only when setting 8 is exactly 1.
-            for (int i = 0; i < 11; i++)
+            for (int i = 0; i < Build.NumBuilds; i++)
             {
                 buildFlags[i] = 0;
             }
 
             if (parameters != null && parameters[8] == 1)
             {
-                buildFlags[7] |= 2;
+                buildFlags[7] |= PlayerPlanet.BuildFlags_UnAvailiable;
             }
         }
 
@@ -152,7 +152,7 @@ namespace Relativity
             // all twenty. For example with setting 10 at 3 and setting 8 at 2, flag 1 is first set
             // to 1 by the tier check and then to 2 by the setting 8 check.
             int i;
-            for (i = 0; i < 20; i++)
+            for (i = 0; i < Invention.NumInventions; i++)
             {
                 inventionFlags[i] = 0;
                 if (parameters != null)
@@ -162,7 +162,7 @@ namespace Relativity
                         if (i == 0 || i == 3 || i == 6 ||
                             i == 9 || i == 12 || i == 15)
                         {
-                            inventionFlags[i] = 1;
+                            inventionFlags[i] = FlowController.InventionFlags_Invented;
                         }
                     }
                     if (parameters[10] > 2)
@@ -171,12 +171,12 @@ namespace Relativity
                             i == 10 || i == 13 || i == 16 ||
                             i == 18)
                         {
-                            inventionFlags[i] = 1;
+                            inventionFlags[i] = FlowController.InventionFlags_Invented;
                         }
                     }
                     if (parameters[10] > 3)
                     {
-                        inventionFlags[i] = 1;
+                        inventionFlags[i] = FlowController.InventionFlags_Invented;
                     }
 
                     // Setting 7 equal to 1 hides 9 and 10; AIInfoLoaded uses the same setting to
@@ -185,7 +185,7 @@ namespace Relativity
                     {
                         if (i == 9 || i == 10)
                         {
-                            inventionFlags[i] = 2;
+                            inventionFlags[i] = FlowController.InventionFlags_UnAvailiable;
                         }
                     }
 
@@ -195,7 +195,7 @@ namespace Relativity
                     {
                         if (i == 2 || i == 19)
                         {
-                            inventionFlags[i] = 2;
+                            inventionFlags[i] = FlowController.InventionFlags_UnAvailiable;
                         }
                     }
 
@@ -203,13 +203,13 @@ namespace Relativity
                     {
                         if (i == 1 || i == 18)
                         {
-                            inventionFlags[i] = 2;
+                            inventionFlags[i] = FlowController.InventionFlags_UnAvailiable;
                         }
                     }
 
                     if (parameters[8] < 1 && i == 0)
                     {
-                        inventionFlags[i] = 2;
+                        inventionFlags[i] = FlowController.InventionFlags_UnAvailiable;
                     }
 
                     // Setting 9 works the same way: below 3 hides 13 and 14, below 2 also 12.
@@ -217,7 +217,7 @@ namespace Relativity
                     {
                         if (i == 13 || i == 14)
                         {
-                            inventionFlags[i] = 2;
+                            inventionFlags[i] = FlowController.InventionFlags_UnAvailiable;
                         }
                     }
 
@@ -225,7 +225,7 @@ namespace Relativity
                     {
                         if (i == 12)
                         {
-                            inventionFlags[i] = 2;
+                            inventionFlags[i] = FlowController.InventionFlags_UnAvailiable;
                         }
                     }
                 }
@@ -240,7 +240,7 @@ namespace Relativity
 
             // Victory means Gods[1] holds no planets; the popup, sound and flag are raised only
             // once because IsLevelComplete is set in the same step.
-            if (RelativityGame.Gods[1].NumPlanets == 0)
+            if (RelativityGame.Gods[Planet.GOD_SQUISHIANS].NumPlanets == 0)
             {
                 bVictory = true;
             }
@@ -251,19 +251,19 @@ namespace Relativity
             {
                 if (bVictory)
                 {
-                    RelativityGame.MainScreen.PausePopup = new PauseMenuPopup(true, false, 1);
-                    RelativityGame.SoundManager.PlaySFX(3, 1.0f);
-                    RelativityGame.MainScreen.Flags |= 2;
+                    RelativityGame.MainScreen.PausePopup = new PauseMenuPopup(true, false, PauseMenuPopup.FROM_LAST_LEVEL);
+                    RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_FANFARE, 1.0f);
+                    RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_Paused;
                     IsLevelComplete = true;
                 }
             }
 
             // Failure is checked apart from victory, so both can be raised if both sides run out
             // of planets in the same frame.
-            if (!bChangeLevel && !IsLevelFailed && RelativityGame.Gods[0].NumPlanets < 1)
+            if (!bChangeLevel && !IsLevelFailed && RelativityGame.Gods[Planet.GOD_PLAYER].NumPlanets < 1)
             {
-                RelativityGame.MainScreen.PausePopup = new PauseMenuPopup(false, true, 0);
-                RelativityGame.MainScreen.Flags |= 2;
+                RelativityGame.MainScreen.PausePopup = new PauseMenuPopup(false, true, PauseMenuPopup.FROM_NORMAL_LEVEL);
+                RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_Paused;
                 IsLevelFailed = true;
             }
 
@@ -273,8 +273,8 @@ namespace Relativity
             {
                 if (RelativityGame.MainScreen.PausePopup == null)
                 {
-                    RelativityGame.MainScreen.PausePopup = new PauseMenuPopup(false, true, 0);
-                    RelativityGame.MainScreen.Flags |= 2;
+                    RelativityGame.MainScreen.PausePopup = new PauseMenuPopup(false, true, PauseMenuPopup.FROM_NORMAL_LEVEL);
+                    RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_Paused;
                 }
             }
 
@@ -355,9 +355,9 @@ namespace Relativity
                 // Button 0 closes every popup, sets bit 256 on the main screen flags, lowers the
                 // volume to 0.45 and stops commentary; the intro popup's button in ChangeLevel
                 // routes here because its MessageTo is this controller.
-                case 0:
+                case (int)XInputHelper.ButtonID.A_Button:
                     RelativityGame.MainScreen.EmptyPopupList();
-                    RelativityGame.MainScreen.Flags |= 256;
+                    RelativityGame.MainScreen.Flags |= RelativityScreen.Flag_SkipFrameAPress;
                     RelativityGame.SoundManager.ChangeVolume(0.45f);
                     RelativityGame.SoundManager.StopCommentry();
                     break;
@@ -404,7 +404,7 @@ namespace Relativity
             timePlayed = 0.0f;
             // startNumRangers is the number of ships each player planet gets after the build;
             // axis starts at 1 and is cleared after the first failed build.
-            int i, m, startNumRangers = 1, maxStars = parameters[6], axis = 1;
+            int i, m, startNumRangers = 1, maxStars = parameters[6], axis = FlowController.Axis_LeftRight;
             int playerPlanets = parameters[4], enemyPlanets = parameters[5];
             string aiFile;
             // Packs the three galaxy settings into one number, two decimal digits each: settings
@@ -421,7 +421,7 @@ namespace Relativity
             while (!bLoaded)
             {
                 RelativityGame.TheGame.Reset();
-                Squishian AI = (Squishian)RelativityGame.Gods[1];
+                Squishian AI = (Squishian)RelativityGame.Gods[Planet.GOD_SQUISHIANS];
                 AI.LoadAIInfo(aiFile);
                 RelativityGame.TheGame.AIFileName = aiFile;
 
@@ -431,9 +431,9 @@ namespace Relativity
                 {
                     // The first failure only retries with axis cleared and nothing else
                     // changed.
-                    if (axis == 1)
+                    if (axis == FlowController.Axis_LeftRight)
                     {
-                        axis = 0;
+                        axis = FlowController.Axis_AllAround;
                     }
                     else
                     {
@@ -479,19 +479,19 @@ namespace Relativity
                 }
             }
             // do starting ships and music here
-            for (i = 0; i < RelativityGame.Gods[0].NumPlanets; i++)
+            for (i = 0; i < RelativityGame.Gods[Planet.GOD_PLAYER].NumPlanets; i++)
             {
                 // Every planet Gods[0] owns after the build gets startNumRangers new ships.
                 for (m = 0; m < startNumRangers; m++)
                 {
-                    RelativityGame.Gods[0].Planets[i].PlayerPlanet.AddNewShip();
+                    RelativityGame.Gods[Planet.GOD_PLAYER].Planets[i].PlayerPlanet.AddNewShip();
                 }
             }
             RelativityGame.MainScreen.EmptyPopupList();
 
             // Planets[0] must exist here; the star's 2D position maps onto the XZ plane with Y at
             // zero, the same mapping the projectiles use.
-            Star star = RelativityGame.Gods[0].Planets[0].PlanetStar.AsStar();
+            Star star = RelativityGame.Gods[Planet.GOD_PLAYER].Planets[0].PlanetStar.AsStar();
             if (star != null)
             {
                 RelativityGame.Camera.CameraLookAt = new Vector3(star.Position.X, 0.0f, star.Position.Y);

@@ -234,7 +234,7 @@ namespace Relativity
         #region Sound Related
         public void ChangeVolume(float vol)
         {
-            float scaler = ((float)(RelativityGame.Options[0] - 1)) / 10.0f;
+            float scaler = ((float)(RelativityGame.Options[OptionsPopup.OPTION_MUSIC_VOLUME] - 1)) / 10.0f;
             vol *= scaler;
             if (this.playingVolume != vol)
                 this.changeVolume = vol;
@@ -242,7 +242,7 @@ namespace Relativity
 
         public void PlaySFX(int effect, float vol)
         {
-            float scaler = ((float)(RelativityGame.Options[1] - 1)) / 10.0f;
+            float scaler = ((float)(RelativityGame.Options[OptionsPopup.OPTION_SFX_VOLUME] - 1)) / 10.0f;
             vol *= scaler;
             this.Sfxs[effect].Play(vol, 0.0f, 0.0f);
         }
@@ -254,7 +254,7 @@ namespace Relativity
 
         public void PlayBackground(int idx, float fadetime, float vol)
         {
-            float scaler = ((float)(RelativityGame.Options[0] - 1)) / 10.0f;
+            float scaler = ((float)(RelativityGame.Options[OptionsPopup.OPTION_MUSIC_VOLUME] - 1)) / 10.0f;
             vol *= scaler;
 
             this.voiceTimers[VOICE_INVENTNEXT] = 120.0f;
@@ -327,10 +327,10 @@ namespace Relativity
             }
             if (this.playingCommentry != null)
                 this.playingCommentry.Stop();
-            float scaler = ((float)(RelativityGame.Options[2] - 1)) / 10.0f;
+            float scaler = ((float)(RelativityGame.Options[OptionsPopup.OPTION_SPEECH_VOLUME] - 1)) / 10.0f;
             this.playingCommentry = this.introduction[idx - 1].PlayInstance(scaler, 0f, 0f, false);
 
-            if ((RelativityGame.MainScreen.InventedPopup != null) && ((RelativityGame.MainScreen.Flags & 2) != 0))
+            if ((RelativityGame.MainScreen.InventedPopup != null) && ((RelativityGame.MainScreen.Flags & RelativityScreen.Flag_Paused) != 0))
                 this.playingCommentry.Pause();
         }
 
@@ -348,7 +348,7 @@ namespace Relativity
             {
                 playingVoice.Stop();
             }
-            float scaler = ((float)(RelativityGame.Options[2] - 1)) / 10.0f;
+            float scaler = ((float)(RelativityGame.Options[OptionsPopup.OPTION_SPEECH_VOLUME] - 1)) / 10.0f;
             this.playingVoice = this.voices[this.voiceQueue[0]].PlayInstance(0.6f * scaler, 0f, 0f, false);
             this.voiceQueueLength--;
             this.voiceCountdown = 5.0f;
@@ -451,9 +451,9 @@ namespace Relativity
                 vol = (BATTLE_OUTER_RANGE - nearestBattle) / (BATTLE_OUTER_RANGE - BATTLE_FULL_RANGE);
 
             // If the main screen is not updating it, it gets no volume
-            if ((RelativityGame.MainScreen.Flags & 2) != 0)
+            if ((RelativityGame.MainScreen.Flags & RelativityScreen.Flag_Paused) != 0)
                 vol = 0.0f;
-            vol *= ((float)(RelativityGame.Options[1] - 1)) / 10.0f;
+            vol *= ((float)(RelativityGame.Options[OptionsPopup.OPTION_SFX_VOLUME] - 1)) / 10.0f;
             
             if (vol > 0.01f) 
             {
@@ -485,7 +485,7 @@ namespace Relativity
         /// <param name="idx"></param>
         public void RequestVoice(int idx)
         {
-            bool bVoiceAllowed = RelativityGame.CurrentFlowController != null && RelativityGame.CurrentFlowController.ActionAllowed(5, 1);
+            bool bVoiceAllowed = RelativityGame.CurrentFlowController != null && RelativityGame.CurrentFlowController.ActionAllowed(FlowController.Action_PlayVoice, 1);
             // If we're allowed to ask for it.
             if (bVoiceAllowed || (idx == VOICE_UNAVAIL))
             {

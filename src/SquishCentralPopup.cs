@@ -15,13 +15,13 @@ namespace Relativity
 
         public override bool PassButtonPress(int button, GameTime gameTime)
         {
-            if (button == 3)
+            if (button == (int)XInputHelper.ButtonID.B_Button)
             {
                 if (this.nextPopup == null)
                 {
-                    if (RelativityGame.CurrentFlowController.ActionAllowed(2, 1))
+                    if (RelativityGame.CurrentFlowController.ActionAllowed(FlowController.Action_CloseMenu, FlowController.Area_CentralWheel))
                     {
-                        RelativityGame.SoundManager.PlaySFX(12, 0.2f);
+                        RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_CLOSE, RelativityGame.SOUND_EFFECT_VOLUME);
                         RelativityGame.MainScreen.CentralWheelMenu = null;
                         return false;
                     }

@@ -140,7 +140,7 @@ namespace Relativity
             {
                 case PARAMETER_TOTALPOP:
 
-                    val = RelativityGame.Gods[0].GetTotalPopulation();
+                    val = RelativityGame.Gods[GOD_GYANESE].GetTotalPopulation();
                     break;
 
                 case PARAMETER_TIME:
@@ -319,7 +319,7 @@ namespace Relativity
 
             CheckCurrentAI();
 
-            Squishian sq = (Squishian)RelativityGame.Gods[1];
+            Squishian sq = (Squishian)RelativityGame.Gods[GOD_SQUISHIAN];
 
             sq.InAttackWave = false;
             sq.AttackWaveRemaining = aIInfo[currentAIInfo].TIME_BETWEEN_WAVES;
@@ -341,12 +341,12 @@ namespace Relativity
                 if (attackChoice < aIInfo[currentAIInfo].PERC_HIGHESTPOP)
                 {
                     // Highest Pop
-                    chosenPlanet = RelativityGame.Gods[0].Planets[0];
+                    chosenPlanet = RelativityGame.Gods[GOD_GYANESE].Planets[0];
 
-                    for (int i = 1; i < RelativityGame.Gods[0].NumPlanets; i++)
+                    for (int i = 1; i < RelativityGame.Gods[GOD_GYANESE].NumPlanets; i++)
                     {
-                        if (RelativityGame.Gods[0].Planets[i].PlayerPlanet.Population > chosenPlanet.PlayerPlanet.Population)
-                            chosenPlanet = RelativityGame.Gods[0].Planets[i];
+                        if (RelativityGame.Gods[GOD_GYANESE].Planets[i].PlayerPlanet.Population > chosenPlanet.PlayerPlanet.Population)
+                            chosenPlanet = RelativityGame.Gods[GOD_GYANESE].Planets[i];
                     }
 
                 }
@@ -357,12 +357,12 @@ namespace Relativity
                     if (nearestChoice < aIInfo[currentAIInfo].PERC_NEAREST)
                     {
                         // Nearest
-                        chosenPlanet = RelativityGame.Gods[0].Planets[0];
+                        chosenPlanet = RelativityGame.Gods[GOD_GYANESE].Planets[0];
                         float minLength = (chosenPlanet.Position - fromPlanet.Position).Length();
 
-                        for (int i = 1; i < RelativityGame.Gods[0].NumPlanets; i++)
+                        for (int i = 1; i < RelativityGame.Gods[GOD_GYANESE].NumPlanets; i++)
                         {
-                            Planet testPlanet = RelativityGame.Gods[0].Planets[i];
+                            Planet testPlanet = RelativityGame.Gods[GOD_GYANESE].Planets[i];
 
                             float length = (testPlanet.Position - fromPlanet.Position).Length();
 
@@ -377,8 +377,8 @@ namespace Relativity
                     else
                     {
                         // Not Nearest - random really
-                        int randChoice = RelativityGame.GeneralRandom.Next(0, RelativityGame.Gods[0].NumPlanets);
-                        chosenPlanet = RelativityGame.Gods[0].Planets[randChoice];
+                        int randChoice = RelativityGame.GeneralRandom.Next(0, RelativityGame.Gods[GOD_GYANESE].NumPlanets);
+                        chosenPlanet = RelativityGame.Gods[GOD_GYANESE].Planets[randChoice];
                     }
                 }
             }
@@ -391,7 +391,7 @@ namespace Relativity
 
                 for (Object heavyObj = RelativityGame.Galaxies[0].HeavyObjectListHead; heavyObj != null; heavyObj = heavyObj.Next)
                 {
-                    if (heavyObj.Type == 1)
+                    if (heavyObj.Type == Object.ObjectType_Planet)
                     {
                         Planet plan = (Planet)heavyObj;
                         float lengthSquared = (plan.Position - fromPlanet.Position).LengthSquared();
@@ -729,7 +729,7 @@ namespace Relativity
 
                 // Create The spacetime wave
                 SpaceTimeWave wave = new SpaceTimeWave();
-                wave.WaveType = 1;
+                wave.WaveType = SpaceTimeWave.WaveType_Forwards;
                 wave.Velocity = velocity;
                 wave.Position = pos + leaveDir * 160.0f;
                 wave.Setup();

@@ -51,7 +51,7 @@ namespace Relativity
         {
             speedModifier = 0.05f;
             this.Mass = 50;
-            Type = 2;
+            Type = Object.ObjectType_Star;
             numStarPlanets = 0;
             numHabitable = 0;
             firstHabitable = 0;

@@ -20,7 +20,7 @@ namespace Relativity
         /// <summary>
         /// Anchor point of each galaxy in 1280x720 screen pixels; index i belongs to level i + 1.
         /// </summary>
-        Vector2[] galPositions = new Vector2[10];
+        Vector2[] galPositions = new Vector2[CampaignController.NumLevels];
 
         public StartMapPopup(int lev, string levName)
         {
@@ -50,7 +50,7 @@ namespace Relativity
             // The 0..1 fade level is scaled to a byte alpha, so 0.5 gives 127 after truncation.
             byte alpha = (byte)((RelativityGame.MainScreen.BackgroundfadeLevel) * 255.0f);
 
-            Rectangle full = new Rectangle(0, 0, 1280, 720);
+            Rectangle full = new Rectangle(0, 0, RelativityGame.SCREEN_X, RelativityGame.SCREEN_Y);
 
             spriteBatch.Draw(RelativityGame.BlackImage, full, new Color(255, 255, 255, 255));
             spriteBatch.Draw(RelativityGame.FrontEndBlank, full, new Color((byte)255, (byte)255, (byte)255, alpha));
@@ -85,9 +85,9 @@ namespace Relativity
 
         public override void SetCentreAndMargin(int xmargin, int ymargin)
         {
-            int width = 1280 - 2 * xmargin;
+            int width = RelativityGame.SCREEN_X - 2 * xmargin;
             rectangle = new Rectangle(xmargin, ymargin,
-                                              width, 720 - 2 * ymargin);
+                                              width, RelativityGame.SCREEN_Y - 2 * ymargin);
         }
     }
 }

@@ -222,7 +222,7 @@ namespace Relativity
                               // slot.
                               float startX = rectangle.X + 13 + font.MeasureString(lines[idx]).X;
                               Button b = new Button(this);
-                              b.Type = 6;
+                              b.Type = Button.TYPE_CUSTOM;
                               if(word=="(A)")
                               {
                                   b.Image = RelativityGame.AButtonS;

@@ -36,22 +36,22 @@ namespace Relativity
 
         public override bool PassButtonPress(int button, GameTime gameTime)
         {
-            if (button == 3)
+            if (button == (int)XInputHelper.ButtonID.B_Button)
             {
                 // close popup and reasume game
-                if (RelativityGame.CurrentFlowController.ActionAllowed(2, 3))
+                if (RelativityGame.CurrentFlowController.ActionAllowed(FlowController.Action_CloseMenu, FlowController.Area_WeaponsMenu))
                 {
-                    RelativityGame.SoundManager.PlaySFX(12, 0.2f);
+                    RelativityGame.SoundManager.PlaySFX(SoundManager.SFX_CLOSE, RelativityGame.SOUND_EFFECT_VOLUME);
                     this.PreviousPopup.NextPopup = null;
                     this.PreviousPopup = null;
                     return false;
                 }
                 else
                 {
-                    RelativityGame.SoundManager.RequestVoice(0);
+                    RelativityGame.SoundManager.RequestVoice(SoundManager.VOICE_UNAVAIL);
                 }
             }
-            if (this.numSelections > 0 && button == 0)
+            if (this.numSelections > 0 && button == (int)XInputHelper.ButtonID.A_Button)
             {
                 PlayerPlanet plPl = this.planet.PlayerPlanet;
                 if (plPl != null)
@@ -61,7 +61,7 @@ namespace Relativity
                         // space-time wave
                         // create SpaceTimeWave ship docked with planet
                         Ship wav = new Ship();
-                        wav.ShipType = 1;
+                        wav.ShipType = Ship.ShipType_Wave;
                         wav.Name = "Space/Time Wave!";
                         this.planet.AddDockedShip(wav);
                         RelativityGame.MainScreen.LaunchShip(wav);
@@ -74,7 +74,7 @@ namespace Relativity
                         Ship bomb = new Ship();
                         bomb.TextureName = "ships/bomb1";
                         bomb.LoadRelativityContent();
-                        bomb.ShipType = 2;
+                        bomb.ShipType = Ship.ShipType_Bomb;
                         this.planet.AddDockedShip(bomb);
                         RelativityGame.MainScreen.LaunchShip(bomb);
                         bomb.EnginePower = 100.0F;
@@ -94,7 +94,7 @@ namespace Relativity
                         Ship worm = new Ship();
                         worm.TextureName = "ships/wormhole1";
                         worm.LoadRelativityContent();
-                        worm.ShipType = 3;
+                        worm.ShipType = Ship.ShipType_Wormhole;
                         this.planet.AddDockedShip(worm);
                         RelativityGame.MainScreen.LaunchShip(worm);
                         worm.EnginePower = 120.0F;
@@ -165,15 +165,15 @@ namespace Relativity
 
         public override void SetCentreAndMargin(int xmargin, int ymargin)
         {
-            int xdelta = 1280 - 2 * xmargin;
+            int xdelta = RelativityGame.SCREEN_X - 2 * xmargin;
             int xpart = (int)(0.5f * xdelta);
 
-            this.rectangle = new Rectangle(xmargin, ymargin, xpart, 720 - 2 * ymargin);
+            this.rectangle = new Rectangle(xmargin, ymargin, xpart, RelativityGame.SCREEN_Y - 2 * ymargin);
 
             this.infoPop.SetX(xmargin + xpart);
             this.infoPop.SetY(ymargin);
             this.infoPop.SetWidth(xdelta - xpart);
-            this.infoPop.SetHeight(720 - 2 * ymargin);
+            this.infoPop.SetHeight(RelativityGame.SCREEN_Y - 2 * ymargin);
         }
         public void FillList()
         {

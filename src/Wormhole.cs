@@ -52,7 +52,7 @@ namespace Relativity
         
         public Wormhole()
         {
-            type = 8;
+            type = Object.ObjectType_Wormhole;
             Mass = 1.5f;
             linkedWormhole = new ObjectLink(null);
             isEnd = false;
@@ -84,7 +84,7 @@ namespace Relativity
             isEnd = Convert.ToBoolean(line);
 
             //add to the number of defence spots
-            if(isEnd==false && ownerGod == 1)
+            if(isEnd==false && ownerGod == Planet.GOD_SQUISHIANS)
             {
                RelativityGame.Gods[ownerGod].NumDefenceWormholes++;
             }
@@ -117,7 +117,7 @@ namespace Relativity
                linkedWormhole.AsWormhole().NonVirtualDestroy(bAddParticles);
            }
            // Mirrors the increment in LoadObjectData: only god 1's entry wormholes are counted.
-           if (ownerGod == 1 && !IsEnd)
+           if (ownerGod == Planet.GOD_SQUISHIANS && !IsEnd)
            {
                RelativityGame.Gods[ownerGod].NumDefenceWormholes--;
            }
@@ -152,7 +152,7 @@ namespace Relativity
             obj.Position = linkedWormhole.AsWormhole().Position;
             // Passing a type 1 object sets massRemaining to -1, so the pair is always destroyed.
             // The object also leaves with its velocity scaled by 1.4.
-            if (obj.Type == 1)
+            if (obj.Type == Object.ObjectType_Planet)
             {
                 massRemaining = -1.0f;
                 obj.Velocity *= 1.4f;

@@ -1,5 +1,5 @@
 // Jobs that run through the engine classes (Button, GamePadHelper, ObjectLink, God, ParticleSystem)
-// and the call sites that NAMES.md renamed (voices, selectable flag, menu button codes).
+// and the call sites that use them (voices, selectable flag, menu button codes).
 using System;
 using System.Reflection;
 using Microsoft.Xna.Framework;
@@ -101,7 +101,7 @@ namespace Relativity.Tests
             return ((float[])typeof(SoundManager).GetField("voiceTimers", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(RelativityGame.SoundManager))[voice];
         }
 
-        // Issue 3, Button: the briefing's A button takes no press while its timer runs, then
+        // Button: the briefing's A button takes no press while its timer runs, then
         // reaches the screen's handler, which closes the briefing and hands over to the controller.
         [Fact]
         public void BriefingButtonTakesAOnlyAfterItsTimerAndReachesItsHandler()
@@ -116,7 +116,7 @@ namespace Relativity.Tests
             Assert.NotEqual(0, Main.Flags & RelativityScreen.Flag_SkipFrameAPress); // CampaignController.DoCloseInventPopup ran
         }
 
-        // Issue 3, GamePadHelper: the arrow keys move the main menu past the items trial mode hides
+        // GamePadHelper: the arrow keys move the main menu past the items trial mode hides
         // (Load Game and Single Match).
         [Fact]
         public void ArrowKeysSkipTheMainMenuItemsTrialModeHides()
@@ -135,7 +135,7 @@ namespace Relativity.Tests
             Assert.Equal(3, sel());
         }
 
-        // Issue 3, ObjectLink: after saving and loading, the controlled ship, each planet's star
+        // ObjectLink: after saving and loading, the controlled ship, each planet's star
         // and the planets the sides own point at the loaded objects.
         [Fact]
         public void SavedAndLoadedGameKeepsTheLinksBetweenObjects()
@@ -175,7 +175,7 @@ namespace Relativity.Tests
             Assert.True(planets > 1);
         }
 
-        // Issue 3, God: each owned planet shows its side's colour on the map and the screen; a
+        // God: each owned planet shows its side's colour on the map and the screen; a
         // planet the Squishians take turns to theirs.
         [Fact]
         public void OwnedPlanetsShowTheirSidesColour()
@@ -200,7 +200,7 @@ namespace Relativity.Tests
             Assert.Equal(RelativityGame.Gods[1].MapColour, taken.GetMapColor());
         }
 
-        // Issue 3, ParticleSystem: an explosion, a ship's engine fire and the sparkles over a
+        // ParticleSystem: an explosion, a ship's engine fire and the sparkles over a
         // planet that can be settled draw where they happen.
         [Fact]
         public void ExplosionsEngineFireAndSparklesDrawInGame()
@@ -227,7 +227,7 @@ namespace Relativity.Tests
             Assert.True(Lit(RelativityGame.ExplosionParticles, ship, 80) > 0);
         }
 
-        // Issue 4: a finished invention asks for the "invented" voice (and shows its first-time text).
+        // A finished invention asks for the "invented" voice (and shows its first-time text).
         [Fact]
         public void FinishedInventionRequestsTheInventedVoice()
         {
@@ -255,7 +255,7 @@ namespace Relativity.Tests
             Assert.NotNull(Main.InventedPopup);
         }
 
-        // Issue 4: exactly the owned planets are selectable; A on one opens its side's wheel, and a
+        // Exactly the owned planets are selectable; A on one opens its side's wheel, and a
         // planet left empty can no longer be picked.
         [Fact]
         public void OnlyOwnedPlanetsAreSelectableAndAOpensTheirSidesWheel()
@@ -286,7 +286,7 @@ namespace Relativity.Tests
             Assert.NotSame(theirs, Main.LookAtObject.Object);
         }
 
-        // Issue 4: X opens the planet navigator and B closes it, A there opens the planet's wheel;
+        // X opens the planet navigator and B closes it, A there opens the planet's wheel;
         // the ships menu opens from the wheel, moves with the arrows and closes on B.
         [Fact]
         public void PlanetNavigatorAndShipsMenuOpenAndCloseOnTheMenuButtons()

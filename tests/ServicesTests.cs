@@ -1,4 +1,4 @@
-// Issue 6, the in-game services: what happens when objects meet (RelativityGame.Collision), a laser
+// The in-game services: what happens when objects meet (RelativityGame.Collision), a laser
 // shot meeting an object (ProjectileHit), the leading shot (CalculateProjectileDirection) and the HUD
 // time text and colour. Objects are built and launched the way the controllers and planets do, in the
 // tutorial's galaxy, and the game's own frames bring them together.
@@ -79,7 +79,7 @@ namespace Relativity.Tests
 
         static float Distance(Object a, Vector2 b) { return Vector2.Distance(a.Position, b); }
 
-        // JOBS G10/G16: the arrow keys launch and thrust the controlled ship (fuel and time gauges go
+        // The arrow keys launch and thrust the controlled ship (fuel and time gauges go
         // down) and I/J/K/L fire its lasers; a shot breaks the space junk it meets.
         [Fact]
         public void ArrowKeysFlyTheLaunchedShipAndLaserKeysShootJunk()
@@ -190,7 +190,7 @@ namespace Relativity.Tests
             Assert.True(home.PlayerPlanet.Population >= pop);
         }
 
-        // JOBS G25: an entrance moves what touches it to its exit; the exit carries nothing back, and
+        // An entrance moves what touches it to its exit; the exit carries nothing back, and
         // something already breaking up is not carried.
         [Fact]
         public void WormholeEntranceCarriesToItsExitOnly()
